@@ -202,7 +202,15 @@ namespace Calvalin.MBM
         /// <summary>
         /// Message is in Draft.
         /// </summary>
-        Draft
+        Draft,
+        /// <summary>
+        /// Received message that has been read.
+        /// </summary>
+        READ = 5,
+        /// <summary>
+        /// Received message that has not been read yet.
+        /// </summary>
+        UNREAD = 6
     }
 
     /// <summary>

@@ -1,7 +1,9 @@
-namespace Calvalin.MBM
+namespace Calvalin.Mbm.Converter
 {
     using System;
+    using Calvalin.MBM;
     using Calvalin.Mbm.Internal;
+    using Calvalin.Mbm.Device;
     using Calvalin.MBM.Debug;
     using System.Collections.Generic;
     using System.Collections;
@@ -9,7 +11,7 @@ namespace Calvalin.MBM
     using System.Net;
 
     //Handles all conversions to and from payload data
-    internal class Converter
+    internal static class ConverterXP
     {
         internal static void Padd(ref uint pointer)
         {
@@ -270,7 +272,7 @@ namespace Calvalin.MBM
         //Help methods for data conversions
 
         //Convert from a byte array to a long
-        public static long ArrayToLong(byte[] data, uint start)
+        public static long ArrayToLong(this byte[] data, uint start)
         {
             if (data == null)
                 return 0;
@@ -290,7 +292,7 @@ namespace Calvalin.MBM
         }
 
         //Convert from a byte array to a uint
-        internal static uint ArrayToUint(byte[] data, uint start)
+        internal static uint ArrayToUint(this byte[] data, uint start)
         {
             if (data == null)
                 return 0;
@@ -369,7 +371,7 @@ namespace Calvalin.MBM
         }
 
         //Convert from a byte array to a string
-        internal static string ArrayToUnicodeString(byte[] data, ref uint pointer)
+        internal static string ArrayToUnicodeString(this byte[] data, ref uint pointer)
         {
             int pointer_ = (int)pointer;
             // Fewer than 2 bytes left means not even a terminator fits, so the result is "" and
@@ -416,13 +418,13 @@ namespace Calvalin.MBM
         }
 
         //Convert a byte array to a ASCII-string
-        internal static string ArrayToASCIIString(byte[] data)
+        internal static string ArrayToASCIIString(this byte[] data)
         {
             uint pointer = 0;
             return ArrayToASCIIString(data, ref pointer);
         }
 
-        internal static string ArrayToASCIIString(byte[] data, ref uint pointer)
+        internal static string ArrayToASCIIString(this byte[] data, ref uint pointer)
         {
             int pointer_ = (int)pointer;
             // With no byte left at pointer, the result is "" and pointer is left unchanged.
@@ -455,6 +457,19 @@ namespace Calvalin.MBM
             byte[] data = new byte[size];
             uint pointer = 0;
             AsciiStringToArray(ref data, ref pointer, value);
+
+            return data;
+        }
+
+        /// <summary>
+        /// The string as UTF-16 followed by the 2-byte terminator, the form ArrayToUnicodeString
+        /// reads. Example: "AB" gives 41 00 42 00 00 00.
+        /// </summary>
+        internal static byte[] StringToUnicodePayload(string value)
+        {
+            byte[] data = new byte[getUnicodeByteCount(value)];
+            uint pointer = 0;
+            UnicodeStringToArray(ref data, ref pointer, value);
 
             return data;
         }
@@ -508,7 +523,7 @@ namespace Calvalin.MBM
         }
 
         //Conversion from SMS payload to SMSContent
-        internal static SMSContent PayloadToSms(byte[] data)
+        internal static SMSContent PayloadToSms(this byte[] data)
         {
             uint pointer = 0;
             return ArrayToSms(data, ref pointer);
@@ -634,7 +649,7 @@ namespace Calvalin.MBM
             return data;
         }
 
-        internal static SMSStorageStatus PayloadToSMSStorageStatus(byte[] payload)
+        internal static SMSStorageStatus PayloadToSMSStorageStatus(this byte[] payload)
         {
             SMSStorageStatus storage = new SMSStorageStatus();
 
@@ -700,7 +715,7 @@ namespace Calvalin.MBM
             return smsPduList;
         }
 
-        internal static SMSPdu PayloadToSMSPdu(byte[] data)
+        internal static SMSPdu PayloadToSMSPdu(this byte[] data)
         {
             uint pointer = 0;
             return ArrayToSMSPdu(data, ref pointer);
@@ -819,6 +834,59 @@ namespace Calvalin.MBM
             return profiles;
         }
 
+        /// <summary>
+        /// Reads the reply to WM_CMD_PROFILE_GET_EXTENDED_LIST when isExtendedProfile is set, else
+        /// the WM_CMD_PROFILE_GET_LIST reply that PayloadToProfileList(data, ref err) reads. An
+        /// extended record is the basic record with two fields appended after staticIP: apn2 as
+        /// zero-terminated ASCII, like apn, and country as zero-terminated UTF-16, like the names.
+        /// The record is then padded to a 4-byte boundary, as in the basic list.
+        /// </summary>
+        internal static ArrayList PayloadToProfileList(byte[] data, ref int err, bool isExtendedProfile)
+        {
+            if (!isExtendedProfile)
+                return PayloadToProfileList(data, ref err);
+
+            //Empty payload
+            if (data.Length < 1)
+            {
+                err = 1806;
+                return new ArrayList();
+            }
+
+            ArrayList profiles = new ArrayList();
+
+            uint pointer = 0;
+
+            int noOfProfiles = (int)ArrayToUint(data, pointer);
+            pointer += 4;
+
+            for (int i = 0; i < noOfProfiles && pointer < data.Length; i++)
+            {
+                Profile tempProfile = new Profile();
+
+                tempProfile.id = (int)ArrayToUint(data, pointer);
+                pointer += 4;
+                tempProfile.askForPwd = (ArrayToUint(data, pointer) == 0) ? false : true;
+                pointer += 4;
+                tempProfile.profileName = ArrayToUnicodeString(data, ref pointer);
+                tempProfile.name = ArrayToUnicodeString(data, ref pointer);
+                tempProfile.password = ArrayToUnicodeString(data, ref pointer);
+                tempProfile.dns1 = ArrayToUnicodeString(data, ref pointer);
+                tempProfile.dns2 = ArrayToUnicodeString(data, ref pointer);
+                tempProfile.apn = ArrayToASCIIString(data, ref pointer);
+                tempProfile.authenticationProtocols = ArrayToASCIIString(data, ref pointer);
+                tempProfile.staticIP = ArrayToUnicodeString(data, ref pointer);
+                tempProfile.apn2 = ArrayToASCIIString(data, ref pointer);
+                tempProfile.country = ArrayToUnicodeString(data, ref pointer);
+
+                Padd(ref pointer);
+
+                profiles.Add(tempProfile);
+            }
+
+            return profiles;
+        }
+
         //convert from profile to payload
         internal static byte[] ProfileToPayload(Profile profile)
         {
@@ -856,7 +924,7 @@ namespace Calvalin.MBM
         }
 
         //converts the payload from corelib profilechanged to a list of profiles
-        internal static List<Profile> ProfileChangedPayloadToProfileList(byte[] payload)
+        internal static List<Profile> ProfileChangedPayloadToProfileList(this byte[] payload)
         {
             List<Profile> profiles = new List<Profile>();
             // A payload shorter than 8 bytes has no count and yields an empty list.
@@ -866,7 +934,7 @@ namespace Calvalin.MBM
                 // uses the same layout and padding as PayloadToProfileList.
                 uint p_pointer = 4;
 
-                int noOfProfiles = (int)Converter.ArrayToUint(payload, p_pointer);
+                int noOfProfiles = (int)ConverterXP.ArrayToUint(payload, p_pointer);
                 p_pointer += 4;
 
                 //Add all profiles
@@ -874,20 +942,20 @@ namespace Calvalin.MBM
                 {
                     Profile tempProfile = new Profile();
 
-                    tempProfile.id = (int)Converter.ArrayToUint(payload, p_pointer);
+                    tempProfile.id = (int)ConverterXP.ArrayToUint(payload, p_pointer);
                     p_pointer += 4;
-                    tempProfile.askForPwd = (Converter.ArrayToUint(payload, p_pointer) == 0) ? false : true;
+                    tempProfile.askForPwd = (ConverterXP.ArrayToUint(payload, p_pointer) == 0) ? false : true;
                     p_pointer += 4;
-                    tempProfile.profileName = Converter.ArrayToUnicodeString(payload, ref p_pointer);
-                    tempProfile.name = Converter.ArrayToUnicodeString(payload, ref p_pointer);
+                    tempProfile.profileName = ConverterXP.ArrayToUnicodeString(payload, ref p_pointer);
+                    tempProfile.name = ConverterXP.ArrayToUnicodeString(payload, ref p_pointer);
                     tempProfile.password = ArrayToUnicodeString(payload, ref p_pointer);
                     tempProfile.dns1 = ArrayToUnicodeString(payload, ref p_pointer);
                     tempProfile.dns2 = ArrayToUnicodeString(payload, ref p_pointer);
                     tempProfile.apn = ArrayToASCIIString(payload, ref p_pointer);
                     tempProfile.authenticationProtocols = ArrayToASCIIString(payload, ref p_pointer);
-                    tempProfile.staticIP = Converter.ArrayToUnicodeString(payload, ref p_pointer);
+                    tempProfile.staticIP = ConverterXP.ArrayToUnicodeString(payload, ref p_pointer);
 
-                    Converter.Padd(ref p_pointer);
+                    ConverterXP.Padd(ref p_pointer);
 
                     profiles.Add(tempProfile);
                 }
@@ -1040,12 +1108,12 @@ namespace Calvalin.MBM
             return data;
         }
 
-        internal static GpsSuplConfig PayloadToGpsSuplConfig(byte[] data)
+        internal static GpsSuplConfig PayloadToGpsSuplConfig(this byte[] data)
         {
             return PayloadToGpsSuplConfig(data, 0);
         }
 
-        internal static GpsSuplConfig PayloadToGpsSuplConfig(byte[] data, uint pointer)
+        internal static GpsSuplConfig PayloadToGpsSuplConfig(this byte[] data, uint pointer)
         {
             GpsSuplConfig config = new GpsSuplConfig();
 
@@ -1062,7 +1130,7 @@ namespace Calvalin.MBM
 
             // The reader must pad exactly where the writer did, or the last flag is read from the
             // wrong offset.
-            Converter.Padd(ref pointer);
+            ConverterXP.Padd(ref pointer);
 
             config.isAutomaticSuplConfigUsed 
                 = (ArrayToUint(data, pointer) != 0 ? true : false);            
@@ -1094,8 +1162,8 @@ namespace Calvalin.MBM
         internal static byte[] GpsSuplNotifyAnswereToPayload(int p_messageID, bool p_allow)
         {
             byte[] data = new byte[8];
-            Converter.UintToArray(ref data, 0, (uint)p_messageID);
-            Converter.UintToArray(ref data, 4, p_allow == true ? (uint)1 : (uint)0);
+            ConverterXP.UintToArray(ref data, 0, (uint)p_messageID);
+            ConverterXP.UintToArray(ref data, 4, p_allow == true ? (uint)1 : (uint)0);
             return data;
         }
 
@@ -1205,7 +1273,7 @@ namespace Calvalin.MBM
             return unlockResult;
         }
 
-        internal static LockType PayloadToLockType(byte[] data, ref int err)
+        internal static LockType PayloadToLockType(this byte[] data, ref int err)
         {
             if (data.Length != 4)
             {
@@ -1257,6 +1325,18 @@ namespace Calvalin.MBM
                 default:
                     return LockType.Other;
             }
+        }
+
+        /// <summary>
+        /// Reads one SIM_HOTSWAP_STATE word at offset and moves offset past it. Only
+        /// SIM_HOTSWAP_NEW_INSERTED counts as inserted; a missing word reads as 0, removed.
+        /// </summary>
+        internal static bool PayloadToSIMInserted(this byte[] data, ref int offset)
+        {
+            SIM_HOTSWAP_STATE state = (SIM_HOTSWAP_STATE)ArrayToUint(data, (uint)offset);
+            offset += 4;
+
+            return state == SIM_HOTSWAP_STATE.SIM_HOTSWAP_NEW_INSERTED;
         }
 
         internal static byte[] LockTypeAndPinToPayload(SimUnlockType locktype, string pin)
@@ -1363,6 +1443,19 @@ namespace Calvalin.MBM
             return rssiIntVal;
         }
 
+        /// <summary>
+        /// Interval word, then level word: the layout the WM_CMD_GET_RSSI_REPORTING reply is read
+        /// with.
+        /// </summary>
+        internal static byte[] SignalStrengthReportingToPayload(int interval, int level)
+        {
+            byte[] data = new byte[8];
+            UintToArray(ref data, 0, (uint)interval);
+            UintToArray(ref data, 4, (uint)level);
+
+            return data;
+        }
+
         internal static string PayloadToFirmwareBuildDate(byte[] payload, ref int err)
         {
             string buildDate = String.Empty;
@@ -1411,9 +1504,9 @@ namespace Calvalin.MBM
             else
             {
                 DataCount dataCount = new DataCount();
-                dataCount.TxBytes = Converter.ArrayToUint(data, 0);
-                dataCount.RxBytes = Converter.ArrayToUint(data, 8);
-                dataCount.Milliseconds = Converter.ArrayToUint(data, 16);
+                dataCount.TxBytes = ConverterXP.ArrayToUint(data, 0);
+                dataCount.RxBytes = ConverterXP.ArrayToUint(data, 8);
+                dataCount.Milliseconds = ConverterXP.ArrayToUint(data, 16);
                 return dataCount;
             }
         }
@@ -1430,9 +1523,9 @@ namespace Calvalin.MBM
             else
             {
                 AccumulativeStatistics accumulativeStatistics = new AccumulativeStatistics();                
-                accumulativeStatistics.TxBytes = Converter.ArrayToUint(data, 0);
-                accumulativeStatistics.RxBytes = Converter.ArrayToUint(data, 8);
-                accumulativeStatistics.Milliseconds = Converter.ArrayToUint(data, 16);
+                accumulativeStatistics.TxBytes = ConverterXP.ArrayToUint(data, 0);
+                accumulativeStatistics.RxBytes = ConverterXP.ArrayToUint(data, 8);
+                accumulativeStatistics.Milliseconds = ConverterXP.ArrayToUint(data, 16);
                 return accumulativeStatistics;
             }
         }
@@ -1448,19 +1541,19 @@ namespace Calvalin.MBM
                 switch (radioMode)
                 {
                     case RadioMode.ThreeGPreferred:
-                        data = Converter.UintToArray(0x00000001);
+                        data = ConverterXP.UintToArray(0x00000001);
                         break;
                     case RadioMode.TwoG:
-                        data = Converter.UintToArray(0x00000005);
+                        data = ConverterXP.UintToArray(0x00000005);
                         break;
                     case RadioMode.ThreeG:
-                        data = Converter.UintToArray(0x00000006);
+                        data = ConverterXP.UintToArray(0x00000006);
                         break;
                 }
             }
             else
             {
-                data = Converter.UintToArray(0x00000004);
+                data = ConverterXP.UintToArray(0x00000004);
             }
 
             return data;
@@ -1474,7 +1567,7 @@ namespace Calvalin.MBM
                 return RadioMode.ThreeGPreferred;
             }
 
-            int radioMode = (int)Converter.ArrayToUint(data, 0);
+            int radioMode = (int)ConverterXP.ArrayToUint(data, 0);
             // Unknown codes set RADIOMODE_UNKNOWN but still return ThreeGPreferred, so callers
             // must check err.
             switch (radioMode)
@@ -1498,16 +1591,16 @@ namespace Calvalin.MBM
             // then 2 when rat is 1, else 0.
             if (automatic == 0)
             {
-                payload = Converter.UintToArray(0);
+                payload = ConverterXP.UintToArray(0);
             }
             else
             {
                 payload = new byte[12];
 
-                Converter.UintToArray(ref payload, 0, 1);
+                ConverterXP.UintToArray(ref payload, 0, 1);
                 try
                 {
-                    Converter.UintToArray(ref payload, 4, (uint)int.Parse(data.networkCode));
+                    ConverterXP.UintToArray(ref payload, 4, (uint)int.Parse(data.networkCode));
                 }
                 catch
                 {
@@ -1516,20 +1609,20 @@ namespace Calvalin.MBM
                     err = 1806;
                     return payload;
                 }
-                Converter.UintToArray(ref payload, 8, (uint)(data.rat == 1 ? 2 : 0));
+                ConverterXP.UintToArray(ref payload, 8, (uint)(data.rat == 1 ? 2 : 0));
 
             }
 
             return payload;
         }
 
-        internal static ArrayList PayloadToPlmnList(byte[] data)
+        internal static ArrayList PayloadToPlmnList(this byte[] data)
         {
 
             string[] split = new[] { "),(" };
             char[] charsTrimedResult = new char[] { ',', ' ', '(', ')', '\0' };
             char[] charsToSplitBy = new char[] { ',' };
-            string s1 = Converter.ArrayToASCIIString(data);
+            string s1 = ConverterXP.ArrayToASCIIString(data);
 
             // The list arrives as "(a,b,c,d,e),(a,b,c,d,e)". The outer brackets, spaces and NUL
             // bytes are trimmed, then entries are split on "),(".
@@ -1598,18 +1691,18 @@ namespace Calvalin.MBM
             //Done creating vatiable to fill
 
             //Add size
-            Converter.UintToArray(ref data, pointer, (uint)frequencyBands.Count);
+            ConverterXP.UintToArray(ref data, pointer, (uint)frequencyBands.Count);
             pointer += 4;
 
             //Add the bands
             for (int i = 0; i < frequencyBands.Count ; i++)
             {
                 //Add band type
-                Converter.UintToArray(ref data, pointer, (uint)frequencyBands[i].type);
+                ConverterXP.UintToArray(ref data, pointer, (uint)frequencyBands[i].type);
                 pointer += 4;
 
                 //Add is enabled
-                Converter.UintToArray(ref data, pointer, (uint)(frequencyBands[i].isEnabled ? 1 : 0));
+                ConverterXP.UintToArray(ref data, pointer, (uint)(frequencyBands[i].isEnabled ? 1 : 0));
                 pointer += 4;
             }
             return data;
@@ -1637,10 +1730,10 @@ namespace Calvalin.MBM
             {
                 FrequencyBand freqBand = new FrequencyBand();
 
-                freqBand.type = (FrequencyBands)Converter.ArrayToUint(data, pointer);
+                freqBand.type = (FrequencyBands)ConverterXP.ArrayToUint(data, pointer);
                 pointer += 4;
 
-                freqBand.isEnabled = (Converter.ArrayToUint(data, pointer) == 0) ? false : true;
+                freqBand.isEnabled = (ConverterXP.ArrayToUint(data, pointer) == 0) ? false : true;
                 pointer += 4;
 
                 //Add to band structure to list                
@@ -1652,7 +1745,7 @@ namespace Calvalin.MBM
         }
 
         //Connect 
-        internal static ConnectionState ArrayToConnectionState(byte[] payload)
+        internal static ConnectionState ArrayToConnectionState(this byte[] payload)
         {
             // Shorter than one word, or an unlisted state, is reported as Unkonown.
             if (payload.Length < 4)
@@ -1674,7 +1767,7 @@ namespace Calvalin.MBM
             }
         }
 
-        internal static NetworkStatus PayloadToNetworkStatus(byte[] payload)
+        internal static NetworkStatus PayloadToNetworkStatus(this byte[] payload)
         {
             NetworkStatus status = new NetworkStatus();
             // Layout: registration word, service word, then operator name and network code as
@@ -1757,6 +1850,43 @@ namespace Calvalin.MBM
             return status;
         }
 
+        /// <summary>
+        /// Maps a REG_STATE word as PayloadToNetworkStatus does. Values outside REG_STATE give
+        /// Unknown.
+        /// </summary>
+        internal static RegistrationType UintToRegistrationType(this uint value)
+        {
+            switch ((REG_STATE)value)
+            {
+                case REG_STATE.REG_NOT_REGISTERED:
+                    return RegistrationType.None;
+                case REG_STATE.REG_REGISTERED_HOME:
+                    return RegistrationType.Home;
+                case REG_STATE.REG_SEARCHING:
+                    return RegistrationType.Searching;
+                case REG_STATE.REG_DENIED:
+                    return RegistrationType.Denied;
+                case REG_STATE.REG_ROAMING:
+                    return RegistrationType.Roaming;
+                default:
+                    return RegistrationType.Unknown;
+            }
+        }
+
+        /// <summary>
+        /// The WM_CMD_GET_REGISTRATION_STATE reply holds two REG_STATE words: PS at offset 0, CS
+        /// at offset 4 (the order of the PS and CS registration events).
+        /// </summary>
+        internal static RegistrationType PayloadToPSRegistrationType(byte[] payload)
+        {
+            return ArrayToUint(payload, 0).UintToRegistrationType();
+        }
+
+        internal static RegistrationType PayloadToCSRegistrationType(byte[] payload)
+        {
+            return ArrayToUint(payload, 4).UintToRegistrationType();
+        }
+
         internal static Diagnosis PayloadToDiagnosis(byte[] payload)
         {
             Diagnosis diag = new Diagnosis();
@@ -1823,8 +1953,8 @@ namespace Calvalin.MBM
         internal static byte[] CertificateUnknownAnswerToPayload(int p_messageID, bool p_allow)
         {
             byte[] data = new byte[8];
-            Converter.UintToArray(ref data, 0 , (uint)p_messageID);
-            Converter.UintToArray(ref data, 4, p_allow == true ? (uint)1 : (uint)0);
+            ConverterXP.UintToArray(ref data, 0 , (uint)p_messageID);
+            ConverterXP.UintToArray(ref data, 4, p_allow == true ? (uint)1 : (uint)0);
 
             return data;
         }
@@ -1852,9 +1982,9 @@ namespace Calvalin.MBM
             byte[] data = new byte[size];
 
             //set the values
-            Converter.UintToArray(ref data, pointer, (uint)p_messageID);
+            ConverterXP.UintToArray(ref data, pointer, (uint)p_messageID);
             pointer += 4;
-            Converter.UintToArray(ref data, pointer,p_allow == true ? (uint)1 : (uint)0);
+            ConverterXP.UintToArray(ref data, pointer,p_allow == true ? (uint)1 : (uint)0);
             pointer += 4;
             AsciiStringToArray(ref data, ref pointer, pin);
 
@@ -1923,11 +2053,11 @@ namespace Calvalin.MBM
             uint pointer = 0;
 
             // Three storage words in order mem1, mem2, mem3, 12 bytes in all.
-            Converter.UintToArray(ref data, pointer, (uint)mem1);
+            ConverterXP.UintToArray(ref data, pointer, (uint)mem1);
             pointer += 4;
-            Converter.UintToArray(ref data, pointer, (uint)mem2);
+            ConverterXP.UintToArray(ref data, pointer, (uint)mem2);
             pointer += 4;
-            Converter.UintToArray(ref data, pointer, (uint)mem3);
+            ConverterXP.UintToArray(ref data, pointer, (uint)mem3);
             pointer += 4;
 
             return data;
@@ -1940,28 +2070,100 @@ namespace Calvalin.MBM
             uint pointer = 0;
 
             // Three groups of three words: storage, message count, free space.
-            smsStorageStatus.Mem1 = (SmsStorage)Converter.ArrayToUint(p, pointer);
+            smsStorageStatus.Mem1 = (SmsStorage)ConverterXP.ArrayToUint(p, pointer);
             pointer += 4;
-            smsStorageStatus.NbrOfSmsInMem1 = (int)Converter.ArrayToUint(p, pointer);
+            smsStorageStatus.NbrOfSmsInMem1 = (int)ConverterXP.ArrayToUint(p, pointer);
             pointer += 4;
-            smsStorageStatus.SpaceOnMem1 = (int)Converter.ArrayToUint(p, pointer);
-            pointer += 4;
-
-            smsStorageStatus.Mem2 = (SmsStorage)Converter.ArrayToUint(p, pointer);
-            pointer += 4;
-            smsStorageStatus.NbrOfSmsInMem2 = (int)Converter.ArrayToUint(p, pointer);
-            pointer += 4;
-            smsStorageStatus.SpaceOnMem2 = (int)Converter.ArrayToUint(p, pointer);
+            smsStorageStatus.SpaceOnMem1 = (int)ConverterXP.ArrayToUint(p, pointer);
             pointer += 4;
 
-            smsStorageStatus.Mem3 = (SmsStorage)Converter.ArrayToUint(p, pointer);
+            smsStorageStatus.Mem2 = (SmsStorage)ConverterXP.ArrayToUint(p, pointer);
             pointer += 4;
-            smsStorageStatus.NbrOfSmsInMem3 = (int)Converter.ArrayToUint(p, pointer);
+            smsStorageStatus.NbrOfSmsInMem2 = (int)ConverterXP.ArrayToUint(p, pointer);
             pointer += 4;
-            smsStorageStatus.SpaceOnMem3 = (int)Converter.ArrayToUint(p, pointer);
+            smsStorageStatus.SpaceOnMem2 = (int)ConverterXP.ArrayToUint(p, pointer);
+            pointer += 4;
+
+            smsStorageStatus.Mem3 = (SmsStorage)ConverterXP.ArrayToUint(p, pointer);
+            pointer += 4;
+            smsStorageStatus.NbrOfSmsInMem3 = (int)ConverterXP.ArrayToUint(p, pointer);
+            pointer += 4;
+            smsStorageStatus.SpaceOnMem3 = (int)ConverterXP.ArrayToUint(p, pointer);
             pointer += 4;
 
             return smsStorageStatus;
+        }
+
+        //----------------------------------------------------------
+        //Module upgrade
+        //Each record starts with its type word(s), followed by zero-terminated ASCII strings in
+        //the order of the struct's fields, like PayloadToNetworkStatus. Missing fields read as 0
+        //or "".
+
+        /// <summary>
+        /// Reply to WM_CMD_UPGRADE_GET_INFO: MODULE_UPGRADE_TYPE word, MODULE_UPDATE_STATE_TYPE
+        /// word, then Model, CurrentConfig and TargetConfig.
+        /// </summary>
+        internal static UpgradeInfo PayloadToUpgradeInfo(byte[] payload)
+        {
+            UpgradeInfo info = new UpgradeInfo();
+
+            info.Type = (ModuleUpgradeType)ArrayToUint(payload, 0);
+            info.UpgradeState = (ModuleUpgradeStateType)ArrayToUint(payload, 4);
+            uint pointer = 8;
+            info.Model = ArrayToASCIIString(payload, ref pointer);
+            info.CurrentConfig = ArrayToASCIIString(payload, ref pointer);
+            info.TargetConfig = ArrayToASCIIString(payload, ref pointer);
+
+            return info;
+        }
+
+        /// <summary>
+        /// WM_EVENT_UPGRADE_RESULT: MODULE_UPGRADE_RESULT_TYPE word, then Model.
+        /// </summary>
+        internal static UpgradeResultInfo PayloadToUpgradeResultInfo(this byte[] payload)
+        {
+            UpgradeResultInfo info = new UpgradeResultInfo();
+
+            info.Type = (ModuleUpgradeResultType)ArrayToUint(payload, 0);
+            uint pointer = 4;
+            info.Model = ArrayToASCIIString(payload, ref pointer);
+
+            return info;
+        }
+
+        /// <summary>
+        /// WM_EVENT_NDFU_ACTIVATION: MODULE_NDFU_ACTIVATION_TYPE word, then Model, OperatorDomain
+        /// and HPLMN.
+        /// </summary>
+        internal static NDFUInfo PayloadToNDFUInfo(this byte[] payload)
+        {
+            NDFUInfo info = new NDFUInfo();
+
+            info.Type = (ModuleUpgradeNDFUType)ArrayToUint(payload, 0);
+            uint pointer = 4;
+            info.Model = ArrayToASCIIString(payload, ref pointer);
+            info.OperatorDomain = ArrayToASCIIString(payload, ref pointer);
+            info.HPLMN = ArrayToASCIIString(payload, ref pointer);
+
+            return info;
+        }
+
+        /// <summary>
+        /// WM_EVENT_UPGRADE_NOTIF: MODULE_UPGRADE_TYPE word, then Model, CurrentConfig and
+        /// TargetConfig.
+        /// </summary>
+        internal static UpgradeEventInfo PayloadToUpgradeEventInfo(this byte[] payload)
+        {
+            UpgradeEventInfo info = new UpgradeEventInfo();
+
+            info.Type = (ModuleUpgradeType)ArrayToUint(payload, 0);
+            uint pointer = 4;
+            info.Model = ArrayToASCIIString(payload, ref pointer);
+            info.CurrentConfig = ArrayToASCIIString(payload, ref pointer);
+            info.TargetConfig = ArrayToASCIIString(payload, ref pointer);
+
+            return info;
         }
     }
 }

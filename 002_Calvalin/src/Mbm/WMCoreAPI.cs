@@ -49,60 +49,11 @@ namespace Calvalin.MBM
     public delegate void RadioEventhandler(object sender, RadioEventArgs e);
 
     /// <summary>
-    ///  Notification sent when a new SMS is recived and readed from module memory.
-    /// </summary>
-    /// <param name="sender">Object sending the notification.</param>
-    /// <param name="e"> Event data.</param>
-    public delegate void SMSRecivedEventhandler(object sender, SMSRecivedEventArgs e);
-
-    /// <summary>
-    ///  Notification sent when a new SMS is recived and the SMS is new in the module memory.
-    /// </summary>
-    /// <param name="sender">Object sending the notification.</param>
-    /// <param name="e"> Event data.</param>
-    public delegate void SMSRecivedPDUEventhandler(object sender, SMSRecivedPDUEventArgs e);
-    
-    /// <summary>
-    /// Notification about a SMS being sent.
-    /// </summary>
-    /// <param name="sender">Object sending the notification.</param>
-    /// <param name="e"> Event data.</param>
-    public delegate void SMSSentEventhandler(object sender, SMSSentEventArgs e);
-
-    /// <summary>
-    /// Notification if a SMS is deleted due to memory full.
-    /// </summary>
-    /// <param name="sender">Object sending the notification.</param>
-    /// <param name="e"> Event data.</param>
-    public delegate void SMSMemoryFullEventhandler(object sender, SMSMemoryFullEventArgs e);
-
-    /// <summary>
     /// Notification for profile status changed.
     /// </summary>
     /// <param name="sender">Object sending the notification.</param>
     /// <param name="e"> Event data.</param>
     public delegate void ProfileStatusChangedEventhandler(object sender, ProfileStatusChangedEventArgs e);
-    
-    /// <summary>
-    /// Notification for an incomming SMS delivery.
-    /// </summary>
-    /// <param name="sender">Object sending the notification.</param>
-    /// <param name="e"> Event data.</param>
-    public delegate void SMSRecivedDeliveryReportEventhandler(object sender , SMSRecivedDeliveryReportEventArgs e);
-    
-    /// <summary>
-    /// Notification if incomming message is a class zero SMS.
-    /// </summary>
-    /// <param name="sender">Object sending the notification.</param>
-    /// <param name="e"> Event data.</param>
-    public delegate void SMSRecivedClassZeroEventhandler(object sender, SMSRecivedClassZeroEventArgs e);
-    
-    /// <summary>
-    /// Notification when wireless disable state changed.
-    /// </summary>
-    /// <param name="sender">Object sending the notification.</param>
-    /// <param name="e"> Event data.</param>
-    public delegate void WirelessDisableStateChangedEventhandler(object sender, WirelessDisableStateChangedEventArgs e);
 
     /// <summary>
     /// Handler for EventType.GpsStateChangedEvent. The delegate type alone picks the
@@ -121,12 +72,6 @@ namespace Calvalin.MBM
     /// Handler for EventType.SATUpdatedNotification.
     /// </summary>
     public delegate void SATUpdatedNotificationEventhandler(object sender, SATUpdatedNotificationEventArgs e);
-
-    /// <summary>
-    /// Handler for EventType.CertificateUnknown. IDevice.VerifyUnknownCertificate takes a message
-    /// ID and an allow flag for the reply.
-    /// </summary>
-    public delegate void CertificateUnknownEventhandler(object sender, CertificateUnknownEventArgs e);
 
     /// <summary>
     /// Handler for EventType.GpsSuplConfigUpdatedEvent.
@@ -193,13 +138,6 @@ namespace Calvalin.MBM
     /// <param name="sender">Object sending the notification.</param>
     /// <param name="e"> Event data.</param>
     public delegate void SIMInsertedEventhandler(object sender, SIMInsertedEventArgs e);
-    
-    /// <summary>
-    /// Notification for the Assisted GPS data event enabled.
-    /// </summary>
-    /// <param name="sender">Object sending the notification.</param>
-    /// <param name="e"> Event data.</param>
-    public delegate void AssistedGpsDataEventhandler(object sender, AssistedGpsDataEventArgs e);
 
     /// <summary>
     /// EventID that will trigger the callback.
@@ -775,7 +713,23 @@ namespace Calvalin.MBM
         SEND_SMS_FAILED_NO_RECIVER,
         /** \brief SMS could not saved to memory (e.g in no space in memory.
          * \cond INTERNAL */
-        SAVE_SMS_FAILED_MEMORY_FULL
+        SAVE_SMS_FAILED_MEMORY_FULL,
+        /// <summary>
+        /// Later codes, each given its number in its block after the last implicit one.
+        /// </summary>
+        ERROR_COULD_NOT_OPEN_CONNECTION = 1013,
+        BUFFER_TOO_SHORT = 1014,
+        INTEGER_OVERFLOW = 1015,
+        MISMATCH_API_CALL_DEVICE = 1016,
+        API_NOT_CONNECTED = 1017,
+        FUNCTIONALITY_FAILED = 1018,
+        UNNECESSARY_PIN_OPERATION = 1214,
+        INCORRECT_PIN = 1215,
+        INCORRECT_PUK = 1216,
+        OPERATOR_DETERMINATION_FAILURE = 1401,
+        NW_ERROR = 1402,
+        ATTEMPT_SCRIPT_DIALOUT_MODEM_EFAILED = 1541,
+        RADIOMODE_UNKNOWN = 1605
     };
 
     /// <summary>
@@ -857,21 +811,6 @@ namespace Calvalin.MBM
         MIN,
         /// <The identiy is a mdn.>
         MDN
-    }
-
-    /// <summary>
-    /// Network availability.
-    /// </summary>
-    public enum Availability
-    {
-        /// <Network availability unknown.>
-        Unknown = 0,
-        /// <Network is available.>
-        Available,
-        /// <Network is currently in use.>
-        CurrentUse,
-        /// <Network is forbidden.>
-        Forbidden
     }
 
     /// <summary>
@@ -1208,55 +1147,6 @@ namespace Calvalin.MBM
     }
 
     /// <summary>
-    /// All the SIM lock types that Calvalin use.
-    /// </summary>
-    public enum SimlockFacilityState
-    {
-        /// <Unknown facility lock.>
-        Unknown = -1,
-        /// <Activated facility lock.>
-        Activated = 0,
-        /// <Deactivated facility lock.>
-        Deactivated = 1
-    };
-
-    /// <summary>
-    /// All the SIM unlock types that Calvalin use. 
-    /// </summary>
-    public enum SimUnlockType
-    {
-        /// <Unknown sim type.>
-        Unknown = -1,
-        /// <SIM lock.>
-        SIM,
-        /// <SIM unblock.>
-        SIMUnblock,
-        /// <Network lock.>
-        NetworkLock,
-        /// <Network subset lock.>
-        NetworkSubsetLock,
-        /// <Service provider lock.>
-        ServiceProviderLock,
-        /// <Corporate lock.>
-        CorporateLock,
-        /// <SIM PIN two.>
-        SIM_PIN2,
-        /// <SIM PUK two.>
-        SIM_PUK2
-    }
-
-    /// <summary>
-    /// All the SMS modes that Calvalin use.
-    /// </summary>
-    public enum SMSMode
-    {
-        /// <Standard SMS mode.>
-        Standard = 0,
-        /// <Routed SMS mode.>
-        Routed
-    }
-
-    /// <summary>
     /// All the SMS classes that are supported.
     /// </summary>
     public enum SMSClass
@@ -1354,57 +1244,6 @@ namespace Calvalin.MBM
     }
 
     /// <summary>
-    /// CONNECTED is 0, so an unassigned ConnectionState field reads as connected. Values are
-    /// positional up to AUTO_FAIL at 5.
-    /// </summary>
-    public enum ConnectionState
-	{
-		/** \brief Connected to a network with Packet Data capabilities. <br>
-		* The networks Gateway (GGSN) is found and Mobile Station TCP/IP has accepted <br>
-		* Network Operator which can be retrieved by get network related funtions  <br>
-		* Public IP Address <br>
-		* Packet Data Connection send/receive packet counters can be retrieved by get data counters<br>
-		* \cond INTERNAL */
-        CONNECTED = 0,	
-		/** \brief Not connected to any network. <br>
-		* Connection Stopped by user or failed to connect.<br>
-		* \cond INTERNAL */
-        DISCONNECTED,	
-		/** \brief Connected to a network with Circuit Data capabilities. <br> 
-		* The module has successfully answered a call from the Network.<br>
-		* Only an incomming GSM call is supported.<br>
-		* \cond INTERNAL */
-        SMART_CONNECTING/*Deprecated, listed for binary compatibility*/,
-		/**
-		* Connecting to a Network with Packet Data capabilities.<br>
-		* Network Operator selected by the module <br>
-		* Module is trying to find Network GGSN <br>
-		* Mobile Station TCP/IP negotiate with the Network <br>
-		* \cond INTERNAL */
-        WM_CONNECTING,
-		/** \brief Automatic mode has been selected.<br> 
-		* Not connected, this state is entered due to a AT+CNUM from the host.<br>
-		* Connection time-out defined in the module<br>
-		* \cond INTERNAL */
-        AUTO_PENDING,
-		/** \brief Automatic mode has been selected.<br> 
-		* Failed to connect due to Network rejection, this state is entered due to a AT+CNUM from the host.<br>
-		* Connection time-out defined in the module<br>
-		* \cond INTERNAL */
-        AUTO_FAIL,
-    };
-    /// <summary>
-    /// None is 0, SingleAutoconnect is 1 and DualAutoconnect is 2. These values are used by
-    /// Set/GetAutoConnectionMode.
-    /// </summary>
-    public enum ConnectionMode
-    {
-        None = 0,
-        SingleAutoconnect,
-        DualAutoconnect
-    };
-
-    /// <summary>
     /// Network status.
     /// </summary>
     public struct NetworkStatus
@@ -1419,61 +1258,6 @@ namespace Calvalin.MBM
         public string networkCode;
     }
 
-    /// <summary>
-    /// Connect type.
-    /// </summary>
-    public enum ConnectionType
-	{
-        //Autoconnect mode 
-
-        /** \brief Bring the module on line to be able to Autoconnect <br>
-		*  depending on if AUTO_PENDING has been selected or not. <br>
-		* \cond INTERNAL */
-        AUTO = 1,
-        //Manual connect modes 
-        /** \brief User selected connectivity mode with Packet Data. <br>
-		* No callback is made since this is a blocking call. Use commands connect/disconnect asynchronously to prevent blocking of the main thread.<br>
-		* Depending on the operational state including network configurations defines the connection time.<br>
-		* If no network is available the connection attempt will fail.<br>
-		* \cond INTERNAL */
-        CONNECT_TYPE_PACKET_DATA,
-		/** \brief IP-Over-Circuit Data Call <br>
-		* Used to dial on to the Network.<br> 
-		* \cond INTERNAL */
-        CONNECT_TYPE_CIRCUIT_DATA,
-        /* \cond INTERNAL */
-        //bisc means background and incoming session connect
-        CONNECT_TYPE_PACKET_DATA_BISC,
-        /// <summary>
-        /// ConnectionType starts at AUTO = 1, so 0 names no member, and a default value passed to
-        /// Connect names no mode. CONNECT_TYPE_PACKET_DATA is 2 and CONNECT_TYPE_CIRCUIT_DATA is 3,
-        /// the same numbers as in ConnectionTypeControl. The BISC entries are 4 and 5.
-        /// </summary>
-        CONNECT_TYPE_CIRCUIT_DATA_BISC
-    };
-
-    /*
-     * \brief Shorter Delivery Report period for SMS
-     * 
-     */
-    public enum SMSValidityPeriod
-    {
-        /** \brief No Validity Period. */
-        Invalid = 0,
-        /** \brief 5 minutes. */
-        Period5min,
-        /** \brief 30 minutes. */
-        Period30min,
-        /** \brief 6 hours. */
-        Period6h,
-        /** \brief 12 hours. */
-        Period12h,
-        /** \brief Day. */
-        Day,
-        /** \brief Week. */
-        Week
-
-    };
     /*
      * \brief Regulated Delivery Report period for SMS
      * 
@@ -1518,17 +1302,6 @@ namespace Calvalin.MBM
         BirthdaySent,
         BirthdayArrived,
         BirthdayRead
-    }
-    /// <summary>
-    /// StorageSpace is -1 and Unknown is 0, so Module is 1 and SIM is 2. SetPreferredSmsStorage
-    /// takes one of these for each of its three slots.
-    /// </summary>
-    public enum SmsStorage
-    {
-        StorageSpace = -1,
-        Unknown = 0,
-        Module,
-        SIM
     }
     /// <summary>
     /// Values are explicit: 0 and 1.

@@ -1,4 +1,4 @@
-namespace Calvalin.MBM.Common
+namespace Calvalin.Mbm.Settings
 {
     using System;
     using System.IO;
@@ -7,7 +7,7 @@ namespace Calvalin.MBM.Common
     using System.Xml.Linq;
     using Calvalin.MBM.Debug;
 
-    internal abstract class Settings
+    internal abstract class SettingsBase
     {
         /// <summary>
         /// A named mutex is shared by every process, so all Settings subclasses in all processes
@@ -15,22 +15,22 @@ namespace Calvalin.MBM.Common
         /// </summary>
         private const string mutexName = "15cd2900-917d-11de-adfa-0002a5d5c51b";
         
-        internal abstract string SettingsFileName
+        protected abstract string SettingsFileName
         {
             get;
         }
-        internal abstract string SettingsRootTagName
+        protected abstract string SettingsRootTagName
         {
             get;
         }
         /// <summary>
         /// The lock only covers threads in this process; the named mutex covers other processes.
         /// </summary>
-        internal abstract object LockSettingsObject
+        protected abstract object LockSettingsObject
         {
             get;
         }
-        internal abstract Dictionary<string, object> DefaultValues
+        protected abstract Dictionary<string, object> DefaultValues
         {
             get;
         }

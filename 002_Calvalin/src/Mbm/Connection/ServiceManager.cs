@@ -32,6 +32,8 @@ namespace Calvalin.Mbm.Connection
       public ServiceManager()
     {
       m_wmcore = new WMCoreClient();
+      // Only WMCore reports whether manual network selection is allowed; it reaches the client through CoreEvent.
+      m_wmcore.RegisterCallback(EventType.ManuellPLMNSelectionAllowedChanged, new ManuelPLMNSelectionAllowedChangedEventhandler((sender, e) => OnCoreEvent(EventType.ManuellPLMNSelectionAllowedChanged, e)));
     }
 
     /// <summary>

@@ -4,10 +4,13 @@ using System.Net.Sockets;
 using System.Threading;
 using System.Collections.Generic;
 using Calvalin.Mbm.Internal;
-using Calvalin.MBM.Events;
+using Calvalin.MBM;
+using Calvalin.Mbm.Converter;
+using Calvalin.Mbm.Events;
+using EventHandler = Calvalin.Mbm.Events.EventHandler;
 using Calvalin.MBM.Debug;
 
-namespace Calvalin.MBM.Connection
+namespace Calvalin.Mbm.Connection
 {
     /// <summary>
     /// Keeps the connection to  server
@@ -112,6 +115,7 @@ namespace Calvalin.MBM.Connection
 					else
 					{
 						wait.ErrorCode = packet.Error;
+						wait.WMCoreError = packet.WMCoreError;
 						wait.Data = packet.Payload;
 						// IsReady is set before the event is signalled, so a woken caller can tell
 						// a real response apart from a wake-up caused by a lost connection.
@@ -172,10 +176,10 @@ namespace Calvalin.MBM.Connection
 		{
 			// Only a successful module-state event with a 4-byte payload is acted on, because the
 			// state is read as a single uint.
-			if (CommandId.WM_EVENT_MODULE_STATE == packet.CmdId && packet.PayloadSize == 4 && packet.Error == (uint)Errors.W_SUCCESS)
+			if (CommandId.WM_EVENT_MODULE_STATE == packet.CmdId && packet.PayloadSize == 4 && packet.Error == (uint)Errors.NO_ERROR)
 			{
-				DeviceState state = (DeviceState)Converter.ArrayToUint(packet.Payload, 0);
-				if (state == DeviceState.MODULE_UNAVAILABLE)
+				MODULE_STATE state = (MODULE_STATE)ConverterXP.ArrayToUint(packet.Payload, 0);
+				if (state == MODULE_STATE.MODULE_UNAVAILABLE)
 				{
 					/* save the list in order to clear it and notify the waiting clients that the module
 					 * has been deactivated or the device removed.
@@ -197,7 +201,7 @@ namespace Calvalin.MBM.Connection
 							// Pending requests end with a response-lost error when the module
 							// becomes unavailable. Their own responses, if they come later, are
 							// then logged as not in the wait list.
-							wait.ErrorCode = (uint)Errors.W_ERROR_EVENT_RESPONSE_LOST;
+							wait.ErrorCode = (uint)Errors.REQUEST_CANCELED_BY_SERVICE;
 							wait.Data = packet.Payload;
 							wait.IsReady = true;
 							wait.CmdEvent.Set();
@@ -268,7 +272,7 @@ namespace Calvalin.MBM.Connection
 					// the next packet starts at pos 38.
 					while (offset >= 28)
 					{
-						uint packetLen = 28u + Converter.ArrayToUint(buff, 24u + pos);
+						uint packetLen = 28u + ConverterXP.ArrayToUint(buff, 24u + pos);
 
 						byte[] packetBuff = new byte[packetLen];
 						Array.Copy(buff, (int)pos, packetBuff, 0, (int)packetLen);
@@ -296,7 +300,7 @@ namespace Calvalin.MBM.Connection
 							{
 								foreach (var wait in m_waitList)
 								{
-									wait.ErrorCode = (uint)Errors.W_ERROR_CONNECTION_LOST;
+									wait.ErrorCode = (uint)Errors.NO_DEVICE_ACCESS;
 									wait.CmdEvent.Set();
 								}
 							}
@@ -309,7 +313,7 @@ namespace Calvalin.MBM.Connection
 							{
 								foreach (var wait in m_waitList)
 								{
-									wait.ErrorCode = (uint)Errors.W_ERROR_CONNECTION_LOST;
+									wait.ErrorCode = (uint)Errors.NO_DEVICE_ACCESS;
 									wait.CmdEvent.Set();
 								}
 							}
@@ -325,7 +329,7 @@ namespace Calvalin.MBM.Connection
 					{
 						foreach (var wait in m_waitList)
 						{
-							wait.ErrorCode = (uint)Errors.W_ERROR_CONNECTION_LOST;
+							wait.ErrorCode = (uint)Errors.NO_DEVICE_ACCESS;
 							wait.CmdEvent.Set();
 						}
 					}
@@ -470,11 +474,26 @@ namespace Calvalin.MBM.Connection
 		}
 
 
+		/// <summary>
+		/// Sends a request and waits for its response, also handing back the response's own
+		/// WMCore error before it is translated to an API error.
+		/// </summary>
+		internal byte[] SendSyncRequest(ref int err, CommandId p_commandID, byte[] param, ref uint p_wmCoreError)
+		{
+			return SendSyncRequest(ref err, p_commandID, param, 20000, ref p_wmCoreError);
+		}
+
 		internal byte[] SendSyncRequest(ref int err, CommandId p_commandID, byte[] p_param, int p_timeOut)
+		{
+			uint wmCoreError = 0;
+			return SendSyncRequest(ref err, p_commandID, p_param, p_timeOut, ref wmCoreError);
+		}
+
+		private byte[] SendSyncRequest(ref int err, CommandId p_commandID, byte[] p_param, int p_timeOut, ref uint p_wmCoreError)
 		{
 			if (!IsOpen)
 			{
-				err = (int)Errors.W_ERROR_NOT_CONNECTED_TO_SERVER;
+				err = (int)Errors.API_NOT_OPEN;
 				return new byte[0];
 			}
 
@@ -503,7 +522,7 @@ namespace Calvalin.MBM.Connection
 			{
 				if(m_sock == null)
 				{
-					err = (int)Errors.W_ERROR_NOT_CONNECTED_TO_SERVER;
+					err = (int)Errors.API_NOT_OPEN;
 					return new byte[0];
 				}
 				m_sock.Send(packet.BuildMessage());
@@ -520,7 +539,7 @@ namespace Calvalin.MBM.Connection
 			}
 			if (timeOut)
 			{
-				err = (int)Errors.W_ERROR_REQUEST_TIMEOUT;
+				err = (int)Errors.TIMEOUT;
 				MbmDbg.Logg(Severity.Error, Block.API, "WMCoreConnection.SendSyncRequest", p_commandID + " TIMEOUT ");
 				return new byte[0];
 			}
@@ -529,13 +548,14 @@ namespace Calvalin.MBM.Connection
 				if (wait.IsReady)
 				{
 					err = (int)wait.ErrorCode;
+					p_wmCoreError = wait.WMCoreError;
 					return wait.Data;
 				}
 				else
 				{
 					// The event was signalled without a response, which happens when the read
 					// thread lost the connection.
-					err = (int)Errors.W_ERROR_NOT_CONNECTED_TO_SERVER;
+					err = (int)Errors.API_NOT_OPEN;
 					return new byte[0];
 				}
 			}
@@ -558,7 +578,7 @@ namespace Calvalin.MBM.Connection
 		{
 			if (!IsOpen)
 			{
-				err = (int)Errors.W_ERROR_NOT_CONNECTED_TO_SERVER;
+				err = (int)Errors.API_NOT_OPEN;
 				return -1;
 			}
 
@@ -585,7 +605,7 @@ namespace Calvalin.MBM.Connection
 
 			MbmDbg.Logg(Severity.Info, Block.API, "WMCoreConnection.SendAsyncRequest", p_commandID + " Sent");
 
-			err = (int)Errors.W_SUCCESS;
+			err = (int)Errors.NO_ERROR;
 			// The returned id is the UserData that the async response will carry back to the event
 			// handler.
 			return (int)packet.UserData;

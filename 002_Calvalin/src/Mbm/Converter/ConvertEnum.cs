@@ -324,7 +324,7 @@ namespace Calvalin.Mbm.Converter
         /// DRAFT and any unlisted status map to MessageType.All, so callers cannot tell these apart
         /// from each other by type.
         /// </summary>
-        internal static Calvalin.Mbm.Messaging.MessageType MbnSMSStatusToMessageType(MBN_MSG_STATUS status)
+        internal static Calvalin.Mbm.Messaging.MessageType MbnSMSStatusToMessageType(this MBN_MSG_STATUS status)
         {
             Calvalin.Mbm.Messaging.MessageType messageType = Calvalin.Mbm.Messaging.MessageType.All;
 
@@ -526,7 +526,7 @@ namespace Calvalin.Mbm.Converter
         /// <summary>
         /// Any value outside the listed periods falls back to the network maximum.
         /// </summary>
-        public static Messaging.MessageValidityPeriod SMSValidityPeriodToMessageValidityPeriod(SMSValidityPeriod sMSValidityPeriod)
+        public static Messaging.MessageValidityPeriod SMSValidityPeriodToMessageValidityPeriod(this SMSValidityPeriod sMSValidityPeriod)
         {
             switch (sMSValidityPeriod)
             {

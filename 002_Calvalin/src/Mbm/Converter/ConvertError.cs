@@ -11,7 +11,7 @@ namespace Calvalin.Mbm.Converter
         /// The int is reinterpreted bit for bit through uint, so negative HRESULT style codes keep
         /// their pattern as the enum value.
         /// </summary>
-        internal static int FromMbnToMbm(int mbnErrorCode)
+        internal static int FromMbnToMbm(this int mbnErrorCode)
         {
             return FromMbnToMbm((Calvalin.Mbm.MbnComApi.MbnErrors)(uint)mbnErrorCode);
         }

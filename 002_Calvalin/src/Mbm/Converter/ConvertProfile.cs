@@ -16,9 +16,15 @@ namespace Calvalin.Mbm.Converter
 		/// <returns>Profile Name</returns>
         internal static string GetNameFromXML(string xmlProfile)
         {
-            // Every input, including null or malformed XML, yields an empty string, so callers
-            // cannot tell a missing name from a parse result.
-            return "";
+            // Null or malformed XML yields an empty string, as does a profile without a name.
+            try
+            {
+                return new Calvalin.Mbm.Profile.MbnProfile(xmlProfile).Name;
+            }
+            catch (Exception)
+            {
+                return "";
+            }
         }
     }
 }

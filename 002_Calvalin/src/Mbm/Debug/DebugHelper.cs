@@ -17,6 +17,7 @@ namespace Calvalin.MBM.Debug
     internal enum Severity
     {
         Verbose = 0x0001,
+        Detailed = Verbose,
         Memory = 0x0002,
         At = 0x0004,
         Info = 0x0008,

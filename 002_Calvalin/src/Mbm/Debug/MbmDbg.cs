@@ -4,7 +4,7 @@ using System.Diagnostics;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Reflection;
-using Calvalin.MBM.Win7Client.RegistryManagement;
+using RegistryManager = Calvalin.Mbm.MbmFramework.Registry;
 
 namespace Calvalin.MBM.Debug
 {

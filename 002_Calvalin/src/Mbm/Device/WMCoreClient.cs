@@ -169,13 +169,13 @@ namespace Calvalin.Mbm.Device
         public int Open()
         {
             // A second Open without Close is rejected, and the status report is not sent again.
-            if (m_isOpen == true) return (int)Errors.ERROR_ALREADY_OPEN;
+            if (m_isOpen == true) return (int)Errors.API_ALREADY_OPEN;
 
-            Debug.Log(Debug.Severity.Info, "API version: 7.2.3.0");
+            MbmFramework.Debug.Log(Debug.Severity.Info, "API version: 7.2.3.0");
 
             if (m_wmCore.OpenWMCoreConnection() == false)
             {
-                Debug.Log(Debug.Severity.Error, "Open WmCore connection (open API) Failed");
+                MbmFramework.Debug.Log(Debug.Severity.Error, "Open WmCore connection (open API) Failed");
                 return (int)Errors.ERROR_COULD_NOT_OPEN_CONNECTION;
             }
 
@@ -184,7 +184,7 @@ namespace Calvalin.Mbm.Device
             // arrives as events. Its error is ignored, and Open still returns 0.
             m_wmCore.SendSyncRequest(ref err, CommandId.WM_CMD_REQUEST_STATUS_REPORT);
 
-            Debug.Log(Debug.Severity.Info, "Open WmCore connection (open API)");
+            MbmFramework.Debug.Log(Debug.Severity.Info, "Open WmCore connection (open API)");
 
             return 0;
         }
@@ -197,7 +197,7 @@ namespace Calvalin.Mbm.Device
         /// \ingroup general
         public int RequestStatusReport()
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             int err = 0;
             // The request error is discarded. This method returns 0 whenever the handle is open.
@@ -211,7 +211,7 @@ namespace Calvalin.Mbm.Device
         /// </summary>
         public void Close()
         {
-            Debug.Log(Debug.Severity.Info, "Closing WmCore connection (closing API)");
+            MbmFramework.Debug.Log(Debug.Severity.Info, "Closing WmCore connection (closing API)");
             m_wmCore.CloseWMCoreConnection();
         }
 
@@ -269,7 +269,7 @@ namespace Calvalin.Mbm.Device
         /// \ingroup general
         public int Reset()
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             int err = 0;
             m_wmCore.SendSyncRequest(ref err, CommandId.WM_CMD_RESET);
@@ -289,7 +289,7 @@ namespace Calvalin.Mbm.Device
             // statistics. Threads and baseline are therefore never reset by duplicate calls.
             if (toBeNotified.Contains(e) == false)
             {
-                Debug.Log(Debug.Severity.Info, "{0}", e);
+                MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", e);
                 toBeNotified.Add(e);
 
                 if (e == EventType.ConnectionStatisticsEvent)
@@ -308,7 +308,7 @@ namespace Calvalin.Mbm.Device
 
                         // timeSync is assigned inside InitStatisticsThreads, so it must not be
                         // read before that call.
-                        Debug.Log(Debug.Severity.Info, "ConnectionStatisticsEvent. HasSynchronize: {0}", timeSync.HasSynchronize);
+                        MbmFramework.Debug.Log(Debug.Severity.Info, "ConnectionStatisticsEvent. HasSynchronize: {0}", timeSync.HasSynchronize);
 
                         // Outside the Windows 7 API path, nothing is started while the modem
                         // reports Disconnected or Unknown. The later Connected indication in
@@ -364,12 +364,12 @@ namespace Calvalin.Mbm.Device
         public int StopNotify(EventType e)
         {
             // Unlike StartNotify, this requires an open connection. A StopNotify after Close
-            // returns ERROR_INVALID_HANDLE and leaves the event in toBeNotified.
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            // returns API_NOT_OPEN and leaves the event in toBeNotified.
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             if (toBeNotified.Contains(e))
             {
-                Debug.Log(Debug.Severity.Info, "{0}", e);
+                MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", e);
                 toBeNotified.Remove(e);
             }
 
@@ -379,7 +379,7 @@ namespace Calvalin.Mbm.Device
             {
                 lock (statDataholder)
                 {
-                    Debug.Log(Debug.Severity.Info, "ConnectionStatisticsEvent. SetStopCalculatingStatistics.");
+                    MbmFramework.Debug.Log(Debug.Severity.Info, "ConnectionStatisticsEvent. SetStopCalculatingStatistics.");
                     statDataholder.SetStopCalculatingStatistics();
                 }
             }
@@ -702,7 +702,7 @@ namespace Calvalin.Mbm.Device
         public int DeregisterCallback(EventType e, DeviceInsertedEventhandler handler)
         {
             // Deregistering on a closed handle is refused and leaves the handler attached.
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             DeviceInsertedEvent -= handler;
 
@@ -716,7 +716,7 @@ namespace Calvalin.Mbm.Device
         /// \ingroup eventhandling
         public int DeregisterCallback(EventType e, DeviceCommunicatingEventhandler handler)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             DeviceCommunicatingEvent -= handler;
 
@@ -730,7 +730,7 @@ namespace Calvalin.Mbm.Device
         /// \ingroup networkinfoindications
         public int DeregisterCallback(EventType e, RadioEventhandler handler)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             RadioEvent -= handler;
 
@@ -744,7 +744,7 @@ namespace Calvalin.Mbm.Device
         /// \ingroup connectionstatusindications
         public int DeregisterCallback(EventType e, ConnectionStatusEventhandler handler)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             ConnectionStatusEvent -= handler;
 
@@ -758,7 +758,7 @@ namespace Calvalin.Mbm.Device
         /// \ingroup connectionstatusindications
         public int DeregisterCallback(EventType e, ConnectionStatisticsEventhandler handler)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             ConnectionStatisticsEvent -= handler;
 
@@ -772,7 +772,7 @@ namespace Calvalin.Mbm.Device
         /// \ingroup signalstrengthindications
         public int DeregisterCallback(EventType e, SignalStrengthEventhandler handler)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             SignalStrengthEvent -= handler;
 
@@ -786,7 +786,7 @@ namespace Calvalin.Mbm.Device
         /// \ingroup networkinfoindications
         public int DeregisterCallback(EventType e, NetworkStatusEventhandler handler)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             NetworkStatusEvent -= handler;
 
@@ -800,7 +800,7 @@ namespace Calvalin.Mbm.Device
         /// \ingroup networkinfoindications
         public int DeregisterCallback(EventType e, RegistrationTypeChangedEventhandler handler)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             // As in registration, only the PS and CS types are accepted. Any other type removes
             // nothing.
@@ -827,7 +827,7 @@ namespace Calvalin.Mbm.Device
         /// \ingroup simpinpukindications
         public int DeregisterCallback(EventType e, SIMLockStatusEventhandler handler)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             SIMLockStatusEvent -= handler;
 
@@ -836,7 +836,7 @@ namespace Calvalin.Mbm.Device
 
         public int DeregisterCallback(EventType e, SIMUnlockEventhandler handler)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             SIMUnlockStatusEvent -= handler;
 
@@ -845,7 +845,7 @@ namespace Calvalin.Mbm.Device
 
         public int DeregisterCallback(EventType e, SIMUnlockRetryEventhandler handler)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             SIMUnlockRetryEvent -= handler;
 
@@ -854,7 +854,7 @@ namespace Calvalin.Mbm.Device
 
         public int DeregisterCallback(EventType e, FacilityLockEventhandler handler)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             FacilityLockEvent -= handler;
 
@@ -868,7 +868,7 @@ namespace Calvalin.Mbm.Device
         /// \ingroup networkselectionindications
         public int DeregisterCallback(EventType e, PLMNSIdentifiedEventhandler handler)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             PLMNsIdentifiedEvent -= handler;
 
@@ -882,7 +882,7 @@ namespace Calvalin.Mbm.Device
         /// \ingroup networkselectionindications
         public int DeregisterCallback(EventType e, PLMNSelectionModeEventhandler handler)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             PLMNSelectionModeEvent -= handler;
 
@@ -896,7 +896,7 @@ namespace Calvalin.Mbm.Device
         /// \ingroup gpsindications
         public int DeregisterCallback(EventType e, GPSDeviceFoundEventhandler handler)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             GPSDeviceFoundEvent -= handler;
 
@@ -910,7 +910,7 @@ namespace Calvalin.Mbm.Device
         /// \ingroup gpsindications
         public int DeregisterCallback(EventType e, GPSStatusEventhandler handler)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             GPSStatusEvent -= handler;
 
@@ -924,7 +924,7 @@ namespace Calvalin.Mbm.Device
         /// \ingroup gpsindications
         public int DeregisterCallback(EventType e, GPSModeChangedEventhandler handler)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             GPSModeChangedEvent -= handler;
 
@@ -938,7 +938,7 @@ namespace Calvalin.Mbm.Device
         /// \ingroup gpsindications
         public int DeregisterCallback(EventType e, SMSRecivedEventhandler handler)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             SMSRecivedEvent -= handler;
 
@@ -952,7 +952,7 @@ namespace Calvalin.Mbm.Device
         /// \ingroup smsindications
         public int DeregisterCallback(EventType e, SMSSentEventhandler handler)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             SMSSentEvent -= handler;
 
@@ -961,7 +961,7 @@ namespace Calvalin.Mbm.Device
 
         public int DeregisterCallback(EventType e, SMSMemoryFullEventhandler handler)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             SMSMemoryFullEvent -= handler;
 
@@ -970,7 +970,7 @@ namespace Calvalin.Mbm.Device
 
         public int DeregisterCallback(EventType e, ProfileStatusChangedEventhandler handler)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             ProfileStatusChangedEvent -= handler;
 
@@ -979,7 +979,7 @@ namespace Calvalin.Mbm.Device
 
         public int DeregisterCallback(EventType e, SMSRecivedDeliveryReportEventhandler handler)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             SMSRecivedDeliveryReportEvent -= handler;
 
@@ -988,7 +988,7 @@ namespace Calvalin.Mbm.Device
 
         public int DeregisterCallback(EventType e, SMSRecivedClassZeroEventhandler handler)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             SMSRecivedClassZeroEvent -= handler;
 
@@ -997,7 +997,7 @@ namespace Calvalin.Mbm.Device
 
         public int DeregisterCallback(EventType e, SMSRecivedPDUEventhandler handler)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             SMSRecivedPDUEvent -= handler;
 
@@ -1006,7 +1006,7 @@ namespace Calvalin.Mbm.Device
 
         public int DeregisterCallback(EventType e, WirelessDisableStateChangedEventhandler handler)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             WirelessDisableStateChangedEvent -= handler;
 
@@ -1016,7 +1016,7 @@ namespace Calvalin.Mbm.Device
 
         public int DeregisterCallback(EventType e, GPSSuplNotifyEventhandler handler)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             GPSSuplNotifyEvent -= handler;
 
@@ -1025,7 +1025,7 @@ namespace Calvalin.Mbm.Device
 
         public int DeregisterCallback(EventType e, GPSStateChangedEventhandler handler)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             GPSStateChangedEvent -= handler;
 
@@ -1034,7 +1034,7 @@ namespace Calvalin.Mbm.Device
 
         public int DeregisterCallback(EventType e, ManuelPLMNSelectionAllowedChangedEventhandler handler)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             ManuelPLMNSelectionAllowedChangedEvent -= handler;
 
@@ -1043,7 +1043,7 @@ namespace Calvalin.Mbm.Device
 
         public int DeregisterCallback(EventType e, SATUpdatedNotificationEventhandler handler)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             SATUpdatedNotificationEvent -= handler;
 
@@ -1052,7 +1052,7 @@ namespace Calvalin.Mbm.Device
 
         public int DeregisterCallback(EventType e, CertificateUnknownEventhandler handler)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             CertificateUnknownEvent -= handler;
 
@@ -1061,7 +1061,7 @@ namespace Calvalin.Mbm.Device
 
         public int DeregisterCallback(EventType e, GenericUpdaterEventhandler handler)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             GenericUpdaterEvent -= handler;
             return (int)Errors.NO_ERROR;
@@ -1069,7 +1069,7 @@ namespace Calvalin.Mbm.Device
 
         public int DeregisterCallback(EventType e, ProvisioningDocumentRecivedEventhandler handler)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             ProvisioningDocumentRecivedEvent -= handler;
             return (int)Errors.NO_ERROR;
@@ -1077,7 +1077,7 @@ namespace Calvalin.Mbm.Device
 
         public int DeregisterCallback(EventType e, GpsSuplConfigUpdatedEventhandler handler)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             GpsSuplConfigUpdatedEvent -= handler;
 
@@ -1086,7 +1086,7 @@ namespace Calvalin.Mbm.Device
 
         public int DeregisterCallback(EventType e, ChannelUpdateEventHandler handler)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             ChannelUpdateEvent -= handler;
             return (int)Errors.NO_ERROR;
@@ -1094,7 +1094,7 @@ namespace Calvalin.Mbm.Device
 
         public int DeregisterCallback(EventType e, SIMInsertedEventhandler handler)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             SIMInsertedEvent -= handler;
             return (int)Errors.NO_ERROR;
@@ -1102,7 +1102,7 @@ namespace Calvalin.Mbm.Device
 
         public int DeregisterCallback(EventType e, AssistedGpsDataEventhandler handler)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             AssistedGpsDataEvent -= handler;
             return (int)Errors.NO_ERROR;
@@ -1117,7 +1117,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return WirelessDisableState.WirelessDisableUnknown;
             }
 
@@ -1125,7 +1125,7 @@ namespace Calvalin.Mbm.Device
 
             // The first 32-bit word of the reply holds the state value.
             WirelessDisableState result = (WirelessDisableState)(int)Converter.ConverterXP.ArrayToUint(buffer, 0);
-            Debug.Log(Debug.Severity.Info, "WirelessDisableState: {0}", result);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "WirelessDisableState: {0}", result);
             return result;
         }
 
@@ -1142,9 +1142,9 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 // On a closed handle, manual selection is reported as allowed, together with
-                // ERROR_INVALID_HANDLE.
+                // API_NOT_OPEN.
                 return true;
             }
 
@@ -1154,7 +1154,7 @@ namespace Calvalin.Mbm.Device
             // Any nonzero word means allowed.
             bool isAllowed = (value == 0) ? false : true;
 
-            Debug.Log(Debug.Severity.Info, "allowed: {0}", isAllowed);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "allowed: {0}", isAllowed);
             return isAllowed;
         }
         #endregion IDevice Members
@@ -1178,7 +1178,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return String.Empty;
             }
             byte[] payload = Converter.ConverterXP.SendAtCommandToPayload(timeout, atCommand);
@@ -1190,21 +1190,21 @@ namespace Calvalin.Mbm.Device
             // 0xe000 mask. Example: result 0xf00a gives "+CME ERROR: 10".
             if ((result & 0xf000) == 0xf000)
             {
-                Debug.Log(Debug.Severity.Info, "Send: {0}, CME ERROR: {1}", atCommand, result & ~0xf000u);
+                MbmFramework.Debug.Log(Debug.Severity.Info, "Send: {0}, CME ERROR: {1}", atCommand, result & ~0xf000u);
                 return "+CME ERROR: " + (result & ~0xf000u);
             }
 
             // Example: result 0xe1f4 masks to 500, giving "+CMS ERROR: 500".
             if ((result & 0xe000) == 0xe000)
             {
-                Debug.Log(Debug.Severity.Info, "Send: {0}, CMS ERROR: {1}", atCommand, result & ~0xe000u);
+                MbmFramework.Debug.Log(Debug.Severity.Info, "Send: {0}, CMS ERROR: {1}", atCommand, result & ~0xe000u);
                 return "+CMS ERROR: " + (result & ~0xe000u);
             }
 
             // Only when neither error marker is set is the buffer decoded as the textual response.
             string response = Converter.ConverterXP.ArrayToASCIIString(buffer);
 
-            Debug.Log(Debug.Severity.Info, "Send: {0}, response: {1}", atCommand, response);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "Send: {0}, response: {1}", atCommand, response);
             return response;
         }
 
@@ -1239,19 +1239,19 @@ namespace Calvalin.Mbm.Device
                 {
                     err = (int)Errors.NO_ERROR;
                     string result = ((Errors)error).ToString();
-                    Debug.Log(Debug.Severity.Info, "Error message: {0}", result);
+                    MbmFramework.Debug.Log(Debug.Severity.Info, "Error message: {0}", result);
                     return result;
                 }
                 else
                 {
-                    Debug.Log(Debug.Severity.Info, Errors.INVALID_PARAMETER.ToString());
+                    MbmFramework.Debug.Log(Debug.Severity.Info, Errors.INVALID_PARAMETER.ToString());
                     err = (int)Errors.INVALID_PARAMETER;
                     return "";
                 }
             }
             catch (SystemException ex)
             {
-                Debug.LogException(ex, Errors.INVALID_PARAMETER.ToString());
+                MbmFramework.Debug.LogException(ex, Errors.INVALID_PARAMETER.ToString());
                 err = (int)Errors.INVALID_PARAMETER;
                 return "";
             }
@@ -1271,7 +1271,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return "";
             }
 
@@ -1279,7 +1279,7 @@ namespace Calvalin.Mbm.Device
 
             string result = Converter.ConverterXP.ArrayToASCIIString(buffer);
 
-            Debug.Log(Debug.Severity.Info, "Device type: {0}", result);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "Device type: {0}", result);
             return result;
         }
 
@@ -1295,7 +1295,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return "";
             }
 
@@ -1303,7 +1303,7 @@ namespace Calvalin.Mbm.Device
 
             string result = Converter.ConverterXP.ArrayToASCIIString(buffer);
 
-            Debug.Log(Debug.Severity.Info, "Hardware version: {0}", result);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "Hardware version: {0}", result);
             return result;
         }
 
@@ -1319,7 +1319,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return "";
             }
 
@@ -1327,7 +1327,7 @@ namespace Calvalin.Mbm.Device
 
             string result = Converter.ConverterXP.ArrayToASCIIString(buffer);
 
-            Debug.Log(Debug.Severity.Info, "Driver version: {0}", result);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "Driver version: {0}", result);
             return result;
         }
 
@@ -1346,7 +1346,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return "";
             }
 
@@ -1357,7 +1357,7 @@ namespace Calvalin.Mbm.Device
 
             string result = Converter.ConverterXP.PayloadToFirmwareVersion(buffer, ref err);
 
-            Debug.Log(Debug.Severity.Info, "FW version: {0}", result);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "FW version: {0}", result);
             return result;
         }
 
@@ -1375,7 +1375,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return "";
             }
 
@@ -1384,7 +1384,7 @@ namespace Calvalin.Mbm.Device
 
             string result = Converter.ConverterXP.ArrayToASCIIString(buffer);
 
-            Debug.Log(Debug.Severity.Info, "FW customization: {0}", result);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "FW customization: {0}", result);
 
             // A customization string containing "Page:" is reformatted as "prefix (page) conf".
             // The page is the first four characters after the marker, and conf is the last five.
@@ -1426,7 +1426,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return "";
             }
 
@@ -1437,7 +1437,7 @@ namespace Calvalin.Mbm.Device
 
             string result = Converter.ConverterXP.PayloadToFirmwareBuildDate(buffer, ref err);
 
-            Debug.Log(Debug.Severity.Info, "FW build date: {0}", result);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "FW build date: {0}", result);
             return result;
         }
 
@@ -1456,7 +1456,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return "";
             }
 
@@ -1464,7 +1464,7 @@ namespace Calvalin.Mbm.Device
 
             string result = Converter.ConverterXP.ArrayToASCIIString(buffer);
 
-            Debug.Log(Debug.Severity.Info, "IMEI: {0}", result);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "IMEI: {0}", result);
             return result;
         }
 
@@ -1493,14 +1493,14 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return "";
             }
 
             byte[] buffer = m_wmCore.SendSyncRequest(ref err, CommandId.WM_CMD_GET_IMSI);
 
             string result = Converter.ConverterXP.ArrayToASCIIString(buffer);
-            Debug.Log(Debug.Severity.Info, "IMSI: {0}", result);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "IMSI: {0}", result);
             // The cache is overwritten even when the request failed, in which case it holds
             // whatever text the converter produced for the failed buffer.
             cashedImsi = result;
@@ -1522,7 +1522,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return "";
             }
 
@@ -1530,7 +1530,7 @@ namespace Calvalin.Mbm.Device
 
             string result = Converter.ConverterXP.ArrayToASCIIString(buffer);
 
-            Debug.Log(Debug.Severity.Info, "ICCID: {0}", result);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "ICCID: {0}", result);
             return result;
         }
 
@@ -1548,7 +1548,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return "";
             }
 
@@ -1556,7 +1556,7 @@ namespace Calvalin.Mbm.Device
 
             string result = Converter.ConverterXP.ArrayToASCIIString(buffer);
 
-            Debug.Log(Debug.Severity.Info, "Cell id: {0}", result);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "Cell id: {0}", result);
             return result;
         }
 
@@ -1574,7 +1574,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return "";
             }
 
@@ -1582,7 +1582,7 @@ namespace Calvalin.Mbm.Device
 
             string result = Converter.ConverterXP.ArrayToASCIIString(buffer);
 
-            Debug.Log(Debug.Severity.Info, "Location area code: {0}", result);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "Location area code: {0}", result);
             return result;
         }
 
@@ -1600,7 +1600,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return -1;
             }
 
@@ -1610,7 +1610,7 @@ namespace Calvalin.Mbm.Device
 
             int result = Converter.ConverterXP.PayloadToMobileCountryCode(bufferImsi, ref err);
 
-            Debug.Log(Debug.Severity.Info, "MCC: {0}", result);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "MCC: {0}", result);
             return result;
         }
 
@@ -1628,7 +1628,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return -1;
             }
 
@@ -1642,7 +1642,7 @@ namespace Calvalin.Mbm.Device
 
             int result = Converter.ConverterXP.PayloadToMobileNetworkCode(bufferImsi, bufferMnc, ref err);
 
-            Debug.Log(Debug.Severity.Info, "MNC: {0}", result);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "MNC: {0}", result);
             return result;
         }
 
@@ -1660,7 +1660,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return -1;
             }
 
@@ -1669,7 +1669,7 @@ namespace Calvalin.Mbm.Device
             // The length is the raw first reply word.
             int result = (int)Converter.ConverterXP.ArrayToUint(buffer, 0);
 
-            Debug.Log(Debug.Severity.Info, "MNC length: {0}", result);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "MNC length: {0}", result);
             return result;
         }
 
@@ -1688,7 +1688,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return "";
             }
 
@@ -1696,7 +1696,7 @@ namespace Calvalin.Mbm.Device
 
             string result = Converter.ConverterXP.ArrayToASCIIString(buffer);
 
-            Debug.Log(Debug.Severity.Info, "MSISDN: {0}", result);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "MSISDN: {0}", result);
             return result;
         }
 
@@ -1715,7 +1715,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return "";
             }
 
@@ -1736,7 +1736,7 @@ namespace Calvalin.Mbm.Device
                 result = Converter.ConverterXP.ArrayToUnicodeString(buffer, ref index);
             }
 
-            Debug.Log(Debug.Severity.Info, "Operator display string: {0}", result);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "Operator display string: {0}", result);
             return result;
         }
 
@@ -1753,14 +1753,14 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return new Diagnosis();
             }
 
             byte[] buffer = m_wmCore.SendSyncRequest(ref err, CommandId.WM_GET_DIAGNOSIS);
             Diagnosis result = Converter.ConverterXP.PayloadToDiagnosis(buffer);
 
-            Debug.Log(Debug.Severity.Info, "{0}", Text.String.StructMembersToString(result));
+            MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.StructMembersToString(result));
             return result;
         }
 
@@ -1786,7 +1786,7 @@ namespace Calvalin.Mbm.Device
                 // return code tells the caller they are not real.
                 frequencyBand = FrequencyBands.GsmDcs1800;
                 channelCenter = 0;
-                return (int)Errors.ERROR_INVALID_HANDLE;
+                return (int)Errors.API_NOT_OPEN;
             }
 
             int err = 0;
@@ -1796,7 +1796,7 @@ namespace Calvalin.Mbm.Device
             // The payload is two 32-bit words: band at offset 0 and channel centre at offset 4.
             frequencyBand = (FrequencyBands)(int)Converter.ConverterXP.ArrayToUint(buffer, 0);
             channelCenter = Converter.ConverterXP.ArrayToUint(buffer, 4);
-            Debug.Log(Debug.Severity.Info, "Frequency band: {0}, Channel center: {1}", frequencyBand, channelCenter);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "Frequency band: {0}, Channel center: {1}", frequencyBand, channelCenter);
             return err;
         }
         #endregion IDevice Public Implementation
@@ -1815,14 +1815,14 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return string.Empty;
             }
 
             byte[] buffer = m_wmCore.SendSyncRequest(ref err, CommandId.WM_CMD_GET_FIRMWARE_PRODUCT);
             string result = Converter.ConverterXP.ArrayToASCIIString(buffer);
 
-            Debug.Log(Debug.Severity.Info, "FW product: {0}", result);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "FW product: {0}", result);
             return result;
         }
 
@@ -1841,14 +1841,14 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return string.Empty;
             }
 
             byte[] buffer = m_wmCore.SendSyncRequest(ref err, CommandId.WM_CMD_GET_NETWORK_CUSTOMIZATION_VERSION);
 
             string result = Converter.ConverterXP.ArrayToASCIIString(buffer);
-            Debug.Log(Debug.Severity.Info, "Network Customization Version: {0}", result);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "Network Customization Version: {0}", result);
             return result;
         }
 
@@ -1865,14 +1865,14 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return string.Empty;
             }
 
             byte[] buffer = m_wmCore.SendSyncRequest(ref err, CommandId.WM_CMD_GET_CURRENT_NETWORK_SETTING);
 
             string result = Converter.ConverterXP.ArrayToASCIIString(buffer);
-            Debug.Log(Debug.Severity.Info, "Current network setting: {0}", result);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "Current network setting: {0}", result);
             return result;
         }
 
@@ -1888,14 +1888,14 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return string.Empty;
             }
 
             byte[] buffer = m_wmCore.SendSyncRequest(ref err, CommandId.WM_CMD_GET_DEVICE_MANUFACTURER);
             string result = Converter.ConverterXP.ArrayToASCIIString(buffer);
 
-            Debug.Log(Debug.Severity.Info, "Device manufacturer: {0}", result);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "Device manufacturer: {0}", result);
 
             return result;
         }
@@ -1949,7 +1949,7 @@ namespace Calvalin.Mbm.Device
         /// \ingroup general
         public int SetRadioState(bool turnOn)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             // The single-argument overload always uses ThreeGPreferred as the radio mode.
             int err = SetRadioState(turnOn, RadioMode.ThreeGPreferred);
@@ -1972,9 +1972,9 @@ namespace Calvalin.Mbm.Device
         /// </returns>
         public int SetRadioState(bool turnOn, RadioMode radioMode)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
-            Debug.Log(Debug.Severity.Info, "Turn on: {0}, RadioMode: {1}", turnOn, radioMode);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "Turn on: {0}, RadioMode: {1}", turnOn, radioMode);
 
             byte[] payload = Converter.ConverterXP.RadioModeToPayload(radioMode, turnOn);
 
@@ -1999,7 +1999,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return false;
             }
 
@@ -2012,7 +2012,7 @@ namespace Calvalin.Mbm.Device
                             result == Internal.RADIO_STATE.RADIO_2G_ONLY ||
                             result == Internal.RADIO_STATE.RADIO_3G_ONLY;
 
-            Debug.Log(Debug.Severity.Info, "isRadioOn: {0}, RADIO_STATE: {1}", isRadioON, result);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "isRadioOn: {0}, RADIO_STATE: {1}", isRadioON, result);
             return isRadioON;
         }
 
@@ -2024,7 +2024,7 @@ namespace Calvalin.Mbm.Device
         /// \ingroup networkselectionindications
         public int SetRadioMode(RadioMode rat)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             // Changing the radio mode always turns the radio on with it.
             int err = SetRadioState(true, rat);
@@ -2045,7 +2045,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return RadioMode.ThreeGPreferred;
             }
 
@@ -2055,7 +2055,7 @@ namespace Calvalin.Mbm.Device
             if (err != 0) { return RadioMode.ThreeGPreferred; }
 
             RadioMode result = Converter.ConverterXP.PayloadToRadioMode(buffer, ref err);
-            Debug.Log(Debug.Severity.Info, "RadioMode: {0}", result);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "RadioMode: {0}", result);
             return result;
         }
 
@@ -2074,7 +2074,7 @@ namespace Calvalin.Mbm.Device
         /// \ingroup general
         public int SetAutoRadioState(bool turnOn)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             int err = SetAutoRadioState(turnOn, RadioMode.ThreeGPreferred);
 
@@ -2096,7 +2096,7 @@ namespace Calvalin.Mbm.Device
         /// </returns>
         public int SetAutoRadioState(bool turnOn, RadioMode radioMode)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             byte[] payload = Converter.ConverterXP.RadioModeToPayload(radioMode, turnOn);
 
@@ -2106,7 +2106,7 @@ namespace Calvalin.Mbm.Device
             // config command, so it changes the startup setting and not the live radio.
             m_wmCore.SendSyncRequest(ref err, CommandId.WM_CMD_CONFIG_SET_AUTORADIO, payload);
 
-            Debug.Log(Debug.Severity.Info, "turnOn: {0}, RadioMode: {1}", turnOn, radioMode);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "turnOn: {0}, RadioMode: {1}", turnOn, radioMode);
             return err;
         }
 
@@ -2124,7 +2124,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return false;
             }
 
@@ -2135,7 +2135,7 @@ namespace Calvalin.Mbm.Device
                             result == Internal.RADIO_STATE.RADIO_2G_ONLY ||
                             result == Internal.RADIO_STATE.RADIO_3G_ONLY;
 
-            Debug.Log(Debug.Severity.Info, "isRadioOn: {0}, RADIO_STATE: {1}", isRadioON, result);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "isRadioOn: {0}, RADIO_STATE: {1}", isRadioON, result);
             return isRadioON;
         }
 
@@ -2152,9 +2152,9 @@ namespace Calvalin.Mbm.Device
         /// </returns>
         public int SetAutoConnect(bool turnOn)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
-            Debug.Log(Debug.Severity.Info, "turnOn: {0}", turnOn);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "turnOn: {0}", turnOn);
 
             // Boolean config values are sent as a 32-bit word, 1 or 0.
             byte[] payload = Converter.ConverterXP.UintToArray(turnOn ? 1u : 0);
@@ -2180,7 +2180,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return false;
             }
 
@@ -2189,7 +2189,7 @@ namespace Calvalin.Mbm.Device
             // Any nonzero reply word reads as enabled.
             bool result = Converter.ConverterXP.ArrayToUint(buffer, 0) == 0 ? false : true;
 
-            Debug.Log(Debug.Severity.Info, "autoConnect: {0}", result);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "autoConnect: {0}", result);
             return result;
         }
 
@@ -2204,7 +2204,7 @@ namespace Calvalin.Mbm.Device
         /// </returns>
         public int SetSleepRadioState(bool turnOn)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             int err = SetSleepRadioState(turnOn, RadioMode.ThreeGPreferred);
 
@@ -2226,9 +2226,9 @@ namespace Calvalin.Mbm.Device
         /// </returns>
         public int SetSleepRadioState(bool turnOn, RadioMode radioMode)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
-            Debug.Log(Debug.Severity.Info, "turnOn: {0}, RadioMode: {1}", turnOn, radioMode);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "turnOn: {0}, RadioMode: {1}", turnOn, radioMode);
             // radioMode is logged but not part of the payload. Only the on or off flag is sent.
             byte[] payload = Converter.ConverterXP.UintToArray(turnOn ? 1u : 0);
 
@@ -2252,7 +2252,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return false;
             }
 
@@ -2265,7 +2265,7 @@ namespace Calvalin.Mbm.Device
                             result == Internal.RADIO_STATE.RADIO_2G_ONLY ||
                             result == Internal.RADIO_STATE.RADIO_3G_ONLY;
 
-            Debug.Log(Debug.Severity.Info, "isRadioOn: {0}, RADIO_STATE: {1}", isRadioON, result);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "isRadioOn: {0}, RADIO_STATE: {1}", isRadioON, result);
             return isRadioON;
         }
 
@@ -2279,11 +2279,11 @@ namespace Calvalin.Mbm.Device
         /// </returns>
         public int SetFrequencyBands(System.Collections.Generic.List<FrequencyBand> frequencyBands)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             foreach (FrequencyBand fb in frequencyBands)
             {
-                Debug.Log(Debug.Severity.Info, "{0}", Text.String.StructMembersToString(fb));
+                MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.StructMembersToString(fb));
             }
 
             byte[] payload = Converter.ConverterXP.FrequencyBandsToPayload(frequencyBands);
@@ -2307,7 +2307,7 @@ namespace Calvalin.Mbm.Device
             System.Collections.Generic.List<FrequencyBand> result = new System.Collections.Generic.List<FrequencyBand>();
             if (m_isOpen == false) 
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return result;
             }
 
@@ -2317,7 +2317,7 @@ namespace Calvalin.Mbm.Device
 
             foreach (FrequencyBand fb in result)
             {
-                Debug.Log(Debug.Severity.Info, "{0}", Text.String.StructMembersToString(fb));
+                MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.StructMembersToString(fb));
             }
             return result;
         }
@@ -2333,8 +2333,8 @@ namespace Calvalin.Mbm.Device
         {
             // This client has no auto connection mode support. The call is logged and always
             // rejected.
-            Debug.Log(Debug.Severity.Info, "ConnectionMode: {0}", connectionMode);
-            return (int)Errors.NOT_SUPPORTED_THIS_MODEM;
+            MbmFramework.Debug.Log(Debug.Severity.Info, "ConnectionMode: {0}", connectionMode);
+            return (int)Errors.FUNCTION_NOT_SUPPORTED;
         }
 
         /// <summary>
@@ -2346,10 +2346,10 @@ namespace Calvalin.Mbm.Device
         /// <returns>Current autoconnect mode</returns>
         public ConnectionMode GetAutoConnectionMode(ref int err)
         {
-            // The result is always Manual together with NOT_SUPPORTED_THIS_MODEM.
-            err = (int)Errors.NOT_SUPPORTED_THIS_MODEM;
+            // The result is always Manual together with FUNCTION_NOT_SUPPORTED.
+            err = (int)Errors.FUNCTION_NOT_SUPPORTED;
             ConnectionMode result = ConnectionMode.Manual;
-            Debug.Log(Debug.Severity.Info, "ConnectionMode: {0}", result);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "ConnectionMode: {0}", result);
             return result;
         }
         #endregion IDevice Public Implementation - Settings
@@ -2369,9 +2369,9 @@ namespace Calvalin.Mbm.Device
         /// \ingroup dataservices
         public int Connect(ConnectionType type)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
-            Debug.Log(Debug.Severity.Info, "ConnectionType: {0}", type);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "ConnectionType: {0}", type);
 
             // Dial-up (RAS) connections are refused on this path. Every other type is sent as an
             // NDIS connect.
@@ -2396,7 +2396,7 @@ namespace Calvalin.Mbm.Device
         /// \ingroup dataservices
         public int Disconnect()
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             int err = 0;
             m_wmCore.SendSyncRequest(ref err, CommandId.WM_CMD_DISCONNECT);
@@ -2405,7 +2405,7 @@ namespace Calvalin.Mbm.Device
             // holds whether or not a Disconnected indication follows.
             lock (statDataholder)
             {
-                Debug.Log(Debug.Severity.Info, "SetStopCalculatingStatistics.");
+                MbmFramework.Debug.Log(Debug.Severity.Info, "SetStopCalculatingStatistics.");
                 statDataholder.SetStopCalculatingStatistics();
             }
 
@@ -2424,7 +2424,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return -1;
             }
 
@@ -2435,7 +2435,7 @@ namespace Calvalin.Mbm.Device
             // The disconnect cause is the raw first reply word.
             int result = (int)Converter.ConverterXP.ArrayToUint(buffer, 0);
 
-            Debug.Log(Debug.Severity.Info, "Activation network error: {0}", result);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "Activation network error: {0}", result);
             return result;
         }
 
@@ -2451,7 +2451,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return ConnectionState.Disconnected;
             }
 
@@ -2459,7 +2459,7 @@ namespace Calvalin.Mbm.Device
 
             ConnectionState result = Converter.ConverterXP.ArrayToConnectionState(buffer);
 
-            Debug.Log(Debug.Severity.Info, "ConnectionState: {0}", result);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "ConnectionState: {0}", result);
             return result;
         }
 
@@ -2473,7 +2473,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return new DataCount();
             }
 
@@ -2482,7 +2482,7 @@ namespace Calvalin.Mbm.Device
 
             DataCount result = Converter.ConverterXP.PayloadToDataCount(buffer, ref err);
 
-            Debug.Log(Debug.Severity.Info, "{0}", Text.String.StructMembersToString(result));
+            MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.StructMembersToString(result));
             return result;
         }
 
@@ -2495,7 +2495,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return new AccumulativeStatistics();
             }
     
@@ -2504,7 +2504,7 @@ namespace Calvalin.Mbm.Device
 
             AccumulativeStatistics result = Converter.ConverterXP.PayloadToAccumulativeStatistics(buffer, ref err);
 
-            Debug.Log(Debug.Severity.Info, "{0}", Text.String.StructMembersToString(result));
+            MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.StructMembersToString(result));
             return result;
         }
 
@@ -2516,7 +2516,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return;
             }
 
@@ -2551,7 +2551,7 @@ namespace Calvalin.Mbm.Device
             }
             else
             {
-                Debug.Log(Debug.Severity.Warning, "Couldn't get accumulate statistics from WmCore. Error code: {0}", err.ToString());
+                MbmFramework.Debug.Log(Debug.Severity.Warning, "Couldn't get accumulate statistics from WmCore. Error code: {0}", err.ToString());
             }
         }
 
@@ -2565,7 +2565,7 @@ namespace Calvalin.Mbm.Device
             }
             else
             {
-                Debug.Log(Debug.Severity.Warning, "ConnectionStatisticsEvent is null. m_isOpen: {0}", m_isOpen);
+                MbmFramework.Debug.Log(Debug.Severity.Warning, "ConnectionStatisticsEvent is null. m_isOpen: {0}", m_isOpen);
             }
         }
 
@@ -2581,9 +2581,9 @@ namespace Calvalin.Mbm.Device
         /// \ingroup general
         public int SetAutoconnectAfterSleep(bool allowAutoConnectAfterSleep)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
-            Debug.Log(Debug.Severity.Info, "allowAutoConnectAfterSleep: {0}", allowAutoConnectAfterSleep);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "allowAutoConnectAfterSleep: {0}", allowAutoConnectAfterSleep);
 
             // This setting is sent as a single byte. The other boolean config commands send a
             // 32-bit word.
@@ -2611,7 +2611,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false) 
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return false;
             }
 
@@ -2619,7 +2619,7 @@ namespace Calvalin.Mbm.Device
 
             bool result = Converter.ConverterXP.ArrayToUint(buffer, 0) == 0 ? false : true;
 
-            Debug.Log(Debug.Severity.Info, "autoConnect: {0}", result);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "autoConnect: {0}", result);
             return result;
         }
         #endregion IDevice Public Implementation - Network
@@ -2637,7 +2637,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return 0;
             }
 
@@ -2648,7 +2648,7 @@ namespace Calvalin.Mbm.Device
 
             int result = Converter.ConverterXP.PayloadToRssi(buffer, ref err);
 
-            Debug.Log(Debug.Severity.Info, "RSSI: {0}", result);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "RSSI: {0}", result);
             return result;
         }
         #endregion IDevice Public Implementation - Signal Strength
@@ -2668,7 +2668,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return string.Empty;
             }
 
@@ -2676,7 +2676,7 @@ namespace Calvalin.Mbm.Device
 
             string result = Converter.ConverterXP.ArrayToASCIIString(buffer);
 
-            Debug.Log(Debug.Severity.Info, "IP address: {0}", result);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "IP address: {0}", result);
             return result;
         }
 
@@ -2691,7 +2691,7 @@ namespace Calvalin.Mbm.Device
             int err = (int)Errors.NO_ERROR;
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return err;
             }
 
@@ -2703,7 +2703,7 @@ namespace Calvalin.Mbm.Device
             dns1 = Converter.ConverterXP.ArrayToASCIIString(buffer, ref index);
             dns2 = Converter.ConverterXP.ArrayToASCIIString(buffer, ref index);
 
-            Debug.Log(Debug.Severity.Info, "DNS1: {0}, DNS2: {1}", dns1, dns2);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "DNS1: {0}, DNS2: {1}", dns1, dns2);
             return err;
         }
 
@@ -2718,11 +2718,11 @@ namespace Calvalin.Mbm.Device
             int err = (int)Errors.NO_ERROR;
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return err;
             }
 
-            Debug.Log(Debug.Severity.Info, "DNS1: {0}, DNS2: {1}", dns1, dns2);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "DNS1: {0}, DNS2: {1}", dns1, dns2);
 
             byte[] payload = Converter.ConverterXP.ChangeDnsAddressesToPayload(dns1, dns2);
 
@@ -2746,7 +2746,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 // hasService is set to false explicitly, so a closed handle reads as no service.
                 return new NetworkStatus { hasService = false };
             }
@@ -2755,7 +2755,7 @@ namespace Calvalin.Mbm.Device
 
             NetworkStatus result = Converter.ConverterXP.PayloadToNetworkStatus(buffer);
 
-            Debug.Log(Debug.Severity.Info, "{0}", Text.String.StructMembersToString(result));
+            MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.StructMembersToString(result));
             return result;
         }
 
@@ -2771,7 +2771,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return RegistrationType.Unknown;
             }
 
@@ -2781,7 +2781,7 @@ namespace Calvalin.Mbm.Device
 
             RegistrationType result = Converter.ConverterXP.PayloadToPSRegistrationType(buffer);
 
-            Debug.Log(Debug.Severity.Info, "PS regType: {0}", result);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "PS regType: {0}", result);
             return result;
         }
 
@@ -2796,7 +2796,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return RegistrationType.Unknown;
             }
 
@@ -2804,7 +2804,7 @@ namespace Calvalin.Mbm.Device
 
             RegistrationType result = Converter.ConverterXP.PayloadToCSRegistrationType(buffer);
 
-            Debug.Log(Debug.Severity.Info, "CS regType: {0}", result);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "CS regType: {0}", result);
             return result;
         }
         #endregion IDevice Public Implementation - Registration Handling
@@ -2828,9 +2828,9 @@ namespace Calvalin.Mbm.Device
         /// \ingroup networkselectionrequests
         public int SetPLMNSelectionMode(int mode, PLMNData data)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
-            Debug.Log(Debug.Severity.Info, "Mode: {0}, {1}", mode, Text.String.StructMembersToString(data));
+            MbmFramework.Debug.Log(Debug.Severity.Info, "Mode: {0}, {1}", mode, MbmFramework.Text.String.StructMembersToString(data));
 
             int err = 0;
 
@@ -2863,7 +2863,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return 0;
             }
 
@@ -2871,7 +2871,7 @@ namespace Calvalin.Mbm.Device
 
             // The selection mode is the raw first reply word.
             int result = (int)Converter.ConverterXP.ArrayToUint(buffer, 0);
-            Debug.Log(Debug.Severity.Info, "mode: {0}", result);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "mode: {0}", result);
             return result;
         }
 
@@ -2886,7 +2886,7 @@ namespace Calvalin.Mbm.Device
         /// \ingroup networkselectionrequests
         public int GetPLMNSelection()
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             int err = 0;
 
@@ -2915,9 +2915,9 @@ namespace Calvalin.Mbm.Device
         /// \ingroup signalstrengthrequests
         public int SetSignalStrengthReporting(int interval, int level)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
-            Debug.Log(Debug.Severity.Info, "interval: {0}, level: {1}", interval, level);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "interval: {0}, level: {1}", interval, level);
 
             int err = 0;
 
@@ -2939,7 +2939,7 @@ namespace Calvalin.Mbm.Device
         /// \ingroup signalstrengthrequests
         public int GetSignalStrengthReporting(ref int interval, ref int level)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             int err = 0;
 
@@ -2949,7 +2949,7 @@ namespace Calvalin.Mbm.Device
             interval = (int)Converter.ConverterXP.ArrayToUint(buffer, 0);
             level = (int)Converter.ConverterXP.ArrayToUint(buffer, 4);
 
-            Debug.Log(Debug.Severity.Info, "interval: {0}, level: {1}", interval, level);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "interval: {0}, level: {1}", interval, level);
 
             return err;
         }
@@ -2970,7 +2970,7 @@ namespace Calvalin.Mbm.Device
         /// </returns>
         public int SIMVerify(SimUnlockType mode, string pin, string puk)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             UnlockResult unlockStruct = SIMVerifyEx(mode, pin, puk);
 
@@ -3002,7 +3002,7 @@ namespace Calvalin.Mbm.Device
             if (m_isOpen == false)
             {
                 UnlockResult result;
-                result.error = (int)Errors.ERROR_INVALID_HANDLE;
+                result.error = (int)Errors.API_NOT_OPEN;
                 result.pin = 0;
                 result.puk = 0;
 
@@ -3021,7 +3021,7 @@ namespace Calvalin.Mbm.Device
             // replaces any error value the payload decoder produced. err from the transport is not
             // used.
             unlockStruct.error = (int)Converter.ConverterXP.WMCoreErrorToAPIError((Internal.WMCoreErrors)(int)result1);
-            Debug.Log(Debug.Severity.Info, "{0}", Text.String.StructMembersToString(unlockStruct));
+            MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.StructMembersToString(unlockStruct));
             return unlockStruct;
         }
 
@@ -3038,7 +3038,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return LockType.Unknown;
             }
 
@@ -3046,7 +3046,7 @@ namespace Calvalin.Mbm.Device
 
             LockType result = Converter.ConverterXP.PayloadToLockType(buffer, ref err);
 
-            Debug.Log(Debug.Severity.Info, "LockType: {0}", result);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "LockType: {0}", result);
             return result;
         }
 
@@ -3059,9 +3059,9 @@ namespace Calvalin.Mbm.Device
         /// <returns>Returns 0 for success nonzero if failed (see the enumerated Errors for expected error codes).</returns>
         public int SetSIMLock(SimUnlockType lockType, bool enableLock, string pin)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
-            Debug.Log(Debug.Severity.Info, "SimUnlockType: {0}, enableLock: {1}", lockType, enableLock);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "SimUnlockType: {0}, enableLock: {1}", lockType, enableLock);
 
             int err = 0;
 
@@ -3121,7 +3121,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return SimlockFacilityState.LockNotAvailable;
             }
 
@@ -3131,7 +3131,7 @@ namespace Calvalin.Mbm.Device
             byte[] buffer = m_wmCore.SendSyncRequest(ref err, CommandId.WM_CMD_QUERY_SIMLOCK_FACILITY, payload);
 
             SimlockFacilityState result = Converter.ConverterXP.QuerySimlockPayloadToSimlockFacilityState(buffer);
-            Debug.Log(Debug.Severity.Info, "SimlockFacilityState: {0}", result);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "SimlockFacilityState: {0}", result);
             return result;
         }
 
@@ -3143,7 +3143,7 @@ namespace Calvalin.Mbm.Device
         /// <returns>Returns 0 for success nonzero if failed (see the enumerated Errors for expected error codes).</returns>
         public int SetSIMPassword(string oldPIN, string newPin)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             byte[] payload = Converter.ConverterXP.ChangeSimPasswordToPayload(oldPIN, newPin);
             int err = 0;
@@ -3183,7 +3183,7 @@ namespace Calvalin.Mbm.Device
 
             if (m_isOpen == false)
             {
-                result.error = (int)Errors.ERROR_INVALID_HANDLE;
+                result.error = (int)Errors.API_NOT_OPEN;
                 return result;
             }
 
@@ -3198,7 +3198,7 @@ namespace Calvalin.Mbm.Device
             result.pin = pin;
             result.puk = puk;
 
-            Debug.Log(Debug.Severity.Info, "{0}", Text.String.StructMembersToString(result));
+            MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.StructMembersToString(result));
 
             return result;
         }
@@ -3216,9 +3216,9 @@ namespace Calvalin.Mbm.Device
         /// \ingroup setprofileconnectionprofilerequest
         public int SetCurrentProfile(int id)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
-            Debug.Log(Debug.Severity.Info, "id: {0}", id);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "id: {0}", id);
             // The id is sent as its unsigned 32-bit pattern, so a negative id becomes a large
             // value.
             byte[] payload = Converter.ConverterXP.UintToArray((uint)id);
@@ -3245,7 +3245,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return new CurrentProfile();
             }
 
@@ -3254,7 +3254,7 @@ namespace Calvalin.Mbm.Device
 
             CurrentProfile result = Converter.ConverterXP.PayloadToCurrentProfile(buffer, ref err);
 
-            Debug.Log(Debug.Severity.Info, "{0}", Text.String.StructMembersToString(result));
+            MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.StructMembersToString(result));
             return result;
         }
 
@@ -3266,11 +3266,11 @@ namespace Calvalin.Mbm.Device
         /// Output is nonzero if failed (see the enumerated Errors for expected error codes)
         /// </param>
         /// <returns>ProfileId of the added profile</returns>
-        public int AddProfile(Profile newProfile, ref int err)
+        public int AddProfile(MBM.Profile newProfile, ref int err)
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return -1;
             }
 
@@ -3285,7 +3285,7 @@ namespace Calvalin.Mbm.Device
             // The created profile id is the first 32-bit word of the reply.
             int profileId = (int)Converter.ConverterXP.ArrayToUint(buffer, 0);
 
-            Debug.Log(Debug.Severity.Info, "{0}, id: {1}", Text.String.StructMembersToString(newProfile), profileId);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "{0}, id: {1}", MbmFramework.Text.String.StructMembersToString(newProfile), profileId);
 
             return profileId;
         }
@@ -3301,7 +3301,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return new System.Collections.ArrayList();
             }
 
@@ -3310,7 +3310,7 @@ namespace Calvalin.Mbm.Device
             byte[] buffer = m_wmCore.SendSyncRequest(ref err, CommandId.WM_CMD_PROFILE_GET_EXTENDED_LIST);
             // Only "not supported" triggers the fallback to the basic profile list. Any other
             // error on the extended list returns an empty list.
-            if (err == (int)Errors.NOT_SUPPORTED_THIS_MODEM)
+            if (err == (int)Errors.FUNCTION_NOT_SUPPORTED)
             {
                 isExtendedProfile = false;
                 buffer = m_wmCore.SendSyncRequest(ref err, CommandId.WM_CMD_PROFILE_GET_LIST);
@@ -3330,11 +3330,11 @@ namespace Calvalin.Mbm.Device
         /// <returns>
         /// Error nonzero if failed (see the enumerated Errors for expected error codes)
         /// </returns>
-        public int ModifyProfile(Profile modifiedProfile)
+        public int ModifyProfile(MBM.Profile modifiedProfile)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
-            Debug.Log(Debug.Severity.Info, "{0}", Text.String.StructMembersToString(modifiedProfile));
+            MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.StructMembersToString(modifiedProfile));
 
             byte[] payload = Converter.ConverterXP.ProfileToPayload(modifiedProfile);
 
@@ -3359,9 +3359,9 @@ namespace Calvalin.Mbm.Device
         /// </returns>
         public int DeleteProfile(int id)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
-            Debug.Log(Debug.Severity.Info, "id: {0}", id);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "id: {0}", id);
 
             byte[] payload = Converter.ConverterXP.UintToArray((uint)id);
 
@@ -3386,7 +3386,7 @@ namespace Calvalin.Mbm.Device
         /// <returns>Error nonzero if failed (see the enumerated Errors for expected error codes)</returns>
         public int OpenImportedProfileList(string path, ref string alreadyExistingProfiles, ref string overwrittenProfiles)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             int err = 0;
 
@@ -3418,7 +3418,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return -1;
             }
 
@@ -3426,7 +3426,7 @@ namespace Calvalin.Mbm.Device
 
             // The port number is the first reply word, and -1 marks a closed handle.
             int result = (int)Converter.ConverterXP.ArrayToUint(buffer, 0);
-            Debug.Log(Debug.Severity.Info, "port: {0}", result);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "port: {0}", result);
             return result;
         }
        
@@ -3442,9 +3442,9 @@ namespace Calvalin.Mbm.Device
         /// \ingroup gpsrequests
         public int EnableGPS(GPSMode mode, int fixInterval)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
-            Debug.Log(Debug.Severity.Info, "GPSMode: {0}, fixInterval: {1}", mode, fixInterval);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "GPSMode: {0}, fixInterval: {1}", mode, fixInterval);
 
             int err = 0;
 
@@ -3469,7 +3469,7 @@ namespace Calvalin.Mbm.Device
         /// \ingroup gpsrequests
         public int DisableGPS()
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             // A zero control word turns the GPS off.
             byte[] payload = Converter.ConverterXP.UintToArray(0);
@@ -3492,7 +3492,7 @@ namespace Calvalin.Mbm.Device
         /// \ingroup gpsrequests
         public int SetGPSMode(GPSMode mode)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             int err = 0;
 
@@ -3521,7 +3521,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return GPSMode.Disabled;
             }
 
@@ -3541,7 +3541,7 @@ namespace Calvalin.Mbm.Device
         /// \ingroup gpsrequests
         public int SetGPSFixInterval(int fixInterval)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             int err = 0;
 
@@ -3570,7 +3570,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return -1;
             }
 
@@ -3584,7 +3584,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return new GpsState();
             }
 
@@ -3594,7 +3594,7 @@ namespace Calvalin.Mbm.Device
 
             GpsState result = Converter.ConverterXP.PayloadToGpsState(buffer, ref err);
             
-            Debug.Log(Debug.Severity.Info, "{0}", Text.String.StructMembersToString(result));
+            MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.StructMembersToString(result));
             return result;
         }
 
@@ -3608,7 +3608,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return new GpsSuplConfig();
             }
 
@@ -3617,7 +3617,7 @@ namespace Calvalin.Mbm.Device
 
             GpsSuplConfig result = Converter.ConverterXP.PayloadToGpsSuplConfig(buffer);
 
-            Debug.Log(Debug.Severity.Info, "{0}", Text.String.StructMembersToString(result));
+            MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.StructMembersToString(result));
             return result;
         }
 
@@ -3631,9 +3631,9 @@ namespace Calvalin.Mbm.Device
         /// </returns>
         public int SetGpsSuplConfig(GpsSuplConfig config)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
-            Debug.Log(Debug.Severity.Info, "{0}", Text.String.StructMembersToString(config));
+            MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.StructMembersToString(config));
 
             int err = 0;
 
@@ -3655,7 +3655,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return new GpsSupport();
             }
 
@@ -3663,7 +3663,7 @@ namespace Calvalin.Mbm.Device
 
             GpsSupport result = Converter.ConverterXP.PayloadToGpsSupport(buffer);
 
-            Debug.Log(Debug.Severity.Info, "{0}", Text.String.StructMembersToString(result));
+            MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.StructMembersToString(result));
             return result;
         }
 
@@ -3685,7 +3685,7 @@ namespace Calvalin.Mbm.Device
         /// \ingroup gpsrequests
         public int VerifySuplNotification(int p_messageID, bool p_allow)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             int err = 0;
 
@@ -3693,7 +3693,7 @@ namespace Calvalin.Mbm.Device
 
             m_wmCore.SendSyncRequest(ref err, CommandId.WM_CMD_GPS_SUPL_NOTIF_RESP, payload);
 
-            Debug.Log(Debug.Severity.Info, "messageID: {0}, allow: {1}, error: {2}", p_messageID, p_allow, err);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "messageID: {0}, allow: {1}, error: {2}", p_messageID, p_allow, err);
             return err;
         }
 
@@ -3705,7 +3705,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return new GpsAutoSensingConfig();
             }
 
@@ -3714,7 +3714,7 @@ namespace Calvalin.Mbm.Device
 
             GpsAutoSensingConfig result = Converter.ConverterXP.PayloadToGpsAutoSensingConfig(buffer);
             
-            Debug.Log(Debug.Severity.Info, "{0}", Text.String.StructMembersToString(result));
+            MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.StructMembersToString(result));
             return result;
         }
 
@@ -3727,9 +3727,9 @@ namespace Calvalin.Mbm.Device
         /// </returns>
         public int SetGpsAutoSensingConfig(GpsAutoSensingConfig config)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
-            Debug.Log(Debug.Severity.Info, "{0}", Text.String.StructMembersToString(config));
+            MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.StructMembersToString(config));
 
             int err = 0;
 
@@ -3752,7 +3752,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return new Position();
             }
 
@@ -3760,7 +3760,7 @@ namespace Calvalin.Mbm.Device
 
             Position result = Converter.ConverterXP.PayloadToPosition(buffer);
             
-            Debug.Log(Debug.Severity.Info, "{0}", Text.String.StructMembersToString(result));
+            MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.StructMembersToString(result));
             return result;
         }
 
@@ -3776,7 +3776,7 @@ namespace Calvalin.Mbm.Device
         /// \ingroup gpsrequests
         public int EnableAssistedGpsDataEvent()
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             int err = 0;
 
@@ -3794,7 +3794,7 @@ namespace Calvalin.Mbm.Device
         /// \ingroup gpsrequests
         public int DisableAssistedGpsDataEvent()
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             int err = 0;
 
@@ -3816,7 +3816,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return AssistedGpsDataEventState.Disabled;
             }
 
@@ -3824,7 +3824,7 @@ namespace Calvalin.Mbm.Device
 
             // The state comes back as the first 32-bit word.
             AssistedGpsDataEventState result = (AssistedGpsDataEventState)(int)Converter.ConverterXP.ArrayToUint(buffer, 0);
-            Debug.Log(Debug.Severity.Info, "{0}", result);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", result);
             return result;
         }
 
@@ -3838,7 +3838,7 @@ namespace Calvalin.Mbm.Device
         /// \ingroup gpsrequests
         public int AllowAssistedGpsDataDownload(bool allow)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             int err = 0;
 
@@ -3846,7 +3846,7 @@ namespace Calvalin.Mbm.Device
 
             m_wmCore.SendSyncRequest(ref err, CommandId.WM_CMD_GPS_ALLOW_ASSISTANCE_DATA_DOWNLOAD, payload);
 
-            Debug.Log(Debug.Severity.Info, "allow: {0}, error: {1}", allow, err);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "allow: {0}, error: {1}", allow, err);
             return err;
         }
         #endregion IDevice Public Implementation - IGPS handling
@@ -3863,7 +3863,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return new SMSContent();
             }
 
@@ -3874,7 +3874,7 @@ namespace Calvalin.Mbm.Device
 
             SMSContent result = Converter.ConverterXP.PayloadToSms(buffer);
             
-            Debug.Log(Debug.Severity.Info, "{0}", Text.String.StructMembersToString(result));
+            MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.StructMembersToString(result));
             return result;
         }
 
@@ -3888,7 +3888,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return new System.Collections.Generic.List<SMSContent>();
             }
 
@@ -3902,7 +3902,7 @@ namespace Calvalin.Mbm.Device
 
             foreach (SMSContent content in result)
             {
-               Debug.Log(Debug.Severity.Info, "{0}", Text.String.StructMembersToString(content));
+               MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.StructMembersToString(content));
             }
 
             return result;
@@ -3919,7 +3919,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return -1;
             }
 
@@ -3930,7 +3930,7 @@ namespace Calvalin.Mbm.Device
             int deliveryReference = m_wmCore.SendAsyncRequest(ref err, CommandId.WM_CMD_SMS_SEND_MSG, payload);
 
             int i = deliveryReference;
-            Debug.Log(Debug.Severity.Info, "{0}, delivery reference: {1}", Text.String.StructMembersToString(sms), i);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "{0}, delivery reference: {1}", MbmFramework.Text.String.StructMembersToString(sms), i);
             return i;
         }
 
@@ -3945,7 +3945,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return -1;
             }
 
@@ -3955,7 +3955,7 @@ namespace Calvalin.Mbm.Device
 
             // The message reference is the first word of the reply.
             int messageRef = (int)Converter.ConverterXP.ArrayToUint(buffer, 0);
-            Debug.Log(Debug.Severity.Info, "Index: {0}, messageReference: {1}", index, messageRef);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "Index: {0}, messageReference: {1}", index, messageRef);
             return messageRef;
         }
 
@@ -3970,11 +3970,11 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return -1;
             }
 
-            Debug.Log(Debug.Severity.Info, "{0}", Text.String.StructMembersToString(sms));
+            MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.StructMembersToString(sms));
 
             byte[] payload = Converter.ConverterXP.SmsToSendSavePayload(sms);
 
@@ -3997,11 +3997,11 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return 0;
             }
 
-            Debug.Log(Debug.Severity.Info, "Index: {0}", index);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "Index: {0}", index);
 
             // A single message is deleted by index. The bulk overload passes 0 as the index
             // together with its delete parameter.
@@ -4024,7 +4024,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return new SMSStorageStatus();
             }
 
@@ -4032,7 +4032,7 @@ namespace Calvalin.Mbm.Device
 
             SMSStorageStatus result = Converter.ConverterXP.PayloadToSMSStorageStatus(buffer);
 
-            Debug.Log(Debug.Severity.Info, "{0}", Text.String.StructMembersToString(result));
+            MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.StructMembersToString(result));
             return result;
         }
 
@@ -4046,7 +4046,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return new SMSUnreadMsg();
             }
 
@@ -4054,7 +4054,7 @@ namespace Calvalin.Mbm.Device
 
             SMSUnreadMsg result = Converter.ConverterXP.PayloadToSMSUnreadMsg(buffer);
 
-            Debug.Log(Debug.Severity.Info, "{0}", Text.String.StructMembersToString(result));
+            MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.StructMembersToString(result));
             return result;
         }
 
@@ -4069,7 +4069,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return new SMSConfig();
             }
 
@@ -4077,7 +4077,7 @@ namespace Calvalin.Mbm.Device
 
             SMSConfig result = Converter.ConverterXP.PayloadToSMSConfig(buffer);
 
-            Debug.Log(Debug.Severity.Info, "{0}", Text.String.StructMembersToString(result));
+            MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.StructMembersToString(result));
             return result;
         }
 
@@ -4090,9 +4090,9 @@ namespace Calvalin.Mbm.Device
         /// </returns>
         public int SetSMSConfig(SMSConfig smsConfig)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
-            Debug.Log(Debug.Severity.Info, "{0}", Text.String.StructMembersToString(smsConfig));
+            MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.StructMembersToString(smsConfig));
 
             byte[] payload = Converter.ConverterXP.SMSConfigToPayload(smsConfig);
 
@@ -4123,7 +4123,7 @@ namespace Calvalin.Mbm.Device
 
             SMSConfig result = Converter.ConverterXP.PayloadToSMSConfig(buffer);
 
-            Debug.Log(Debug.Severity.Info, "{0}", Text.String.StructMembersToString(result));
+            MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.StructMembersToString(result));
             return result;
         }
 
@@ -4137,9 +4137,9 @@ namespace Calvalin.Mbm.Device
         /// </returns>
         public int SetSMSMode(SMSMode mode)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
-            Debug.Log(Debug.Severity.Info, "SMSMode: {0}", mode);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "SMSMode: {0}", mode);
 
             byte[] payload = Converter.ConverterXP.UintToArray((uint)mode);
 
@@ -4162,7 +4162,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return new SMSPdu();
             }
 
@@ -4173,7 +4173,7 @@ namespace Calvalin.Mbm.Device
 
             SMSPdu result = Converter.ConverterXP.PayloadToSMSPdu(buffer);
 
-            Debug.Log(Debug.Severity.Info, "{0}, index: {1}", Text.String.StructMembersToString(result), index);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "{0}, index: {1}", MbmFramework.Text.String.StructMembersToString(result), index);
             return result;
         }
 
@@ -4189,7 +4189,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return new System.Collections.Generic.List<SMSPdu>();
             }
 
@@ -4200,7 +4200,7 @@ namespace Calvalin.Mbm.Device
             System.Collections.Generic.List<SMSPdu> result = Converter.ConverterXP.PayloadToSmsPduList(buffer);
             foreach (SMSPdu content in result)
             {
-                Debug.Log(Debug.Severity.Info, "{0}", Text.String.StructMembersToString(content));
+                MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.StructMembersToString(content));
             }
 
             return result;
@@ -4218,11 +4218,11 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return -1;
             }
 
-            Debug.Log(Debug.Severity.Info, "{0}", Text.String.StructMembersToString(sms));
+            MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.StructMembersToString(sms));
 
             byte[] payload = Converter.ConverterXP.PduToSendSavePayload(sms);
 
@@ -4253,7 +4253,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return -1;
             }
 
@@ -4262,7 +4262,7 @@ namespace Calvalin.Mbm.Device
             byte[] buffer = m_wmCore.SendSyncRequest(ref err, CommandId.WM_CMD_SMS_SEND_STORED_PDU, payload);
 
             int messageRef = (int)Converter.ConverterXP.ArrayToUint(buffer, 0);
-            Debug.Log(Debug.Severity.Info, "Index: {0}, messageReference: {1}", index, messageRef);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "Index: {0}, messageReference: {1}", index, messageRef);
             return messageRef;
         }
 
@@ -4277,11 +4277,11 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return -1;
             }
 
-            Debug.Log(Debug.Severity.Info, "{0}", Text.String.StructMembersToString(sms));
+            MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.StructMembersToString(sms));
 
             byte[] payload = Converter.ConverterXP.PduToSendSavePayload(sms);
 
@@ -4304,11 +4304,11 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return 0;
             }
 
-            Debug.Log(Debug.Severity.Info, "Index: {0}", index);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "Index: {0}", index);
 
             byte[] payload = Converter.ConverterXP.SmsDeleteToPayload(SMSDeleteParameter.Index, index);
 
@@ -4332,11 +4332,11 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return 0;
             }
 
-            Debug.Log(Debug.Severity.Info, "SMSDeleteParameter: {0}", deleteParam);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "SMSDeleteParameter: {0}", deleteParam);
 
             // Bulk delete selects the messages by parameter, with index 0.
             byte[] payload = Converter.ConverterXP.SmsDeleteToPayload(deleteParam, 0);
@@ -4353,9 +4353,9 @@ namespace Calvalin.Mbm.Device
         /// <returns>Returns 0 for success nonzero if failed (see the enumerated Errors for expected error codes)</returns>
         public int SetPreferredSmsStorage(SmsStorage mem1, SmsStorage mem2, SmsStorage mem3)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
-            Debug.Log(Debug.Severity.Info, "Storage1: {0}, Storage2: {1}, Storage3: {2}", mem1, mem2, mem3);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "Storage1: {0}, Storage2: {1}, Storage3: {2}", mem1, mem2, mem3);
 
             byte[] payload = Converter.ConverterXP.SetPreferredSmsStorageToPayload(mem1, mem2, mem3);
 
@@ -4378,7 +4378,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return new SmsStorageStatusPdu();
             }
 
@@ -4386,7 +4386,7 @@ namespace Calvalin.Mbm.Device
 
             SmsStorageStatusPdu result = Converter.ConverterXP.PayloadToSMSStorageStatusPdu(buffer);
 
-            Debug.Log(Debug.Severity.Info, "{0}", Text.String.StructMembersToString(result));
+            MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.StructMembersToString(result));
             return result;
         }
 
@@ -4400,7 +4400,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return string.Empty;
             }
 
@@ -4408,7 +4408,7 @@ namespace Calvalin.Mbm.Device
 
             string result = Converter.ConverterXP.ArrayToASCIIString(buffer);
 
-            Debug.Log(Debug.Severity.Info, "Number: {0}", result);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "Number: {0}", result);
             return result;
         }
 
@@ -4424,7 +4424,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return SMSConnectionType.CSPrefered;
             }
 
@@ -4433,7 +4433,7 @@ namespace Calvalin.Mbm.Device
             // The reply word is cast straight to the enum. Unknown values pass through unchecked.
             SMSConnectionType result = (SMSConnectionType)(int)Converter.ConverterXP.ArrayToUint(buffer, 0);
             
-            Debug.Log(Debug.Severity.Info, "SMSConnectionType: {0}", result);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "SMSConnectionType: {0}", result);
             return result;
         }
 
@@ -4446,9 +4446,9 @@ namespace Calvalin.Mbm.Device
         /// </returns>
         public int SetSmsConnectionType(SMSConnectionType type)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
-            Debug.Log(Debug.Severity.Info, "SMSConnectionType: {0}", type);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "SMSConnectionType: {0}", type);
 
             // The connection type is sent as its numeric enum value.
             byte[] type1 = Converter.ConverterXP.UintToArray((uint)type);
@@ -4474,7 +4474,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 // A closed handle returns null instead of an empty list, so callers must check for
                 // null here.
                 return null;
@@ -4488,7 +4488,7 @@ namespace Calvalin.Mbm.Device
 
             foreach (PhoneBookPost post in result)
             {
-                Debug.Log(Debug.Severity.Info, "{0}", Text.String.StructMembersToString(post));
+                MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.StructMembersToString(post));
             }
 
             return result;
@@ -4505,9 +4505,9 @@ namespace Calvalin.Mbm.Device
         /// </returns>
         public int DeletePostInPhoneBook(PhoneBookPost post)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
-            Debug.Log(Debug.Severity.Info, "{0}", Text.String.StructMembersToString(post));
+            MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.StructMembersToString(post));
 
             int err = 0;
 
@@ -4529,9 +4529,9 @@ namespace Calvalin.Mbm.Device
         /// </returns>
         public int SavePostToPhoneBook(PhoneBookPost post)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
-            Debug.Log(Debug.Severity.Info, "{0}", Text.String.StructMembersToString(post));
+            MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.StructMembersToString(post));
 
             int err = 0;
 
@@ -4553,7 +4553,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return new PhoneBookStorageStatus();
             }
 
@@ -4561,7 +4561,7 @@ namespace Calvalin.Mbm.Device
 
             PhoneBookStorageStatus result = Converter.ConverterXP.PayloadToPhoneBookStorageStatus(buffer);
 
-            Debug.Log(Debug.Severity.Info, "{0}", Text.String.StructMembersToString(result));
+            MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.StructMembersToString(result));
             return result;
         }
         #endregion IDevice Public Implementation - Phonebook
@@ -4587,7 +4587,7 @@ namespace Calvalin.Mbm.Device
         /// \ingroup ssrequests
         public int VerifyUnknownCertificate(int p_messageID, bool p_allow)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             int err = 0;
 
@@ -4595,7 +4595,7 @@ namespace Calvalin.Mbm.Device
 
             m_wmCore.SendSyncRequest(ref err, CommandId.WM_CMD_CERTIFICATE_UNKNOWN_RESP, payload);
 
-            Debug.Log(Debug.Severity.Info, "messageID: {0}, allow: {1}, error: {2}", p_messageID, p_allow, err);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "messageID: {0}, allow: {1}, error: {2}", p_messageID, p_allow, err);
             return err;
         }
         /// <summary>
@@ -4619,7 +4619,7 @@ namespace Calvalin.Mbm.Device
         /// </returns>
         public int VerifyProvisioningDocument(int p_messageID, bool p_allow, string pin)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
             int err = 0;
 
@@ -4627,7 +4627,7 @@ namespace Calvalin.Mbm.Device
 
             m_wmCore.SendSyncRequest(ref err, CommandId.WM_CMD_PROVISIONING_DOCUMENT_RESP, payload);
 
-            Debug.Log(Debug.Severity.Info, "messageID: {0}, allow: {1}, error: {2}", p_messageID, p_allow, err);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "messageID: {0}, allow: {1}, error: {2}", p_messageID, p_allow, err);
             return err;
         }
 
@@ -4644,9 +4644,9 @@ namespace Calvalin.Mbm.Device
         /// <returns>Nonzero if failed (see the enumerated Errors for expected error codes)</returns>
         public int SetShutdownRadioState(bool keepRadioState)
         {
-            if (m_isOpen == false) return (int)Errors.ERROR_INVALID_HANDLE;
+            if (m_isOpen == false) return (int)Errors.API_NOT_OPEN;
 
-            Debug.Log(Debug.Severity.Info, "keepRadioState: {0}", keepRadioState);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "keepRadioState: {0}", keepRadioState);
 
             // 1 keeps the radio state across shutdown and 0 discards it.
             byte[] payload = Converter.ConverterXP.UintToArray(keepRadioState ? 1u : 0);
@@ -4669,7 +4669,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen == false)
             {
-                err = (int)Errors.ERROR_INVALID_HANDLE;
+                err = (int)Errors.API_NOT_OPEN;
                 return false;
             }
 
@@ -4678,7 +4678,7 @@ namespace Calvalin.Mbm.Device
             // Any nonzero reply word means the radio state is kept.
             bool result = Converter.ConverterXP.ArrayToUint(buffer, 0) == 0 ? false : true;
 
-            Debug.Log(Debug.Severity.Info, "keepRadioState: {0}", result);
+            MbmFramework.Debug.Log(Debug.Severity.Info, "keepRadioState: {0}", result);
             return result;
         }
         #endregion IDevice Public Implementation - Shutdown WirelessWAN State
@@ -4799,11 +4799,11 @@ namespace Calvalin.Mbm.Device
             // continuously. All other events are logged at Info.
             if (e.EventType == EventType.ConnectionStatisticsEvent)
             {
-                Debug.Log(Debug.Severity.Detailed, e.EventType.ToString());
+                MbmFramework.Debug.Log(Debug.Severity.Detailed, e.EventType.ToString());
             }
             else
             {
-                Debug.Log(Debug.Severity.Info, e.EventType.ToString());
+                MbmFramework.Debug.Log(Debug.Severity.Info, e.EventType.ToString());
             }
 
             // Event types without a case here are ignored. A new EventType needs a case, a
@@ -5014,14 +5014,14 @@ namespace Calvalin.Mbm.Device
             // the type, and a registered handler. Registering a handler alone delivers nothing.
             if (m_isOpen && NotificationON(EventType.DeviceInsertedEvent) && DeviceInsertedEvent != null)
             {
-                Debug.Log(Debug.Severity.Info, "{0}", Text.String.PropertiesToString(e));
+                MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.PropertiesToString(e));
                 DeviceInsertedEvent(this, e);
             }
             else
             {
                 // Only the device inserted forwarder logs a dropped event, with the reason fields,
                 // to help trace missing insert notifications.
-                Debug.Log(Debug.Severity.Info, "A DeviceInserted event was NOT sent, Eventhandler exist: {0}, Is Notification on {1}, DeviceInserted: {2}",
+                MbmFramework.Debug.Log(Debug.Severity.Info, "A DeviceInserted event was NOT sent, Eventhandler exist: {0}, Is Notification on {1}, DeviceInserted: {2}",
                     DeviceInsertedEvent != null, NotificationON(EventType.DeviceInsertedEvent), e.IsInserted);
             }
         }
@@ -5030,7 +5030,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen && NotificationON(EventType.DeviceCommunicatingEvent) && DeviceCommunicatingEvent != null)
             {
-                Debug.Log(Debug.Severity.Info, "{0}", Text.String.PropertiesToString(e));
+                MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.PropertiesToString(e));
                 DeviceCommunicatingEvent(this, e);
             }
         }
@@ -5039,7 +5039,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen && NotificationON(EventType.SIMUnlockEvent) && SIMUnlockStatusEvent != null)
             {
-                Debug.Log(Debug.Severity.Info, "{0}", Text.String.PropertiesToString(e));
+                MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.PropertiesToString(e));
                 SIMUnlockStatusEvent(this, e);
             }
         }
@@ -5048,7 +5048,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen && NotificationON(EventType.SIMUnlockRetryEvent) && SIMUnlockRetryEvent != null)
             {
-                Debug.Log(Debug.Severity.Info, "{0}", Text.String.PropertiesToString(e));
+                MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.PropertiesToString(e));
                 SIMUnlockRetryEvent(this, e);
             }
         }
@@ -5057,7 +5057,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen && NotificationON(EventType.RadioEvent) && RadioEvent != null)
             {
-                Debug.Log(Debug.Severity.Info, "{0}", Text.String.PropertiesToString(e));
+                MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.PropertiesToString(e));
                 RadioEvent(this, e);
             }
         }
@@ -5066,7 +5066,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen && NotificationON(EventType.SignalStrengthEvent) && SignalStrengthEvent != null)
             {
-                Debug.Log(Debug.Severity.Info, "{0}", Text.String.PropertiesToString(e));
+                MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.PropertiesToString(e));
                 SignalStrengthEvent(this, e);
             }
         }
@@ -5075,7 +5075,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen && NotificationON(EventType.NetworkStatusEvent) && NetworkStatusEvent != null)
             {
-                Debug.Log(Debug.Severity.Info, "{0}", Text.String.PropertiesToString(e));
+                MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.PropertiesToString(e));
                 NetworkStatusEvent(this, e);
             }
         }
@@ -5084,7 +5084,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen && NotificationON(EventType.PSRegistrationTypeChangedEvent) && PSRegistrationTypeChangedEvent != null)
             {
-                Debug.Log(Debug.Severity.Info, "{0}", Text.String.PropertiesToString(e));
+                MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.PropertiesToString(e));
                 PSRegistrationTypeChangedEvent(this, e);
             }
         }
@@ -5093,7 +5093,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen && NotificationON(EventType.CSRegistrationTypeChangedEvent) && CSRegistrationTypeChangedEvent != null)
             {
-                Debug.Log(Debug.Severity.Info, "{0}", Text.String.PropertiesToString(e));
+                MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.PropertiesToString(e));
                 CSRegistrationTypeChangedEvent(this, e);
             }
         }
@@ -5105,7 +5105,7 @@ namespace Calvalin.Mbm.Device
             {
                 if (m_isOpen && NotificationON(EventType.ConnectionStatusEvent) && ConnectionStatusEvent != null)
                 {
-                    Debug.Log(Debug.Severity.Info, "{0}", Text.String.PropertiesToString(e));
+                    MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.PropertiesToString(e));
                     ConnectionStatusEvent(this, e);
                 }
             }
@@ -5129,7 +5129,7 @@ namespace Calvalin.Mbm.Device
                     {
                         DataCount dataCount = GetConnectionTimeFromWMCore();
                         
-                        Debug.Log(Debug.Severity.Info, "Connected. SetStartCalculatingStatistics. SyncData: HasSynchronize: {3}. Rx={0}, Tx={1}, Time={2}", 
+                        MbmFramework.Debug.Log(Debug.Severity.Info, "Connected. SetStartCalculatingStatistics. SyncData: HasSynchronize: {3}. Rx={0}, Tx={1}, Time={2}", 
                             dataCount.RxBytes, dataCount.TxBytes, dataCount.Milliseconds, timeSync.HasSynchronize);
 
                         statDataholder.SetStartCalculatingStatistics();
@@ -5153,7 +5153,7 @@ namespace Calvalin.Mbm.Device
                     }
                     else if ((e.State == ConnectionState.Disconnected) || (e.State == ConnectionState.Unkonown))
                     {
-                        Debug.Log(Debug.Severity.Info, "Disconnected. SetStopCalculatingStatistics.");
+                        MbmFramework.Debug.Log(Debug.Severity.Info, "Disconnected. SetStopCalculatingStatistics.");
                         statDataholder.SetStopCalculatingStatistics();
 
 						// Clearing the flag here makes the next Connected indication resynchronize
@@ -5228,7 +5228,7 @@ namespace Calvalin.Mbm.Device
             // subscribers receive the counters before the state.
             if (m_isOpen && NotificationON(EventType.SIMLockStatusEvent) && SIMLockStatusEvent != null)
             {
-                Debug.Log(Debug.Severity.Info, "{0}", Text.String.PropertiesToString(e));
+                MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.PropertiesToString(e));
                 SIMLockStatusEvent(this, e);
             }
 
@@ -5245,7 +5245,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen && NotificationON(EventType.FacilityLockEvent) && FacilityLockEvent != null)
             {
-                Debug.Log(Debug.Severity.Info, "{0}", Text.String.PropertiesToString(e));
+                MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.PropertiesToString(e));
                 FacilityLockEvent(this, e);
             }
         }
@@ -5254,7 +5254,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen && NotificationON(EventType.PLMNsIdentifiedEvent) && PLMNsIdentifiedEvent != null)
             {
-                Debug.Log(Debug.Severity.Info, "{0}", Text.String.PropertiesToString(e));
+                MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.PropertiesToString(e));
                 PLMNsIdentifiedEvent(this, e);
             }
         }
@@ -5263,7 +5263,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen && NotificationON(EventType.PLMNSelectionModeEvent) && PLMNSelectionModeEvent != null)
             {
-                Debug.Log(Debug.Severity.Info, "{0}", Text.String.PropertiesToString(e));
+                MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.PropertiesToString(e));
                 PLMNSelectionModeEvent(this, e);
             }
         }
@@ -5272,7 +5272,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen && NotificationON(EventType.GPSDeviceFoundEvent) && GPSDeviceFoundEvent != null)
             {
-                Debug.Log(Debug.Severity.Info, "{0}", Text.String.PropertiesToString(e));
+                MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.PropertiesToString(e));
                 GPSDeviceFoundEvent(this, e);
             }
         }
@@ -5281,7 +5281,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen && NotificationON(EventType.GPSStatusEvent) && GPSStatusEvent != null)
             {
-                Debug.Log(Debug.Severity.Info, "{0}", Text.String.PropertiesToString(e));
+                MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.PropertiesToString(e));
                 GPSStatusEvent(this, e);
             }
         }
@@ -5290,7 +5290,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen && NotificationON(EventType.GPSModeChangedEvent) && GPSModeChangedEvent != null)
             {
-                Debug.Log(Debug.Severity.Info, "{0}", Text.String.PropertiesToString(e));
+                MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.PropertiesToString(e));
                 GPSModeChangedEvent(this, e);
             }
         }
@@ -5299,7 +5299,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen && NotificationON(EventType.SMSRecivedEvent) && SMSRecivedEvent != null)
             {
-                Debug.Log(Debug.Severity.Info, "{0}", Text.String.PropertiesToString(e));
+                MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.PropertiesToString(e));
                 SMSRecivedEvent(this, e);
             }
         }
@@ -5318,7 +5318,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen && NotificationON(EventType.ProfileStatusChangedEvent) && ProfileStatusChangedEvent != null)
             {
-                Debug.Log(Debug.Severity.Info, "{0}", Text.String.PropertiesToString(e));
+                MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.PropertiesToString(e));
                 ProfileStatusChangedEvent(this, e);
             }
         }
@@ -5327,7 +5327,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen && NotificationON(EventType.SMSMemoryFullEvent) && SMSMemoryFullEvent != null)
             {
-                Debug.Log(Debug.Severity.Info, "{0}", Text.String.PropertiesToString(e));
+                MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.PropertiesToString(e));
                 SMSMemoryFullEvent(this, e);
             }
         }
@@ -5336,7 +5336,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen && NotificationON(EventType.SMSSentEvent) && SMSSentEvent != null)
             {
-                Debug.Log(Debug.Severity.Info, "{0}", Text.String.PropertiesToString(e));
+                MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.PropertiesToString(e));
                 SMSSentEvent(this, e);
             }
         }
@@ -5345,7 +5345,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen && NotificationON(EventType.SMSRecivedClassZeroEvent) && SMSRecivedClassZeroEvent != null)
             {
-                Debug.Log(Debug.Severity.Info, "{0}", Text.String.PropertiesToString(e));
+                MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.PropertiesToString(e));
                 SMSRecivedClassZeroEvent(this, e);
             }
         }
@@ -5354,7 +5354,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen && NotificationON(EventType.SMSRecivedDeliveryReportEvent) && SMSRecivedDeliveryReportEvent != null)
             {
-                Debug.Log(Debug.Severity.Info, "{0}", Text.String.PropertiesToString(e));
+                MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.PropertiesToString(e));
                 SMSRecivedDeliveryReportEvent(this, e);
             }
         }
@@ -5363,7 +5363,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen && NotificationON(EventType.SMSRecivedPDUEvent) && SMSRecivedPDUEvent != null)
             {
-                Debug.Log(Debug.Severity.Info, "{0}", Text.String.PropertiesToString(e));
+                MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.PropertiesToString(e));
                 SMSRecivedPDUEvent(this, e);
             }
         }
@@ -5372,7 +5372,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen && NotificationON(EventType.WirelessDisableStateChanged) && WirelessDisableStateChangedEvent != null)
             {
-                Debug.Log(Debug.Severity.Info, "{0}", Text.String.PropertiesToString(e));
+                MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.PropertiesToString(e));
                 WirelessDisableStateChangedEvent(this, e);
             }
         }
@@ -5381,7 +5381,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen && NotificationON(EventType.GpsSuplNotify) && GPSSuplNotifyEvent != null)
             {
-                Debug.Log(Debug.Severity.Info, "{0}", Text.String.PropertiesToString(e));
+                MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.PropertiesToString(e));
                 GPSSuplNotifyEvent(this, e);
             }
         }
@@ -5390,7 +5390,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen && NotificationON(EventType.GpsStateChangedEvent) && GPSStateChangedEvent != null)
             {
-                Debug.Log(Debug.Severity.Info, "{0}", Text.String.PropertiesToString(e));
+                MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.PropertiesToString(e));
                 GPSStateChangedEvent(this, e);
             }
         }
@@ -5399,7 +5399,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen && NotificationON(EventType.ManuellPLMNSelectionAllowedChanged) && ManuelPLMNSelectionAllowedChangedEvent != null)
             {
-                Debug.Log(Debug.Severity.Info, "{0}", Text.String.PropertiesToString(e));
+                MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.PropertiesToString(e));
                 ManuelPLMNSelectionAllowedChangedEvent(this, e);
             }
         }
@@ -5408,7 +5408,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen && NotificationON(EventType.SATUpdatedNotification) && SATUpdatedNotificationEvent != null)
             {
-                Debug.Log(Debug.Severity.Info, "{0}", Text.String.PropertiesToString(e));
+                MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.PropertiesToString(e));
                 SATUpdatedNotificationEvent(this, e);
             }
         }
@@ -5417,7 +5417,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen && NotificationON(EventType.CertificateUnknown) && CertificateUnknownEvent != null)
             {
-                Debug.Log(Debug.Severity.Info, "{0}", Text.String.PropertiesToString(e));
+                MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.PropertiesToString(e));
 
                 CertificateUnknownEvent(this, e);
             }
@@ -5430,21 +5430,21 @@ namespace Calvalin.Mbm.Device
            // be a string array of at least two entries.
            try 
 	        { 
-                Debug.Log(Debug.Severity.Info, "GenericUpdateEventType = {0}", e.Type);
+                MbmFramework.Debug.Log(Debug.Severity.Info, "GenericUpdateEventType = {0}", e.Type);
                 if (e.Type == GenericUpdaterEventType.DNSAddress || e.Type == GenericUpdaterEventType.DNSAddressChanged)
                 {
                     string[] addr = e.Data as string[];
-                    Debug.Log(Debug.Severity.Info, "DNS = {0}, DNS = {1}", addr[0], addr[1]);
+                    MbmFramework.Debug.Log(Debug.Severity.Info, "DNS = {0}, DNS = {1}", addr[0], addr[1]);
                 }
                 else if (e.Type == GenericUpdaterEventType.IPAddress || e.Type == GenericUpdaterEventType.IPAddressChanged)
                 {
                     string addr = e.Data as string;
-                    Debug.Log(Debug.Severity.Info, "IP = {0}", addr);
+                    MbmFramework.Debug.Log(Debug.Severity.Info, "IP = {0}", addr);
                 }
 	        }
 	        catch (Exception ex) 
 	        { 
-                Debug.Log(Debug.Severity.Info, "Exception: Type = {0}, Message = {1}", ex.GetType(), ex.Message);
+                MbmFramework.Debug.Log(Debug.Severity.Info, "Exception: Type = {0}, Message = {1}", ex.GetType(), ex.Message);
 	        }
 
             if (m_isOpen && NotificationON(EventType.GenericUpdaterEvent) && GenericUpdaterEvent != null)
@@ -5457,7 +5457,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen && NotificationON(EventType.ProvisioningDocumentRecivedEvent) && ProvisioningDocumentRecivedEvent != null)
             {
-                Debug.Log(Debug.Severity.Info, "{0}", Text.String.PropertiesToString(e));
+                MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.PropertiesToString(e));
 
                 ProvisioningDocumentRecivedEvent(this, e);
             }
@@ -5467,7 +5467,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen && NotificationON(EventType.GpsSuplConfigUpdatedEvent) && GpsSuplConfigUpdatedEvent != null)
             {
-                Debug.Log(Debug.Severity.Info, "{0}", Text.String.PropertiesToString(e));
+                MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.PropertiesToString(e));
                 GpsSuplConfigUpdatedEvent(this, e);
             }
         }
@@ -5479,7 +5479,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen && NotificationON(EventType.ChannelUpdate) && ChannelUpdateEvent != null)
             {
-                Debug.Log(Debug.Severity.Info, "{0}", Text.String.PropertiesToString(e));
+                MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.PropertiesToString(e));
 
                 ChannelUpdateEvent(this, e);
             }
@@ -5489,7 +5489,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen && NotificationON(EventType.SIMInsertedEvent) && SIMInsertedEvent != null)
             {
-                Debug.Log(Debug.Severity.Info, "{0}", Text.String.PropertiesToString(e));
+                MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.PropertiesToString(e));
                 SIMInsertedEvent(this, e);
             }
         }
@@ -5498,7 +5498,7 @@ namespace Calvalin.Mbm.Device
         {
             if (m_isOpen && NotificationON(EventType.AssistedGpsDataEvent) && AssistedGpsDataEvent != null)
             {
-                Debug.Log(Debug.Severity.Info, "{0}", Text.String.PropertiesToString(e));
+                MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.PropertiesToString(e));
                 AssistedGpsDataEvent(this, e);
             }
         }

@@ -21,7 +21,7 @@ namespace Calvalin.Mbm.Device
     /// <summary>
     /// Client class for accessing modem API. (Windows7).
     /// </summary>
-    internal class Win7Client : IDevice
+    internal partial class Win7Client : IDevice
     {
         private const string API_VERSION = "7.2.3.0";
 
@@ -263,6 +263,7 @@ namespace Calvalin.Mbm.Device
                 case EventType.SIMInsertedEvent:
                 case EventType.PSRegistrationTypeChangedEvent:
                 case EventType.CSRegistrationTypeChangedEvent:
+                case EventType.ManuellPLMNSelectionAllowedChanged:
                     // These types are also started in the service manager, which produces them;
                     // others are raised from broadband events here.
                     return m_serviceManager.StartNotify(e);
@@ -308,6 +309,7 @@ namespace Calvalin.Mbm.Device
                 case EventType.SIMInsertedEvent:
                 case EventType.PSRegistrationTypeChangedEvent:
                 case EventType.CSRegistrationTypeChangedEvent:
+                case EventType.ManuellPLMNSelectionAllowedChanged:
                     return m_serviceManager.StopNotify(e);
                 default:
                     break;
@@ -1314,11 +1316,11 @@ namespace Calvalin.Mbm.Device
             Debug.Log(
                 Severity.INFORM,
                 "WirelessDisableState: {0}, error: {1}",
-                (WirelessDisableState)((mbnRadio == MbnApi.MBN_RADIO.MbnRadioOn) ? 0 : 1),
+                (WirelessDisableState)((mbnRadio == MbnApi.MBN_RADIO.MBN_RADIO_ON) ? 0 : 1),
                 err);
             // Only a hardware radio state of On counts as not disabled; Off and unknown values
             // count as disabled.
-            return (mbnRadio != MbnApi.MBN_RADIO.MbnRadioOn) ?
+            return (mbnRadio != MbnApi.MBN_RADIO.MBN_RADIO_ON) ?
                    WirelessDisableState.WirelessDisableActivated :
                    WirelessDisableState.WirelessDisableNotActivated;
         }
@@ -2048,7 +2050,7 @@ namespace Calvalin.Mbm.Device
                 m_profileManager.MbnAutoConnect = keepCurrentValue;
             }
 
-            int res = m_interfaceManager.Interface.Radio.SetSoftwareRadioState((turnOn ? MbnApi.MBN_RADIO.MbnRadioOn : MbnApi.MBN_RADIO.MbnRadioOff));
+            int res = m_interfaceManager.Interface.Radio.SetSoftwareRadioState((turnOn ? MbnApi.MBN_RADIO.MBN_RADIO_ON : MbnApi.MBN_RADIO.MBN_RADIO_OFF));
             return ConvertError.FromMbnToMbm(res);
         }
 
@@ -2077,7 +2079,7 @@ namespace Calvalin.Mbm.Device
             }
 
             bool turnOn = m_interfaceManager.Interface.Radio.SoftwareRadioState ==
-                                                            MbnApi.MBN_RADIO.MbnRadioOn;
+                                                            MbnApi.MBN_RADIO.MBN_RADIO_ON;
             err = ConvertError.FromMbnToMbm(m_interfaceManager.Interface.Radio.LastError);
 
             Debug.Log(Severity.INFORM, "RadioState on: {0}, error: {1}", turnOn, err);
@@ -2100,7 +2102,7 @@ namespace Calvalin.Mbm.Device
             Debug.Log(Severity.INFORM, "RadioMode: {0}", rat);
             // The radio mode is applied as an automatic register mode with no provider ID, so it
             // also resets any manual network selection.
-            int res = m_interfaceManager.Interface.Registration.SetRegisterMode(MbnApi.MBN_REGISTER_MODE.MbnRegisterModeAutomatic, 
+            int res = m_interfaceManager.Interface.Registration.SetRegisterMode(MbnApi.MBN_REGISTER_MODE.MBN_REGISTER_MODE_AUTOMATIC, 
                                                                                 "", ConvertEnum.RatToDataClass(rat));
             return ConvertError.FromMbnToMbm(res);
         }
@@ -2454,7 +2456,7 @@ namespace Calvalin.Mbm.Device
 
             // Connects with a temporary profile built from the current profile each time, not a
             // stored one; the type argument is only logged.
-            int res = m_interfaceManager.Connection.Connect(MbnApi.MBN_CONNECTION_MODE.MbnConnectionModeTmpProfile,
+            int res = m_interfaceManager.Connection.Connect(MbnApi.MBN_CONNECTION_MODE.MBN_CONNECTION_MODE_TMP_PROFILE,
                                                             m_profileManager.GetCurrentMbnProfile());
 
             Debug.Log(Severity.INFORM, "ConnectionType: {0}, error: {1}", type, res);
@@ -2736,14 +2738,14 @@ namespace Calvalin.Mbm.Device
             if (mode == 0) //auto
             {
                 res = m_interfaceManager.Interface.Registration.SetRegisterMode(
-                                                                                    MbnApi.MBN_REGISTER_MODE.MbnRegisterModeAutomatic, 
+                                                                                    MbnApi.MBN_REGISTER_MODE.MBN_REGISTER_MODE_AUTOMATIC, 
                                                                                     "", 
                                                                                     (uint)MbnApi.MBN_DATA_CLASS.MBN_DATA_CLASS_NONE);
             }
             else
             {
                 res = m_interfaceManager.Interface.Registration.SetRegisterMode(
-                                                                                    MbnApi.MBN_REGISTER_MODE.MbnRegisterModeManual, 
+                                                                                    MbnApi.MBN_REGISTER_MODE.MBN_REGISTER_MODE_MANUAL, 
                                                                                     data.networkCode, 
                                                                                     ConvertEnum.PLMNRatToDataClass(data.rat));
             }
@@ -2782,7 +2784,7 @@ namespace Calvalin.Mbm.Device
 
             // Manual and any other non-automatic register mode are both reported as 1.
             int plmnSelectionMode = (m_interfaceManager.Interface.Registration.RegisterMode ==
-                                        MbnApi.MBN_REGISTER_MODE.MbnRegisterModeAutomatic) ? 0 : 1;
+                                        MbnApi.MBN_REGISTER_MODE.MBN_REGISTER_MODE_AUTOMATIC) ? 0 : 1;
             err = ConvertError.FromMbnToMbm(m_interfaceManager.Interface.LastError);
 
             Debug.Log(Severity.INFORM, "PLMN selection mode: {0}, error: {1}", plmnSelectionMode, err);
@@ -2989,13 +2991,13 @@ namespace Calvalin.Mbm.Device
             // After the attempt, a pin state still asking for entry means the PIN was wrong and
             // one still asking for unblock means the PUK was wrong, whatever error the call itself
             // returned.
-            if (m_interfaceManager.Interface.PinManager.PinState == MbnApi.MBN_PIN_STATE.MbnPinStateEnter)
+            if (m_interfaceManager.Interface.PinManager.PinState == MbnApi.MBN_PIN_STATE.MBN_PIN_STATE_ENTER)
             {
                 res.pin = (int)m_interfaceManager.Interface.PinManager.AttemptsRemaining;
                 res.puk = (int)SIMMaxAttemptsRemaining.Puk;
                 res.error = (int)Errors.INCORRECT_PIN;
             }
-            else if (m_interfaceManager.Interface.PinManager.PinState == MbnApi.MBN_PIN_STATE.MbnPinStateUnblock)
+            else if (m_interfaceManager.Interface.PinManager.PinState == MbnApi.MBN_PIN_STATE.MBN_PIN_STATE_UNBLOCK)
             {
                 res.pin = 0;
                 res.puk = (int)m_interfaceManager.Interface.PinManager.AttemptsRemaining;
@@ -3039,7 +3041,7 @@ namespace Calvalin.Mbm.Device
             // the pin state is refreshed and the method recurses until the error changes. Nothing
             // bounds the recursion, so it ends only when the pin manager stops reporting those
             // codes.
-            if (m_interfaceManager.Interface.ReadyState == MbnApi.MBN_READY_STATE.MbnReadyStateDeviceLocked)
+            if (m_interfaceManager.Interface.ReadyState == MbnApi.MBN_READY_STATE.MBN_READY_STATE_DEVICE_LOCKED)
             {
                 if ((uint)m_interfaceManager.Interface.PinManager.LastError == 0x8054820F  ||
                     (uint)m_interfaceManager.Interface.PinManager.LastError == 0x8000000A  ||
@@ -3057,7 +3059,7 @@ namespace Calvalin.Mbm.Device
                 {
                     // PinType None while the device is locked means the pin list is not loaded
                     // yet; refresh and recurse instead of reporting an unlocked type.
-                    if (m_interfaceManager.Interface.PinManager.PinType == MbnApi.MBN_PIN_TYPE.MbnPinTypeNone)
+                    if (m_interfaceManager.Interface.PinManager.PinType == MbnApi.MBN_PIN_TYPE.MBN_PIN_TYPE_NONE)
                     {
                         m_interfaceManager.Interface.PinManager.UpdatePinState();
                         Debug.Log(Severity.INFORM, "PinType: MBN_PIN_TYPE_NONE");
@@ -3070,22 +3072,22 @@ namespace Calvalin.Mbm.Device
                 // interface, so it reflects the last pin query.
                 res = (int)m_interfaceManager.Interface.PinManager.LastError;
             }
-            else if (m_interfaceManager.Interface.ReadyState == MbnApi.MBN_READY_STATE.MbnReadyStateDeviceBlocked)
+            else if (m_interfaceManager.Interface.ReadyState == MbnApi.MBN_READY_STATE.MBN_READY_STATE_DEVICE_BLOCKED)
             {
                 lockState = LockType.Puk;
                 res = (int)m_interfaceManager.Interface.PinManager.LastError;
             }
-            else if (m_interfaceManager.Interface.ReadyState == MbnApi.MBN_READY_STATE.MbnReadyStateSimNotInserted)
+            else if (m_interfaceManager.Interface.ReadyState == MbnApi.MBN_READY_STATE.MBN_READY_STATE_SIM_NOT_INSERTED)
             {
                 lockState = LockType.NoSim;
                 res = (int)m_interfaceManager.Interface.LastError;
             }
-            else if (m_interfaceManager.Interface.ReadyState == MbnApi.MBN_READY_STATE.MbnReadyStateBadSim)
+            else if (m_interfaceManager.Interface.ReadyState == MbnApi.MBN_READY_STATE.MBN_READY_STATE_BAD_SIM)
             {
                 lockState = LockType.Other;
                 res = (int)m_interfaceManager.Interface.LastError;
             }
-            else if (m_interfaceManager.Interface.ReadyState == MbnApi.MBN_READY_STATE.MbnReadyStateFailure)
+            else if (m_interfaceManager.Interface.ReadyState == MbnApi.MBN_READY_STATE.MBN_READY_STATE_FAILURE)
             {
                 lockState = LockType.Unknown;
                 res = (int)m_interfaceManager.Interface.LastError;
@@ -3141,7 +3143,7 @@ namespace Calvalin.Mbm.Device
 
             // The unblock state means the last wrong PIN blocked the SIM, so a lock status event
             // with Puk is raised instead of a facility lock event.
-            if (m_interfaceManager.Interface.PinManager.PinState == MbnApi.MBN_PIN_STATE.MbnPinStateUnblock)
+            if (m_interfaceManager.Interface.PinManager.PinState == MbnApi.MBN_PIN_STATE.MBN_PIN_STATE_UNBLOCK)
             {
                 err = (int)Errors.INCORRECT_PUK;
                 OnSIMLockStatusEvent(this, new SIMLockStatusEventArgs(err, LockType.Puk));
@@ -3197,7 +3199,7 @@ namespace Calvalin.Mbm.Device
             MbnApi.MBN_PIN_MODE mode = m_interfaceManager.Interface.PinManager.GetPinMode(pinType, ref err);
 
             SimlockFacilityState state = SimlockFacilityState.LockNotAvailable;
-            if (mode == MbnApi.MBN_PIN_MODE.MbnPinModeEnabled)
+            if (mode == MbnApi.MBN_PIN_MODE.MBN_PIN_MODE_ENABLED)
             {
                 state = SimlockFacilityState.LockActive;
             }
@@ -3226,14 +3228,14 @@ namespace Calvalin.Mbm.Device
 
             Debug.Log(Severity.INFORM, "Changing SIM PIN");
 
-            m_interfaceManager.Interface.PinManager.Change(MbnApi.MBN_PIN_TYPE.MbnPinTypePin1,
+            m_interfaceManager.Interface.PinManager.Change(MbnApi.MBN_PIN_TYPE.MBN_PIN_TYPE_PIN1,
                                                                             oldPIN,
                                                                             newPin);
             // The change result is read from the pin manager's LastError, not from the return
             // value of Change.
             int err = ConvertError.FromMbnToMbm(m_interfaceManager.Interface.PinManager.LastError);
                 
-            if (m_interfaceManager.Interface.PinManager.PinState == MbnApi.MBN_PIN_STATE.MbnPinStateUnblock)
+            if (m_interfaceManager.Interface.PinManager.PinState == MbnApi.MBN_PIN_STATE.MBN_PIN_STATE_UNBLOCK)
             {
                 err = (int)Errors.INCORRECT_PUK;
                 OnSIMLockStatusEvent(this, new SIMLockStatusEventArgs(err, LockType.Puk));
@@ -3271,13 +3273,13 @@ namespace Calvalin.Mbm.Device
             }
 
             UnlockResult result = new UnlockResult();
-            if (m_interfaceManager.Interface.PinManager.PinState == MbnApi.MBN_PIN_STATE.MbnPinStateEnter)
+            if (m_interfaceManager.Interface.PinManager.PinState == MbnApi.MBN_PIN_STATE.MBN_PIN_STATE_ENTER)
             {
                 result.pin = (int)m_interfaceManager.Interface.PinManager.AttemptsRemaining;
                 result.puk = (int)SIMMaxAttemptsRemaining.Puk;
                 result.error = (int)Errors.NO_ERROR;
             }
-            else if (m_interfaceManager.Interface.PinManager.PinState == MbnApi.MBN_PIN_STATE.MbnPinStateUnblock)
+            else if (m_interfaceManager.Interface.PinManager.PinState == MbnApi.MBN_PIN_STATE.MBN_PIN_STATE_UNBLOCK)
             {
                 result.pin = 0;
                 result.puk = (int)m_interfaceManager.Interface.PinManager.AttemptsRemaining;
@@ -3352,7 +3354,7 @@ namespace Calvalin.Mbm.Device
         /// <para>PUK_LOCKED: if SIM PUK is locked.</para>
         /// </param>
         /// <returns>ID of the new profile.</returns>
-        public int AddProfile(Profile newProfile, ref int err)
+        public int AddProfile(MBM.Profile newProfile, ref int err)
         {
             Errors e = PreCheck(PreCheckState.HasDevice);
             if (e != Errors.NO_ERROR)
@@ -3398,7 +3400,7 @@ namespace Calvalin.Mbm.Device
         /// </summary>
         /// <param name="modifiedProfile">The modified profile.</param>
         /// <returns>See <see cref="Errors"/>.</returns>
-        public int ModifyProfile(Profile modifiedProfile)
+        public int ModifyProfile(MBM.Profile modifiedProfile)
         {
             Errors e = PreCheck(PreCheckState.HasDevice);
             if (e != Errors.NO_ERROR)
@@ -4203,9 +4205,9 @@ namespace Calvalin.Mbm.Device
                 // Any ready state other than Initialized is reported as a SIM lock: DeviceLocked
                 // maps to SIM_PIN_REQUIRED and every other state, including no SIM, maps to
                 // SIM_PUK_REQUIRED.
-                if (m_interfaceManager.Interface.ReadyState != MbnApi.MBN_READY_STATE.MbnReadyStateInitialized)
+                if (m_interfaceManager.Interface.ReadyState != MbnApi.MBN_READY_STATE.MBN_READY_STATE_INITIALIZED)
                 {
-                    return (m_interfaceManager.Interface.ReadyState == MbnApi.MBN_READY_STATE.MbnReadyStateDeviceLocked ? Errors.SIM_PIN_REQUIRED : 
+                    return (m_interfaceManager.Interface.ReadyState == MbnApi.MBN_READY_STATE.MBN_READY_STATE_DEVICE_LOCKED ? Errors.SIM_PIN_REQUIRED : 
                                                                                                     Errors.SIM_PUK_REQUIRED);
                 }
             }
@@ -4559,7 +4561,7 @@ namespace Calvalin.Mbm.Device
         {
             // Here only Manual counts as 1, which differs from GetPLMNSelectionMode.
             int currentPLMNSelectionMode = (m_interfaceManager.Interface.Registration.RegisterMode ==
-                                            MbnApi.MBN_REGISTER_MODE.MbnRegisterModeManual) ? 1 : 0;
+                                            MbnApi.MBN_REGISTER_MODE.MBN_REGISTER_MODE_MANUAL) ? 1 : 0;
             int err = ConvertError.FromMbnToMbm(m_interfaceManager.Interface.Registration.LastError);
 
             OnCoreEvent(

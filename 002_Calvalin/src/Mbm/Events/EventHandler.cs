@@ -354,10 +354,10 @@ namespace Calvalin.Mbm.Events
         }
         private void HandleSimLockEvent(Packet corePacket)
         {
-            int offset = 0;
+            int err = 0;
             // The lock state is cached in the handler before the event is raised, so SIMLock
             // already holds the new value when clients are called.
-            m_SimLock = corePacket.Payload.PayloadToLockType(ref offset);
+            m_SimLock = corePacket.Payload.PayloadToLockType(ref err);
 
             SIMLockStatusEventArgs e = new SIMLockStatusEventArgs((int)corePacket.Error, m_SimLock);
             OnCoreEvent(EventType.SIMLockStatusEvent, e);
@@ -469,7 +469,7 @@ namespace Calvalin.Mbm.Events
             // The status word at offset 0 is read here, and the profile list is parsed from the
             // same payload by its own converter.
             ProfileStatus profileStatus = (ProfileStatus)corePacket.Payload.ArrayToUint(0);
-            List<Profile> profiles = corePacket.Payload.ProfileChangedPayloadToProfileList();
+            List<MBM.Profile> profiles = corePacket.Payload.ProfileChangedPayloadToProfileList();
             ProfileStatusChangedEventArgs eventData = new ProfileStatusChangedEventArgs(profileStatus,profiles , (int)corePacket.Error);
             OnCoreEvent(EventType.ProfileStatusChangedEvent, eventData);
         }

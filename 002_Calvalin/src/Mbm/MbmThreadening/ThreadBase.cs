@@ -6,6 +6,7 @@ namespace Calvalin.Mbm.MbmThreadening
     using Calvalin.Mbm.Connection;
     using Calvalin.Mbm.Debug;
     using Calvalin.Mbm.MbmFramework;
+    using Thread = System.Threading.Thread;
 
     /// <summary>
     /// A base class for threads

@@ -127,7 +127,7 @@ namespace Calvalin.Mbm.MbnComApi
             }
             ConnectionProfiles = new ConnectionProfiles();
 
-            Debug.Log(Severity.Debug, "MbnApiWrapper Created");
+            MbmFramework.Debug.Log(Severity.Debug, "MbnApiWrapper Created");
 
             // Instance stays null until the whole constructor has succeeded; an exception above
             // leaves it unset.
@@ -138,7 +138,7 @@ namespace Calvalin.Mbm.MbnComApi
 
         public void OnInterfaceArrival(IMbnInterface newInterface)
         {
-            Debug.Log(Severity.Debug, "A new Interface has arrived");
+            MbmFramework.Debug.Log(Severity.Debug, "A new Interface has arrived");
             m_interface.SetInterface(newInterface);
 
             OnMbnEvent(MbnEvents.OnInterfaceArrival);
@@ -146,7 +146,7 @@ namespace Calvalin.Mbm.MbnComApi
 
         public void OnInterfaceRemoval(IMbnInterface oldInterface)
         {
-            Debug.Log(Severity.Debug, "A Interface has been removed");
+            MbmFramework.Debug.Log(Severity.Debug, "A Interface has been removed");
             // Removal always clears the tracked interface, even when the removed one is not the
             // one held here.
             m_interface.SetInterface(null);
@@ -162,7 +162,7 @@ namespace Calvalin.Mbm.MbnComApi
         public void OnConnectionArrival(IMbnConnection newConnection)
         {
 
-            Debug.Log(Severity.Debug, "A new Connection has arrived");
+            MbmFramework.Debug.Log(Severity.Debug, "A new Connection has arrived");
             m_connection.SetInterface(newConnection);
 
             OnMbnEvent(MbnEvents.OnConnectionArrival);
@@ -170,7 +170,7 @@ namespace Calvalin.Mbm.MbnComApi
 
         public void OnConnectionRemoval(IMbnConnection oldConnection)
         {
-            Debug.Log(Severity.Debug, "A new Connection has been removed");
+            MbmFramework.Debug.Log(Severity.Debug, "A new Connection has been removed");
             m_connection.SetInterface(null);
 
             OnMbnEvent(MbnEvents.OnConnectionRemoval);
@@ -192,7 +192,7 @@ namespace Calvalin.Mbm.MbnComApi
             m_interfaceConnectionPoint.Unadvise(m_interfaceSinkNbr);
             m_connectionConnectionPoint.Unadvise(m_connectionSinkNbr);
 
-            Debug.Log(Severity.Debug, "MbnApiWrapper Disposed");
+            MbmFramework.Debug.Log(Severity.Debug, "MbnApiWrapper Disposed");
         }
 
         #endregion

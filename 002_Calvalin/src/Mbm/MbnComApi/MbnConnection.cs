@@ -179,7 +179,7 @@ namespace Calvalin.Mbm.MbnComApi
             previousConnectionState = MBN_ACTIVATION_STATE.MBN_ACTIVATION_STATE_NONE;
             mIsOngoingConnectionAttempt = false;
             mIsTryingToConnectWithSecondaryApn = false;
-            Debug.Log(Severity.Debug, "MbnConnection created");
+            MbmFramework.Debug.Log(Severity.Debug, "MbnConnection created");
         }
 
         public void SetInterface(IMbnConnection p_connection)
@@ -207,30 +207,30 @@ namespace Calvalin.Mbm.MbnComApi
 
             try
             {
-                Debug.Log(Severity.Debug, "Send, mode: {0}, Profile: {1}", mode, profile);
+                MbmFramework.Debug.Log(Severity.Debug, "Send, mode: {0}, Profile: {1}", mode, profile);
                 m_connection.Connect(mode, profile, out reqID);
-                Debug.Log(Severity.Debug, "Sent, ReqID: {0}", reqID);
+                MbmFramework.Debug.Log(Severity.Debug, "Sent, ReqID: {0}", reqID);
             }
             catch (COMException ex)
             {
-                Debug.Log(Severity.Debug, "COMException: " + ex.Message);
-                Debug.Log(Severity.Debug, "Complete, Error: {0}", (MbnErrors)(uint)ex.ErrorCode);
+                MbmFramework.Debug.Log(Severity.Debug, "COMException: " + ex.Message);
+                MbmFramework.Debug.Log(Severity.Debug, "Complete, Error: {0}", (MbnErrors)(uint)ex.ErrorCode);
                 return ex.ErrorCode;
             }
             catch (NullReferenceException ex)
             {
-                Debug.Log(Severity.Debug, "NullReferenceException: " + ex.Message);
-                Debug.Log(Severity.Debug, "Complete, Error: {0}", MbnErrors.NO_INTERFACE);
+                MbmFramework.Debug.Log(Severity.Debug, "NullReferenceException: " + ex.Message);
+                MbmFramework.Debug.Log(Severity.Debug, "Complete, Error: {0}", MbnErrors.NO_INTERFACE);
                 return Int32.MaxValue;
             }
             catch (ArgumentException ex)
             {
-                Debug.Log(Severity.Debug, "ArgumentException: " + ex.Message);
-                Debug.Log(Severity.Debug, "Complete, Error: {0}", MbnErrors.NO_INTERFACE);
+                MbmFramework.Debug.Log(Severity.Debug, "ArgumentException: " + ex.Message);
+                MbmFramework.Debug.Log(Severity.Debug, "Complete, Error: {0}", MbnErrors.NO_INTERFACE);
                 return Int32.MaxValue;
             }
 
-            Debug.Log(Severity.Debug, "Complete, Error: {0}", MbnErrors.S_OK);
+            MbmFramework.Debug.Log(Severity.Debug, "Complete, Error: {0}", MbnErrors.S_OK);
             return 0;
         }
 
@@ -245,24 +245,24 @@ namespace Calvalin.Mbm.MbnComApi
 
             try
             {
-                Debug.Log(Severity.Debug, "Send");
+                MbmFramework.Debug.Log(Severity.Debug, "Send");
                 m_connection.Disconnect(out reqId);
-                Debug.Log(Severity.Debug, "Sent: ReqID =" + reqId);
+                MbmFramework.Debug.Log(Severity.Debug, "Sent: ReqID =" + reqId);
             }
             catch (COMException ex)
             {
-                Debug.Log(Severity.Debug, "COMException: " + ex.Message);
-                Debug.Log(Severity.Debug, "Complete, Error: {0}", (MbnErrors)(uint)ex.ErrorCode);
+                MbmFramework.Debug.Log(Severity.Debug, "COMException: " + ex.Message);
+                MbmFramework.Debug.Log(Severity.Debug, "Complete, Error: {0}", (MbnErrors)(uint)ex.ErrorCode);
                 return ex.ErrorCode;
             }
             catch (NullReferenceException ex)
             {
-                Debug.Log(Severity.Debug, "NullReferenceException: " + ex.Message);
-                Debug.Log(Severity.Debug, "Complete, Error: {0}", MbnErrors.NO_INTERFACE);
+                MbmFramework.Debug.Log(Severity.Debug, "NullReferenceException: " + ex.Message);
+                MbmFramework.Debug.Log(Severity.Debug, "Complete, Error: {0}", MbnErrors.NO_INTERFACE);
                 return Int32.MaxValue;
             }
 
-            Debug.Log(Severity.Debug, "Complete, Error: {0}", MbnErrors.S_OK);
+            MbmFramework.Debug.Log(Severity.Debug, "Complete, Error: {0}", MbnErrors.S_OK);
             return 0;
         }
 
@@ -277,18 +277,18 @@ namespace Calvalin.Mbm.MbnComApi
             }
             catch (COMException ex)
             {
-                Debug.Log(Severity.Debug, "COMException: " + ex.Message);
-                Debug.Log(Severity.Debug, "Complete, Error: {0}", (MbnErrors)(uint)ex.ErrorCode);
+                MbmFramework.Debug.Log(Severity.Debug, "COMException: " + ex.Message);
+                MbmFramework.Debug.Log(Severity.Debug, "Complete, Error: {0}", (MbnErrors)(uint)ex.ErrorCode);
                 return ex.ErrorCode;
             }
             catch (NullReferenceException ex)
             {
-                Debug.Log(Severity.Debug, "NullReferenceException: " + ex.Message);
-                Debug.Log(Severity.Debug, "Complete, Error: {0}", MbnErrors.NO_INTERFACE);
+                MbmFramework.Debug.Log(Severity.Debug, "NullReferenceException: " + ex.Message);
+                MbmFramework.Debug.Log(Severity.Debug, "Complete, Error: {0}", MbnErrors.NO_INTERFACE);
                 return Int32.MaxValue;
             }
 
-            Debug.Log(Severity.Debug, "Complete, Error: {0}", MbnErrors.S_OK);
+            MbmFramework.Debug.Log(Severity.Debug, "Complete, Error: {0}", MbnErrors.S_OK);
             return 0;
         }
 
@@ -298,7 +298,7 @@ namespace Calvalin.Mbm.MbnComApi
         public void Dispose()
         {
             m_connectionPoint.Unadvise(m_sinkNbr);
-            Debug.Log(Severity.Debug, "MbnConnection Disposed");
+            MbmFramework.Debug.Log(Severity.Debug, "MbnConnection Disposed");
         }
 
         #endregion
@@ -310,7 +310,7 @@ namespace Calvalin.Mbm.MbnComApi
             UpdateInterface(newConnection);
             LoggInterface("OnConnectComplete");
 
-            Debug.Log(Severity.Debug, "OnConnectComplete: ReqID: {0}, status: {1}", requestID, (MbnErrors)(uint)status);
+            MbmFramework.Debug.Log(Severity.Debug, "OnConnectComplete: ReqID: {0}, status: {1}", requestID, (MbnErrors)(uint)status);
 
             // A failed attempt is retried once with the secondary APN. For example, the primary
             // fails, so the APN is toggled and Connect is called again; if that also fails, the
@@ -320,7 +320,7 @@ namespace Calvalin.Mbm.MbnComApi
             {
                 if (!mIsTryingToConnectWithSecondaryApn)
                 {
-                    Debug.Log(Severity.Debug, "Connection Failed triyng with Secondary APN");
+                    MbmFramework.Debug.Log(Severity.Debug, "Connection Failed triyng with Secondary APN");
                     ProfileManagerFactory.ProfileManager.ToggleUseSecondaryApn();
                     // Connect's return value is ignored here; if sending fails, no second
                     // completion arrives, and mIsTryingToConnectWithSecondaryApn still remains
@@ -330,7 +330,7 @@ namespace Calvalin.Mbm.MbnComApi
                 }
                 else
                 {
-                    Debug.Log(Severity.Debug, "Connection Failed with Secondary APN");
+                    MbmFramework.Debug.Log(Severity.Debug, "Connection Failed with Secondary APN");
                     mIsTryingToConnectWithSecondaryApn = false;
                     ProfileManagerFactory.ProfileManager.ToggleUseSecondaryApn();
                     // LastConnectionError is not updated on this path, so it keeps the value from
@@ -345,7 +345,7 @@ namespace Calvalin.Mbm.MbnComApi
                 mIsTryingToConnectWithSecondaryApn = false;
             }
 
-            Debug.Log(Severity.Debug, "Current: " + ConnectionState + ", Previous: " + PreviousConnectionState);
+            MbmFramework.Debug.Log(Severity.Debug, "Current: " + ConnectionState + ", Previous: " + PreviousConnectionState);
 
             // ConnectionState is read again here with a fresh COM call, so it may differ from the
             // value logged just above.
@@ -356,7 +356,7 @@ namespace Calvalin.Mbm.MbnComApi
         {
             UpdateInterface(newConnection);
             LoggInterface("OnConnectStateChange");
-            Debug.Log(Severity.Debug, "Current: " + ConnectionState + ", Previous: " + PreviousConnectionState);
+            MbmFramework.Debug.Log(Severity.Debug, "Current: " + ConnectionState + ", Previous: " + PreviousConnectionState);
             OnMbnEvent(MbnEvents.OnConnectStateChange);
             PreviousConnectionState = ConnectionState;
         }
@@ -366,9 +366,9 @@ namespace Calvalin.Mbm.MbnComApi
             UpdateInterface(newConnection);
             LoggInterface("OnDisconnectComplete");
 
-            Debug.Log(Severity.Debug, "OnDisconnectComplete: ReqID: {0}, status: {1}", reqeustID, (MbnErrors)(uint)status);
+            MbmFramework.Debug.Log(Severity.Debug, "OnDisconnectComplete: ReqID: {0}, status: {1}", reqeustID, (MbnErrors)(uint)status);
             OnMbnEvent(MbnEvents.OnDisconnectComplete);
-            Debug.Log(Severity.Debug, "Current: " + ConnectionState + ", Previous: " + PreviousConnectionState);
+            MbmFramework.Debug.Log(Severity.Debug, "Current: " + ConnectionState + ", Previous: " + PreviousConnectionState);
             PreviousConnectionState = ConnectionState;
         }
 
@@ -387,7 +387,7 @@ namespace Calvalin.Mbm.MbnComApi
         /// </summary>
         private void LoggInterface(string text)
         {
-            Debug.Log(Severity.Debug, "{0}, ActivationNetworkError: {1}," +
+            MbmFramework.Debug.Log(Severity.Debug, "{0}, ActivationNetworkError: {1}," +
                 "ConnectionID: {2}, ConnectionState: {3}, HasConnection: {4}, InterfaceID: {5}," +
                 "LastError: {6}, VoiceCallState: {7}, ",
                 text, (MbnErrors)(uint)(ActivationNetworkError),

@@ -124,13 +124,13 @@ namespace Calvalin.Mbm.MbnComApi
 
             try
             {
-                Debug.Log(Severity.Debug, "Send, Profile: {0}", xmlProfile);
+                MbmFramework.Debug.Log(Severity.Debug, "Send, Profile: {0}", xmlProfile);
                 m_profile.UpdateProfile(xmlProfile);
-                Debug.Log(Severity.Debug, "Sent");
+                MbmFramework.Debug.Log(Severity.Debug, "Sent");
             }
             catch (COMException ex)
             {
-                Debug.Log(Severity.Warning, "{0}, {1}, {2}", ex.GetType().ToString(), ex.Message, ex.ToString());
+                MbmFramework.Debug.Log(Severity.Warning, "{0}, {1}, {2}", ex.GetType().ToString(), ex.Message, ex.ToString());
                 return ex.ErrorCode;
             }
 
@@ -147,13 +147,13 @@ namespace Calvalin.Mbm.MbnComApi
             {
                 // The XML is read before Delete so that it can be logged; if that read throws a
                 // COMException, Delete is skipped and the error code is returned.
-                Debug.Log(Severity.Debug, "Send, m_profle: {0}", m_profile.GetProfileXmlData());
+                MbmFramework.Debug.Log(Severity.Debug, "Send, m_profle: {0}", m_profile.GetProfileXmlData());
                 m_profile.Delete();
-                Debug.Log(Severity.Debug, "Sent");
+                MbmFramework.Debug.Log(Severity.Debug, "Sent");
             }
             catch (COMException ex)
             {
-                Debug.Log(Severity.Warning, "{0}, {1}, {2}", ex.GetType().ToString(), ex.Message, ex.ToString());
+                MbmFramework.Debug.Log(Severity.Warning, "{0}, {1}, {2}", ex.GetType().ToString(), ex.Message, ex.ToString());
                 return ex.ErrorCode;
             }
 

@@ -59,5 +59,25 @@ namespace Calvalin.Mbm.MbnComApi
         INCORRECT_PASSWORD = 0x7FFFFFFD,
         TIMEOUT_INTERFACE = 0x7FFFFFFE,
         NO_INTERFACE = 0x7FFFFFFF,
+
+        /// <summary>
+        /// The names ConvertError maps. Where an MBN code above means the same, the name takes its
+        /// value; the others take values of their own below the internal codes.
+        /// </summary>
+        SUCCESS = S_OK,
+        FAILED = E_FAIL,
+        OPERATION_TIMEOUT = TIMEOUT_INTERFACE,
+        ERROR_FDN_RESTRICTION = INCORRECT_PASSWORD,
+        ERROR_INSUFFICIENT_RESOURCES = E_MBN_MAX_ACTIVATED_CONTEXTS,
+        SIM_NOT_ACCESSIBLE = E_MBN_BAD_SIM,
+        SIM_PUK_REQUIRED = 0x7FFFFFF0,
+        SIM_NOT_INSERTED = E_MBN_SIM_NOT_INSERTED,
+        SIM_PIN_REQUIRED = E_MBN_PIN_REQUIRED,
+        ERROR_INVALID_CONTEXT_INFORMATION = E_MBN_INVALID_ACCESS_STRING,
+        ERROR_PACKET_SVC_DETACHED = E_MBN_PACKET_SVC_DETACHED,
+        ERROR_CDMA_NOT_UP = 0x7FFFFFF1,
+        ERROR_CARRIER_NOT_PROVISIONED = E_MBN_SERVICE_NOT_ACTIVATED,
+        ERROR_SIM_RADIO_POWER_OFF = E_MBN_RADIO_POWER_OFF,
+        ERROR_GENERIC_FAILURE = INTERNAL_AT_ERROR,
     }
 }

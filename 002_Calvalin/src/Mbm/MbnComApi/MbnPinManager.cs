@@ -96,7 +96,7 @@ namespace Calvalin.Mbm.MbnComApi
             // outstanding at a time.
             m_lock = new Object();
 
-            Debug.Debug.Log(Debug.Severity.TRACE, "MbnPinManager Created");
+            MbmFramework.Debug.Log(Debug.Severity.TRACE, "MbnPinManager Created");
         }
 
         /// <summary>
@@ -105,7 +105,7 @@ namespace Calvalin.Mbm.MbnComApi
         /// <param name="p_pinManager">The interface</param>
         public void SetInterface(IMbnPinManager p_pinManager)
         {
-            Debug.Debug.Log(Debug.Severity.TRACE, "SetInterface Started");
+            MbmFramework.Debug.Log(Debug.Severity.TRACE, "SetInterface Started");
             UpdateInterface(p_pinManager);
             LoggInterface("MbnPinManager.SetInterface", "SetInterface Done");
 
@@ -131,26 +131,26 @@ namespace Calvalin.Mbm.MbnComApi
 
                 try
                 {
-                    Debug.Debug.Log(Debug.Severity.TRACE, "Send GetPinState");
+                    MbmFramework.Debug.Log(Debug.Severity.TRACE, "Send GetPinState");
                     // The request ID is stored before waiting so the completion callback can match
                     // it; a reply for another ID still updates the pin info but does not release
                     // the wait.
                     m_pinManager.GetPinState(out m_requestIDResponse);
-                    Debug.Debug.Log(Debug.Severity.TRACE, "Sent GetPinState, ReqId: {0}", m_requestIDResponse);
+                    MbmFramework.Debug.Log(Debug.Severity.TRACE, "Sent GetPinState, ReqId: {0}", m_requestIDResponse);
                 }
 
                 catch (System.Runtime.InteropServices.COMException e)
                 {
-                    Debug.Debug.Log(Debug.Severity.ERROR, "COMException: " + e.Message);
-                    Debug.Debug.Log(Debug.Severity.TRACE, "Complete GetPinState, Error: {0}", (MbnErrors)(uint)e.ErrorCode);
+                    MbmFramework.Debug.Log(Debug.Severity.ERROR, "COMException: " + e.Message);
+                    MbmFramework.Debug.Log(Debug.Severity.TRACE, "Complete GetPinState, Error: {0}", (MbnErrors)(uint)e.ErrorCode);
                     LastError = e.ErrorCode;
                 }
                 catch (NullReferenceException e)
                 {
                     // A null m_pinManager means SetInterface or OnPinListAvailable has not
                     // supplied an interface yet; this returns at once without waiting.
-                    Debug.Debug.Log(Debug.Severity.ERROR, "NullReferenceException: " + e.Message);
-                    Debug.Debug.Log(Debug.Severity.TRACE, "Complete GetPinState, Error: {0}", MbnErrors.NO_INTERFACE);
+                    MbmFramework.Debug.Log(Debug.Severity.ERROR, "NullReferenceException: " + e.Message);
+                    MbmFramework.Debug.Log(Debug.Severity.TRACE, "Complete GetPinState, Error: {0}", MbnErrors.NO_INTERFACE);
                     LastError = Int32.MaxValue;
                     return;
                 }
@@ -160,8 +160,8 @@ namespace Calvalin.Mbm.MbnComApi
                 bool timedOut = m_waitForGetPinState.WaitOne(1000 * 10);
                 if (!timedOut)
                 {
-                    Debug.Debug.Log(Debug.Severity.ERROR, "Timeout");
-                    Debug.Debug.Log(Debug.Severity.TRACE, "Complete GetPinState, Error: {0}", MbnErrors.TIMEOUT_INTERFACE);
+                    MbmFramework.Debug.Log(Debug.Severity.ERROR, "Timeout");
+                    MbmFramework.Debug.Log(Debug.Severity.TRACE, "Complete GetPinState, Error: {0}", MbnErrors.TIMEOUT_INTERFACE);
                     // Int32.MaxValue - 1 is the timeout code, matching TIMEOUT_INTERFACE in the
                     // log; Int32.MaxValue is the no-interface code. The same pair is used in all
                     // three classes.
@@ -169,7 +169,7 @@ namespace Calvalin.Mbm.MbnComApi
                 }
                 else
                 {
-                    Debug.Debug.Log(Debug.Severity.TRACE, "Complete GetPinState, Error: {0}", MbnErrors.S_OK);
+                    MbmFramework.Debug.Log(Debug.Severity.TRACE, "Complete GetPinState, Error: {0}", MbnErrors.S_OK);
 
                 }
             }
@@ -183,14 +183,14 @@ namespace Calvalin.Mbm.MbnComApi
         /// <returns>error code</returns>
         internal int Enter(MBN_PIN_TYPE type, String pin)
         {
-            Debug.Debug.Log(Debug.Severity.TRACE, "Send, type: {0}", type);
+            MbmFramework.Debug.Log(Debug.Severity.TRACE, "Send, type: {0}", type);
 
             // Selects the IMbnPin for this type before use; if UpdatePinObjects got no pin for the
             // type, HasInterface is false and the call returns Int32.MaxValue.
             UpdatePinInterface(type);
             if (!m_pin.HasInterface)
             {
-                Debug.Debug.Log(Debug.Severity.TRACE, "Complete, Error: {0}", MbnErrors.NO_INTERFACE);
+                MbmFramework.Debug.Log(Debug.Severity.TRACE, "Complete, Error: {0}", MbnErrors.NO_INTERFACE);
                 return Int32.MaxValue;
             }
 
@@ -200,7 +200,7 @@ namespace Calvalin.Mbm.MbnComApi
             m_lastPinInfo = m_pin.LastPinInfo;
             LastError = err;
 
-            Debug.Debug.Log(Debug.Severity.TRACE, "Complete, Error: {0}", (MbnErrors)(uint)LastError);
+            MbmFramework.Debug.Log(Debug.Severity.TRACE, "Complete, Error: {0}", (MbnErrors)(uint)LastError);
             return err;
         }
 
@@ -212,12 +212,12 @@ namespace Calvalin.Mbm.MbnComApi
         /// <returns>error code</returns>
         internal int Enable(MBN_PIN_TYPE type, String pin)
         {
-            Debug.Debug.Log(Debug.Severity.TRACE, "Send, type: {0}", type);
+            MbmFramework.Debug.Log(Debug.Severity.TRACE, "Send, type: {0}", type);
 
             UpdatePinInterface(type);
             if (!m_pin.HasInterface)
             {
-                Debug.Debug.Log(Debug.Severity.TRACE, "Complete, Error: {0}", MbnErrors.NO_INTERFACE);
+                MbmFramework.Debug.Log(Debug.Severity.TRACE, "Complete, Error: {0}", MbnErrors.NO_INTERFACE);
                 return Int32.MaxValue;
             }
 
@@ -226,7 +226,7 @@ namespace Calvalin.Mbm.MbnComApi
             int err = m_pin.Enable(pin);
             m_lastPinInfo = m_pin.LastPinInfo;
 
-            Debug.Debug.Log(Debug.Severity.TRACE, "Complete, Error: {0}", (MbnErrors)(uint)err);
+            MbmFramework.Debug.Log(Debug.Severity.TRACE, "Complete, Error: {0}", (MbnErrors)(uint)err);
             return err;
         }
 
@@ -238,12 +238,12 @@ namespace Calvalin.Mbm.MbnComApi
         /// <returns>error code</returns>
         internal int Disable(MBN_PIN_TYPE type, String pin)
         {
-            Debug.Debug.Log(Debug.Severity.TRACE, "Send, type: {0}", type);
+            MbmFramework.Debug.Log(Debug.Severity.TRACE, "Send, type: {0}", type);
 
             UpdatePinInterface(type);
             if (!m_pin.HasInterface)
             {
-                Debug.Debug.Log(Debug.Severity.TRACE, "Complete, Error: {0}", MbnErrors.NO_INTERFACE);
+                MbmFramework.Debug.Log(Debug.Severity.TRACE, "Complete, Error: {0}", MbnErrors.NO_INTERFACE);
                 return Int32.MaxValue;
             }
 
@@ -251,7 +251,7 @@ namespace Calvalin.Mbm.MbnComApi
             m_lastPinInfo = m_pin.LastPinInfo;
             LastError = err;
 
-            Debug.Debug.Log(Debug.Severity.TRACE, "Complete, Error: {0}", (MbnErrors)(uint)err);
+            MbmFramework.Debug.Log(Debug.Severity.TRACE, "Complete, Error: {0}", (MbnErrors)(uint)err);
             return err;
         }
 
@@ -264,12 +264,12 @@ namespace Calvalin.Mbm.MbnComApi
         /// <returns>error code</returns>
         internal int Change(MBN_PIN_TYPE type, String oldPin, String newPin)
         {
-            Debug.Debug.Log(Debug.Severity.TRACE, "Send, type: {0}", type);
+            MbmFramework.Debug.Log(Debug.Severity.TRACE, "Send, type: {0}", type);
 
             UpdatePinInterface(type);
             if (!m_pin.HasInterface)
             {
-                Debug.Debug.Log(Debug.Severity.TRACE, "Complete, Error: {0}", MbnErrors.NO_INTERFACE);
+                MbmFramework.Debug.Log(Debug.Severity.TRACE, "Complete, Error: {0}", MbnErrors.NO_INTERFACE);
                 return Int32.MaxValue;
             }
 
@@ -277,7 +277,7 @@ namespace Calvalin.Mbm.MbnComApi
             m_lastPinInfo = m_pin.LastPinInfo;
             LastError = err;
 
-            Debug.Debug.Log(Debug.Severity.TRACE, "Complete, Error: {0}", (MbnErrors)(uint)err);
+            MbmFramework.Debug.Log(Debug.Severity.TRACE, "Complete, Error: {0}", (MbnErrors)(uint)err);
             return err;
         }
 
@@ -290,12 +290,12 @@ namespace Calvalin.Mbm.MbnComApi
         /// <returns>error code</returns>
         internal int Unblock(MBN_PIN_TYPE type, String puk, String newPin)
         {
-            Debug.Debug.Log(Debug.Severity.TRACE, "Send, type: {0}", type);
+            MbmFramework.Debug.Log(Debug.Severity.TRACE, "Send, type: {0}", type);
 
             UpdatePinInterface(type);
             if (!m_pin.HasInterface)
             {
-                Debug.Debug.Log(Debug.Severity.TRACE, "Complete, Error: {0}", MbnErrors.NO_INTERFACE);
+                MbmFramework.Debug.Log(Debug.Severity.TRACE, "Complete, Error: {0}", MbnErrors.NO_INTERFACE);
                 return Int32.MaxValue;
             }
 
@@ -303,7 +303,7 @@ namespace Calvalin.Mbm.MbnComApi
             m_lastPinInfo = m_pin.LastPinInfo;
             LastError = err;
 
-            Debug.Debug.Log(Debug.Severity.TRACE, "Complete, Error: {0}", (MbnErrors)(uint)err);
+            MbmFramework.Debug.Log(Debug.Severity.TRACE, "Complete, Error: {0}", (MbnErrors)(uint)err);
             return err;
         }
 
@@ -314,14 +314,14 @@ namespace Calvalin.Mbm.MbnComApi
         /// <returns>MBN_PIN_MODE</returns>
         internal MBN_PIN_MODE GetPinMode(MBN_PIN_TYPE type, ref int err)
         {
-            Debug.Debug.Log(Debug.Severity.TRACE, "Send, type: {0}", type);
+            MbmFramework.Debug.Log(Debug.Severity.TRACE, "Send, type: {0}", type);
 
             // When no interface exists, ENABLED is returned together with err set to
             // Int32.MaxValue, so callers must check err before trusting the mode.
             UpdatePinInterface(type);
             if (!m_pin.HasInterface)
             {
-                Debug.Debug.Log(Debug.Severity.TRACE, "Complete, res: {0}, Error: {1}", MBN_PIN_MODE.MBN_PIN_MODE_ENABLED, MbnErrors.NO_INTERFACE);
+                MbmFramework.Debug.Log(Debug.Severity.TRACE, "Complete, res: {0}, Error: {1}", MBN_PIN_MODE.MBN_PIN_MODE_ENABLED, MbnErrors.NO_INTERFACE);
                 err = Int32.MaxValue;
                 return MBN_PIN_MODE.MBN_PIN_MODE_ENABLED;
             }
@@ -329,7 +329,7 @@ namespace Calvalin.Mbm.MbnComApi
             // err is passed by ref and set by m_pin; LastError is left untouched here.
             MBN_PIN_MODE res = m_pin.GetPinMode(ref err);
 
-            Debug.Debug.Log(Debug.Severity.TRACE, "Complete, res: {0}, Error: {1}", res, (MbnErrors)(uint)err);
+            MbmFramework.Debug.Log(Debug.Severity.TRACE, "Complete, res: {0}, Error: {1}", res, (MbnErrors)(uint)err);
             return res;
         }
 
@@ -376,7 +376,7 @@ namespace Calvalin.Mbm.MbnComApi
 
         private void LoggInterface(String Function, String text)
         {
-            Debug.Debug.Log(Debug.Severity.TRACE, "{0}, AttemptsRemaining: {1},LastError: {2},PinState: {3},PinType: {4}",
+            MbmFramework.Debug.Log(Debug.Severity.TRACE, "{0}, AttemptsRemaining: {1},LastError: {2},PinState: {3},PinType: {4}",
                 text, AttemptsRemaining, (MbnErrors)(uint)LastError, PinState, PinType);
         }
 
@@ -389,7 +389,7 @@ namespace Calvalin.Mbm.MbnComApi
         {
             m_connectionPoint.Unadvise(m_sinkNbr);
             m_pin.Dispose();
-            Debug.Debug.Log(Debug.Severity.TRACE, "MbnPinManager Dispose");
+            MbmFramework.Debug.Log(Debug.Severity.TRACE, "MbnPinManager Dispose");
         }
 
         #endregion
@@ -411,7 +411,7 @@ namespace Calvalin.Mbm.MbnComApi
             LastError = status;
 
             LoggInterface("MbnPinManager.OnGetPinStateComplete","OnGetPinStateComplete");
-            Debug.Debug.Log(Debug.Severity.TRACE, "OnGetPinStateComplete: ReqID: {0}, status: {1}",
+            MbmFramework.Debug.Log(Debug.Severity.TRACE, "OnGetPinStateComplete: ReqID: {0}, status: {1}",
                 requestID, (MbnErrors)(uint)status);
 
             // Set is called only for the ID of the outstanding request. The event is an
@@ -430,7 +430,7 @@ namespace Calvalin.Mbm.MbnComApi
         /// <param name="pinManager"></param>
         public void OnPinListAvailable(IMbnPinManager pinManager)
         {
-            Debug.Debug.Log(Debug.Severity.TRACE, "OnPinListAvailable Recived");
+            MbmFramework.Debug.Log(Debug.Severity.TRACE, "OnPinListAvailable Recived");
 
             // A new pin list means the per-type pin objects must be fetched again; UpdateInterface
             // does this through UpdatePinObjects.

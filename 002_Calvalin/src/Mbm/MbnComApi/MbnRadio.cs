@@ -113,7 +113,7 @@ namespace Calvalin.Mbm.MbnComApi
 
 
             m_waitForSetRadio = new AutoResetEvent(false);
-            Debug.Debug.Log(Debug.Severity.TRACE, "MbnRadio Created");
+            MbmFramework.Debug.Log(Debug.Severity.TRACE, "MbnRadio Created");
         }
 
         /// <summary>
@@ -145,16 +145,16 @@ namespace Calvalin.Mbm.MbnComApi
         {
             try
             {
-                Debug.Debug.Log(Debug.Severity.TRACE, "Send, State: {0}", state);
+                MbmFramework.Debug.Log(Debug.Severity.TRACE, "Send, State: {0}", state);
                 // A null m_radio raises NullReferenceException here, which is not caught by the
                 // COMException handler.
                 m_radio.SetSoftwareRadioState(state, out m_setRadioStateRequestID);
-                Debug.Debug.Log(Debug.Severity.TRACE, "Sent, ReqID: {0}", m_setRadioStateRequestID);
+                MbmFramework.Debug.Log(Debug.Severity.TRACE, "Sent, ReqID: {0}", m_setRadioStateRequestID);
             }
             catch (System.Runtime.InteropServices.COMException e)
             {
-                Debug.Debug.Log(Debug.Severity.TRACE, "COMException: " + e.Message);
-                Debug.Debug.Log(Debug.Severity.TRACE, "Complete, Error: {0}", e.ErrorCode);
+                MbmFramework.Debug.Log(Debug.Severity.TRACE, "COMException: " + e.Message);
+                MbmFramework.Debug.Log(Debug.Severity.TRACE, "Complete, Error: {0}", e.ErrorCode);
                 return e.ErrorCode;
             }
 
@@ -163,13 +163,13 @@ namespace Calvalin.Mbm.MbnComApi
             bool timedOut = m_waitForSetRadio.WaitOne(1000 * 2);
             if (!timedOut)
             {
-                Debug.Debug.Log(Debug.Severity.WARNING, "SetSoftwareRadioState, Timeout waiting for response");
-                Debug.Debug.Log(Debug.Severity.TRACE, "Complete, Error: {0}", MbnErrors.TIMEOUT_INTERFACE);
+                MbmFramework.Debug.Log(Debug.Severity.WARNING, "SetSoftwareRadioState, Timeout waiting for response");
+                MbmFramework.Debug.Log(Debug.Severity.TRACE, "Complete, Error: {0}", MbnErrors.TIMEOUT_INTERFACE);
                 return Int32.MaxValue - 1;
             }
 
 
-            Debug.Debug.Log(Debug.Severity.TRACE, "Complete, Error: {0}", (MbnErrors)(uint)m_setRadioStateError);
+            MbmFramework.Debug.Log(Debug.Severity.TRACE, "Complete, Error: {0}", (MbnErrors)(uint)m_setRadioStateError);
             return m_setRadioStateError;
         }
 
@@ -181,7 +181,7 @@ namespace Calvalin.Mbm.MbnComApi
         public void Dispose()
         {
             m_connectionPoint.Unadvise(m_sinkNbr);
-            Debug.Debug.Log(Debug.Severity.TRACE, "MbnRadio Disposed");
+            MbmFramework.Debug.Log(Debug.Severity.TRACE, "MbnRadio Disposed");
 
         }
 
@@ -212,7 +212,7 @@ namespace Calvalin.Mbm.MbnComApi
             UpdateInterface(newInterface);
 
             LoggInterface("OnSetSoftwareRadioStateComplete");
-            Debug.Debug.Log(Debug.Severity.TRACE, "OnSetSoftwareRadioStateComplete: ReqID: {0}, status: {1}",
+            MbmFramework.Debug.Log(Debug.Severity.TRACE, "OnSetSoftwareRadioStateComplete: ReqID: {0}, status: {1}",
                 requestID, (MbnErrors)(uint)status);
 
             // Only a completion whose ID matches stores the status and releases the waiter; every
@@ -232,7 +232,7 @@ namespace Calvalin.Mbm.MbnComApi
         {
             // Reading the two state properties here overwrites LastError, so the logged LastError
             // is the one left by HardwareRadioState, not by the caller.
-            Debug.Debug.Log(Debug.Severity.TRACE, "{0}, HardwareRadioState: {1},LastError: {2}, SoftwareRadioState: {3}, ",
+            MbmFramework.Debug.Log(Debug.Severity.TRACE, "{0}, HardwareRadioState: {1},LastError: {2}, SoftwareRadioState: {3}, ",
                                        text, HardwareRadioState, (MbnErrors)(uint)LastError, SoftwareRadioState);
         }
     }

@@ -298,7 +298,7 @@ namespace Calvalin.Mbm.MbnComApi
             m_waitForSetRegisterMode = new AutoResetEvent(false);
 
             m_setRegisterModeRequestID = 0;
-            Debug.Debug.Log(Debug.Severity.TRACE, "MbnRegistration created");
+            MbmFramework.Debug.Log(Debug.Severity.TRACE, "MbnRegistration created");
         }
 
         /// <summary>
@@ -336,28 +336,28 @@ namespace Calvalin.Mbm.MbnComApi
 
                 TimeSpan elapsedTime = DateTime.Now - lastRegisterModeUpdateTime;
                 var elapsedSeconds = (int)elapsedTime.TotalSeconds;
-                Debug.Debug.Log(Debug.Severity.TRACE, "elapsedSeconds: {0}", elapsedSeconds);
+                MbmFramework.Debug.Log(Debug.Severity.TRACE, "elapsedSeconds: {0}", elapsedSeconds);
                 if( elapsedSeconds < 5)
                 {
                     // Sleeps for the rest of the 5 second window. Example: 1.2 s elapsed gives a
                     // delay of 5000 - 1200 = 3800 ms. Because elapsedSeconds is truncated, any gap
                     // under 5 s counts as "< 5".
                     int delay = (int)Math.Abs((5*1000)-elapsedTime.TotalMilliseconds);
-                    Debug.Debug.Log(Debug.Severity.TRACE, "elapsedSeconds: {0}, delay: {1}", elapsedSeconds, delay);
+                    MbmFramework.Debug.Log(Debug.Severity.TRACE, "elapsedSeconds: {0}, delay: {1}", elapsedSeconds, delay);
                     Thread.Sleep(delay); // Wait some time since a previous set register mode might not be completed
                 }
 
                 // Clears the request ID before sending, so a late completion from an older request
                 // cannot match it unless it has ID 0.
                 m_setRegisterModeRequestID = 0;
-                Debug.Debug.Log(Debug.Severity.TRACE, "Send, mode: {0}, provider: {1}, dataclass: {2}", mode, providerID, dataClass);
+                MbmFramework.Debug.Log(Debug.Severity.TRACE, "Send, mode: {0}, provider: {1}, dataclass: {2}", mode, providerID, dataClass);
                 m_registration.SetRegisterMode(mode, providerID, dataClass, out m_setRegisterModeRequestID);
-                Debug.Debug.Log(Debug.Severity.TRACE, "Sent, reqID: {0}", m_setRegisterModeRequestID);
+                MbmFramework.Debug.Log(Debug.Severity.TRACE, "Sent, reqID: {0}", m_setRegisterModeRequestID);
             }
             catch (System.Runtime.InteropServices.COMException e)
             {
-                Debug.Debug.Log(Debug.Severity.TRACE, "SetRegisterMode Failed, Message: {0}",e.Message);
-                Debug.Debug.Log(Debug.Severity.TRACE, "Complete, Error: {0}", (MbnErrors)(uint)e.ErrorCode);
+                MbmFramework.Debug.Log(Debug.Severity.TRACE, "SetRegisterMode Failed, Message: {0}",e.Message);
+                MbmFramework.Debug.Log(Debug.Severity.TRACE, "Complete, Error: {0}", (MbnErrors)(uint)e.ErrorCode);
                 return e.ErrorCode;
             }
 
@@ -372,8 +372,8 @@ namespace Calvalin.Mbm.MbnComApi
             lastRegisterModeUpdateTime = DateTime.Now;
             if (!timedOut)
             {
-                Debug.Debug.Log(Debug.Severity.TRACE, "SetRegisterMode TimeOut");
-                Debug.Debug.Log(Debug.Severity.TRACE, "Complete, Error: {0}", MbnErrors.TIMEOUT_INTERFACE);
+                MbmFramework.Debug.Log(Debug.Severity.TRACE, "SetRegisterMode TimeOut");
+                MbmFramework.Debug.Log(Debug.Severity.TRACE, "Complete, Error: {0}", MbnErrors.TIMEOUT_INTERFACE);
                 return Int32.MaxValue - 1;
             }
 
@@ -381,14 +381,14 @@ namespace Calvalin.Mbm.MbnComApi
             // deregistered result replaces even a successful status with PROVIDER_NOT_VISIBLE.
             if (RegisterState == MBN_REGISTER_STATE.MBN_REGISTER_STATE_DEREGISTERED)
             {
-                Debug.Debug.Log(Debug.Severity.ERROR, "SetRegisterMode The command claims it was succesful but we are in a deregistred state");
-                Debug.Debug.Log(Debug.Severity.TRACE, "Complete, Error: {0}", MbnErrors.E_MBN_PROVIDER_NOT_VISIBLE);
+                MbmFramework.Debug.Log(Debug.Severity.ERROR, "SetRegisterMode The command claims it was succesful but we are in a deregistred state");
+                MbmFramework.Debug.Log(Debug.Severity.TRACE, "Complete, Error: {0}", MbnErrors.E_MBN_PROVIDER_NOT_VISIBLE);
                 // The error enum holds HRESULT values as uint; unchecked is needed so a value with
                 // the top bit set becomes a negative int instead of failing to compile.
                 return unchecked((int)MbnErrors.E_MBN_PROVIDER_NOT_VISIBLE);
             }
 
-            Debug.Debug.Log(Debug.Severity.TRACE, "Complete, Error: {0}", (MbnErrors)(uint)m_setRegisterModeErrorCode);
+            MbmFramework.Debug.Log(Debug.Severity.TRACE, "Complete, Error: {0}", (MbnErrors)(uint)m_setRegisterModeErrorCode);
             return m_setRegisterModeErrorCode;
         }
 
@@ -400,7 +400,7 @@ namespace Calvalin.Mbm.MbnComApi
         public void Dispose()
         {
             m_connectionPoint.Unadvise(m_sinkNbr);
-            Debug.Debug.Log(Debug.Severity.TRACE, "MbnRegistration Disposed");
+            MbmFramework.Debug.Log(Debug.Severity.TRACE, "MbnRegistration Disposed");
         }
 
         #endregion
@@ -449,7 +449,7 @@ namespace Calvalin.Mbm.MbnComApi
             UpdateInterface(newInterface);
 
             LoggInterface("OnSetRegisterModeComplete");
-            Debug.Debug.Log(Debug.Severity.TRACE, "SetRegisterModeComplete, reqID = " + requestID+" status: "+(MbnErrors)(uint)status);
+            MbmFramework.Debug.Log(Debug.Severity.TRACE, "SetRegisterModeComplete, reqID = " + requestID+" status: "+(MbnErrors)(uint)status);
 
             // The event is raised before the waiter is released, so handlers run before
             // SetRegisterMode reads the stored status.
@@ -472,7 +472,7 @@ namespace Calvalin.Mbm.MbnComApi
             // Every property getter called here updates LastError, and LastError is read after
             // AvailableDataClasses and CurrentDataClass, so it shows their result rather than the
             // caller's.
-            Debug.Debug.Log(Debug.Severity.TRACE,
+            MbmFramework.Debug.Log(Debug.Severity.TRACE,
                   "{0}, AvailableDataClasses: {1},CurrentDataClass: {2}, LastError: {3}, PacketAttachNetworkError: {4}, ProviderID: {5},ProviderName: {6}, RegisterMode: {7}, RegisterState: {8}, RegistrationNetworkError: {9}, RoamingText: {10}, ",
                   text, AvailableDataClasses, CurrentDataClass, (MbnErrors)(uint)LastError, (MbnErrors)PacketAttachNetworkError, ProviderID, ProviderName, RegisterMode, RegisterState, (MbnErrors)RegistrationNetworkError, RoamingText);
         }

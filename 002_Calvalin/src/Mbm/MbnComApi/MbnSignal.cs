@@ -118,7 +118,7 @@ namespace Calvalin.Mbm.MbnComApi {
 		/// which call's error is left behind.
 		/// </summary>
 		private void LoggInterface(string Function, string text) {
-			MbmFramework.Debug.Log(Severity.Info, Function, "{0}, LastError: {1},SignalError: {2}, SignalStrength: {3} ",
+			MbmFramework.Debug.Log(Severity.Info, Function + ": {0}, LastError: {1},SignalError: {2}, SignalStrength: {3} ",
 				text,
 				(MbnErrors)(uint)LastError,
 				(MbnErrors)SignalError,

@@ -73,7 +73,7 @@ namespace Calvalin.Mbm.Messaging
                     {
                         if (seenPdus.Contains(pdu.Pdu))
                         {
-                            Debug.Log(Debug.Severity.DEBUG, "Detected duplicate pdu, ignoreing pdu at index {0}", pdu.Index);
+                            MbmFramework.Debug.Log(Debug.Severity.DEBUG, "Detected duplicate pdu, ignoreing pdu at index {0}", pdu.Index);
                             continue;
                         }
 
@@ -90,14 +90,14 @@ namespace Calvalin.Mbm.Messaging
             {
                 lock (this.m_indicesLock)
                 {
-                    Debug.Log(Debug.Severity.DEBUG, "Read timer elapsed");
+                    MbmFramework.Debug.Log(Debug.Severity.DEBUG, "Read timer elapsed");
                     // Reads each index that a status change reported, one by one.
                     foreach (uint index in this.m_indices)
                     {
                         var filter = new MBN_SMS_FILTER { flag = MBN_SMS_FLAG.MBN_SMS_FLAG_INDEX, messageIndex = index };
-                        Debug.Log(Debug.Severity.DEBUG, "Requesting read for {0}", filter.messageIndex);
+                        MbmFramework.Debug.Log(Debug.Severity.DEBUG, "Requesting read for {0}", filter.messageIndex);
                         var err = this.m_sms.ReadAsync(filter, callback);
-                        if (err != 0) Debug.Log(Debug.Severity.ERROR, "Request for message returned {0}", err);
+                        if (err != 0) MbmFramework.Debug.Log(Debug.Severity.ERROR, "Request for message returned {0}", err);
                     }
 
                     // Keeps a reference to this batch of indices. The field is replaced further
@@ -110,25 +110,25 @@ namespace Calvalin.Mbm.Messaging
                         // status change gave no usable index, for example when the flag came in as
                         // 0.
                         var filter = new MBN_SMS_FILTER { flag = MBN_SMS_FLAG.MBN_SMS_FLAG_NEW };
-                        Debug.Log(Debug.Severity.DEBUG, "Requesting all new messages");
+                        MbmFramework.Debug.Log(Debug.Severity.DEBUG, "Requesting all new messages");
                         var err = this.m_sms.ReadAsync(filter, delegate(IEnumerable<MbnSmsPdu> messages)
                         {
                             foreach (var message in messages)
                             {
                                 if (indices.Contains(message.Index))
                                 {
-                                    Debug.Log(Debug.Severity.DEBUG, "Message with index {0} already requested, ignoring", message.Index);
+                                    MbmFramework.Debug.Log(Debug.Severity.DEBUG, "Message with index {0} already requested, ignoring", message.Index);
                                     continue;
                                 }
 
-                                Debug.Log(Debug.Severity.DEBUG, "Message with index {0} not requested", message.Index);
+                                MbmFramework.Debug.Log(Debug.Severity.DEBUG, "Message with index {0} not requested", message.Index);
                             }
 
                             // Only messages not already requested by index are passed on, so each
                             // message is read through one path only.
                             callback(messages.Where(message => !indices.Contains(message.Index)));
                         });
-                        if (err != 0) Debug.Log(Debug.Severity.ERROR, "Request for new messages returned {0}", err);
+                        if (err != 0) MbmFramework.Debug.Log(Debug.Severity.ERROR, "Request for new messages returned {0}", err);
                     }
 
                     // Replaced rather than cleared, because the callback above still holds the old
@@ -141,7 +141,7 @@ namespace Calvalin.Mbm.Messaging
             // false.
             MessageAssembler.OnTextMessage += delegate(TextMessage message)
             {
-                Debug.Log(Debug.Severity.DEBUG, "Core event for a new text message ({0})", message.SimIndex);
+                MbmFramework.Debug.Log(Debug.Severity.DEBUG, "Core event for a new text message ({0})", message.SimIndex);
                 var fullMessage = new Calvalin.MBM.SMSContent
                 {
                     isOnSIM = false,
@@ -161,12 +161,12 @@ namespace Calvalin.Mbm.Messaging
         {
             if (!this.SMSActive)
             {
-                Debug.Log(Debug.Severity.ERROR, "SMS functionality not activated");
+                MbmFramework.Debug.Log(Debug.Severity.ERROR, "SMS functionality not activated");
                 err = (int)Calvalin.MBM.ErrorCode.SMS_NOT_ACTIVE;
                 return new MBM.SMSContent();
             }
 
-            Debug.Log(Debug.Severity.DEBUG, "Index: " + index);
+            MbmFramework.Debug.Log(Debug.Severity.DEBUG, "Index: " + index);
             var filter = new MBN_SMS_FILTER
             {
                 flag = MBN_SMS_FLAG.MBN_SMS_FLAG_INDEX,
@@ -190,12 +190,12 @@ namespace Calvalin.Mbm.Messaging
         {
             if (!this.SMSActive)
             {
-                Debug.Log(Debug.Severity.ERROR, "SMS functionality not activated");
+                MbmFramework.Debug.Log(Debug.Severity.ERROR, "SMS functionality not activated");
                 err = (int)Calvalin.MBM.ErrorCode.SMS_NOT_ACTIVE;
                 return new List<MBM.SMSContent>();
             }
 
-            Debug.Log(Debug.Severity.DEBUG, "GetSMSList");
+            MbmFramework.Debug.Log(Debug.Severity.DEBUG, "GetSMSList");
             var filter = new MBN_SMS_FILTER { flag = MBN_SMS_FLAG.MBN_SMS_FLAG_ALL };
 
             return this.GetSMSWithFilter(filter, ref err);
@@ -224,7 +224,7 @@ namespace Calvalin.Mbm.Messaging
             {
                 smsc.Add(new MBM.SMSContent
                 {
-                    smsStatus = message.Type == PduMessage.MessageType.Inbox ? MBM.SMSStatus.READ : MBM.SMSStatus.UNREAD,
+                    smsStatus = message.Type == MessageType.ReceivedRead ? MBM.SMSStatus.READ : MBM.SMSStatus.UNREAD,
                     isOnSIM = true,
                     index = message.SimIndex,
                     text = message.Text,
@@ -241,7 +241,7 @@ namespace Calvalin.Mbm.Messaging
         {
             if (!this.SMSActive)
             {
-                Debug.Log(Debug.Severity.ERROR, "SMS functionality not activated");
+                MbmFramework.Debug.Log(Debug.Severity.ERROR, "SMS functionality not activated");
                 err = (int)Calvalin.MBM.ErrorCode.SMS_NOT_ACTIVE;
                 return 0;
             }
@@ -255,7 +255,7 @@ namespace Calvalin.Mbm.Messaging
             // Splits the text into one or more PDUs; every PDU has to be sent before SMSSentEvent
             // fires.
             msg.CreatePdus();
-            Debug.Log(Debug.Severity.DEBUG, "Message length: {0}, service center: {1} ", msg.Text.Length, msg.ServiceCenter);
+            MbmFramework.Debug.Log(Debug.Severity.DEBUG, "Message length: {0}, service center: {1} ", msg.Text.Length, msg.ServiceCenter);
 
             // count is the number of PDUs still waiting for a successful send callback.
             int reference, count = msg.PduList.Count;
@@ -280,11 +280,11 @@ namespace Calvalin.Mbm.Messaging
                 // Calculate length of SMSC data
                 var length = int.Parse(pdu.Pdu.Substring(0, 2), NumberStyles.HexNumber);
                 err = this.m_sms.SendPduAsync(pdu.Pdu, (byte)((pdu.Pdu.Length - 2 - length) / 2), handler);
-                Debug.Log(Debug.Severity.DEBUG, "PDU sent: {0}", pdu.Pdu);
+                MbmFramework.Debug.Log(Debug.Severity.DEBUG, "PDU sent: {0}", pdu.Pdu);
                 if (err != 0)
                 {
                     err = ConvertError.FromMbnToMbm(err);
-                    Debug.Log(Debug.Severity.DEBUG, "Error code: {0}, when sending sms.", err);
+                    MbmFramework.Debug.Log(Debug.Severity.DEBUG, "Error code: {0}, when sending sms.", err);
 
                     // Stops at the first PDU the call rejects. PDUs already handed over are not
                     // recalled, and reference is still returned.
@@ -300,18 +300,18 @@ namespace Calvalin.Mbm.Messaging
         {
             if (!this.SMSActive)
             {
-                Debug.Log(Debug.Severity.ERROR, "SMS functionality not activated");
+                MbmFramework.Debug.Log(Debug.Severity.ERROR, "SMS functionality not activated");
                 err = (int)Calvalin.MBM.ErrorCode.SMS_NOT_ACTIVE;
                 return 0;
             }
             
-            Debug.Log(Debug.Severity.DEBUG, "Index: " + index);
+            MbmFramework.Debug.Log(Debug.Severity.DEBUG, "Index: " + index);
             var filter = new MBN_SMS_FILTER { flag = MBN_SMS_FLAG.MBN_SMS_FLAG_INDEX };
             // Deletes every SIM slot recorded for the message's first index, which removes all
             // parts of a multi-part message. Only the error from the last delete call is returned.
             foreach (int i in MessageAssembler.MessageParts(index))
             {
-                Debug.Log(Debug.Severity.DEBUG, "Win7. Deletes pdu with SimId: {0}", i);
+                MbmFramework.Debug.Log(Debug.Severity.DEBUG, "Win7. Deletes pdu with SimId: {0}", i);
                 filter.messageIndex = (uint)i;
                 err = this.m_sms.Delete(filter);
             }
@@ -326,12 +326,12 @@ namespace Calvalin.Mbm.Messaging
             if(mode == MBM.SMSMode.MSG || mode == MBM.SMSMode.PDU)
             {
                 m_smsMode = mode;
-                Debug.Log(Debug.Severity.DEBUG, "Mode: " + mode);
+                MbmFramework.Debug.Log(Debug.Severity.DEBUG, "Mode: " + mode);
 
                 return 0;
             }
 
-            Debug.Log(Debug.Severity.ERROR, "Requested mode is not supported: " + mode);
+            MbmFramework.Debug.Log(Debug.Severity.ERROR, "Requested mode is not supported: " + mode);
             return (int)Calvalin.MBM.ErrorCode.INVALID_SMS_FORMAT;
         }
 
@@ -339,13 +339,13 @@ namespace Calvalin.Mbm.Messaging
         {
             if(!this.SMSActive)
             {
-                Debug.Log(Debug.Severity.ERROR, "SMS functionality not activated");
+                MbmFramework.Debug.Log(Debug.Severity.ERROR, "SMS functionality not activated");
                 err = (int)Calvalin.MBM.ErrorCode.SMS_NOT_ACTIVE;
                 return new MBM.SMSStorageStatus();
             }
 
             //Function does NOT exist in MS SMS Api.
-            Debug.Log(Debug.Severity.WARNING, "Function not implemented");
+            MbmFramework.Debug.Log(Debug.Severity.WARNING, "Function not implemented");
             err = (int)Calvalin.MBM.ErrorCode.INVALID_SMS_FORMAT;
             return new MBM.SMSStorageStatus();
         }
@@ -370,7 +370,7 @@ namespace Calvalin.Mbm.Messaging
             // Overwrites the stored number with the modem's address, so a number saved through
             // SetSMSConfig is not what this call returns.
             smsConfig.serviceCenter = m_sms.ServiceCenterAddress;
-            Debug.Log(Debug.Severity.DEBUG, "Function partly implemented");
+            MbmFramework.Debug.Log(Debug.Severity.DEBUG, "Function partly implemented");
             err = 0;
 
             return smsConfig;
@@ -380,7 +380,7 @@ namespace Calvalin.Mbm.Messaging
         {
             if(!this.SMSActive)
             {
-                Debug.Log(Debug.Severity.ERROR, "SMS functionality not activated");
+                MbmFramework.Debug.Log(Debug.Severity.ERROR, "SMS functionality not activated");
                 return (int)Calvalin.MBM.ErrorCode.SMS_NOT_ACTIVE;
             }
 
@@ -399,7 +399,7 @@ namespace Calvalin.Mbm.Messaging
         {
             if(!this.SMSActive)
             {
-                Debug.Log(Debug.Severity.ERROR, "SMS functionality not activated");
+                MbmFramework.Debug.Log(Debug.Severity.ERROR, "SMS functionality not activated");
                 err = (int)Calvalin.MBM.ErrorCode.SMS_NOT_ACTIVE;
 
                 return new Calvalin.MBM.SMSConfig { serviceCenter = "" };
@@ -431,7 +431,7 @@ namespace Calvalin.Mbm.Messaging
         {
             if (!this.SMSActive)
             {
-                Debug.Log(Debug.Severity.ERROR, "SMS functionality not activated");
+                MbmFramework.Debug.Log(Debug.Severity.ERROR, "SMS functionality not activated");
                 return;
             }
 
@@ -462,7 +462,7 @@ namespace Calvalin.Mbm.Messaging
                     // still runs.
                     if (info.flag == 0)
                     {
-                        Debug.Log(Debug.Severity.ERROR, "Received incorrect status from the module, checking for new messages anyway");
+                        MbmFramework.Debug.Log(Debug.Severity.ERROR, "Received incorrect status from the module, checking for new messages anyway");
                         this.m_readTimer.Change(3000, Timeout.Infinite);
                         return;
                     }
@@ -479,14 +479,14 @@ namespace Calvalin.Mbm.Messaging
                     if ((info.flag & (uint)MBN_SMS_STATUS_FLAG.MBN_SMS_FLAG_NEW_MESSAGE) != 0)
                     {
                         // We received a new message, remember its index for the read timer
-                        Debug.Log(Debug.Severity.DEBUG, "New message received, starting the read timer");
+                        MbmFramework.Debug.Log(Debug.Severity.DEBUG, "New message received, starting the read timer");
 
                         lock (this.m_indicesLock)
                         {
                             // Reads the same status info again; messageIndex names the slot of the
                             // new message.
                             var indice = (MBN_SMS_STATUS_INFO)param[0];
-                            Debug.Log(Debug.Severity.DEBUG, "Status change for {0}", indice.messageIndex);
+                            MbmFramework.Debug.Log(Debug.Severity.DEBUG, "Status change for {0}", indice.messageIndex);
                             this.m_indices.Add(indice.messageIndex);
                         }
                     }
@@ -497,7 +497,7 @@ namespace Calvalin.Mbm.Messaging
                     break;
 
                 default:
-                    Debug.Log(Debug.Severity.WARNING, "Unexpected event: {0}", e);
+                    MbmFramework.Debug.Log(Debug.Severity.WARNING, "Unexpected event: {0}", e);
                     break;
             }
         }
@@ -516,11 +516,11 @@ namespace Calvalin.Mbm.Messaging
         {
             if (!this.SMSActive)
             {
-                Debug.Log(Debug.Severity.ERROR, "SMS functionality not activated");
+                MbmFramework.Debug.Log(Debug.Severity.ERROR, "SMS functionality not activated");
                 err = (int)Calvalin.MBM.ErrorCode.SMS_NOT_ACTIVE;
                 return new MBM.SMSPdu();
             }
-            Debug.Log(Debug.Severity.WARNING, "Function not implemented");
+            MbmFramework.Debug.Log(Debug.Severity.WARNING, "Function not implemented");
 
             throw new NotImplementedException();
         }
@@ -529,12 +529,12 @@ namespace Calvalin.Mbm.Messaging
         {
             if (!this.SMSActive)
             {
-                Debug.Log(Debug.Severity.ERROR, "SMS functionality not activated");
+                MbmFramework.Debug.Log(Debug.Severity.ERROR, "SMS functionality not activated");
                 err = (int)Calvalin.MBM.ErrorCode.SMS_NOT_ACTIVE;
                 return new List<MBM.SMSPdu>();
             }
 
-            Debug.Log(Debug.Severity.WARNING, "Function not implemented");
+            MbmFramework.Debug.Log(Debug.Severity.WARNING, "Function not implemented");
             throw new NotImplementedException();
         }
 
@@ -567,11 +567,11 @@ namespace Calvalin.Mbm.Messaging
         {
             if (!this.SMSActive)
             {
-                Debug.Log(Debug.Severity.ERROR, "SMS functionality not activated");
+                MbmFramework.Debug.Log(Debug.Severity.ERROR, "SMS functionality not activated");
                 err = (int)Calvalin.MBM.ErrorCode.SMS_NOT_ACTIVE;
                 return 0;
             }
-            Debug.Log(Debug.Severity.WARNING, "Function not implemented");
+            MbmFramework.Debug.Log(Debug.Severity.WARNING, "Function not implemented");
             throw new NotImplementedException();
         }
 

@@ -54,11 +54,11 @@ namespace Calvalin.Mbm.Messaging
             // OnTextMessage.
             if (pduMessage.DataCodingSchema == PduMessage.DataCodingSchemaType.MessageWaitingDiscard)
             {
-                Debug.Log(Debug.Severity.DEBUG, "DataCodingSchema = MessageWaitingDiscard, Don't include the message");
+                MbmFramework.Debug.Log(Debug.Severity.DEBUG, "DataCodingSchema = MessageWaitingDiscard, Don't include the message");
                 return;
             }
 
-            Debug.Log(Debug.Severity.DEBUG, "Adding pdu {0}", pduMessage.SimIndex);
+            MbmFramework.Debug.Log(Debug.Severity.DEBUG, "Adding pdu {0}", pduMessage.SimIndex);
 
             if (pduMessage.NumberOfPackets > 1)
             {
@@ -91,7 +91,7 @@ namespace Calvalin.Mbm.Messaging
         }
         private void AddConcatenatedMessage(PduMessage pduMessage)
         {
-            Debug.Log(Debug.Severity.DEBUG, "Win7. Read PDU. RefNo: {0}, SeqNo: {1}, SimID: {3}, Text: {2}", pduMessage.ReferenceNumber, pduMessage.SequenceNumber, pduMessage.Text, pduMessage.SimIndex);
+            MbmFramework.Debug.Log(Debug.Severity.DEBUG, "Win7. Read PDU. RefNo: {0}, SeqNo: {1}, SimID: {3}, Text: {2}", pduMessage.ReferenceNumber, pduMessage.SequenceNumber, pduMessage.Text, pduMessage.SimIndex);
             lock (this)
             {
                 foreach (TextMessage message in Pending)
@@ -102,7 +102,7 @@ namespace Calvalin.Mbm.Messaging
                     {
                         if (message.AddPdu(pduMessage))
                         {
-                            Debug.Log(Debug.Severity.DEBUG, "Win7. New seqNo received. RefNo: {0}, SeqNo: {1}, SimID: {3}, Text: {2}", pduMessage.ReferenceNumber, pduMessage.SequenceNumber, pduMessage.Text, pduMessage.SimIndex);
+                            MbmFramework.Debug.Log(Debug.Severity.DEBUG, "Win7. New seqNo received. RefNo: {0}, SeqNo: {1}, SimID: {3}, Text: {2}", pduMessage.ReferenceNumber, pduMessage.SequenceNumber, pduMessage.Text, pduMessage.SimIndex);
 
                             //Update SimId lookup
                             //Add value to already existing key (SimId)
@@ -121,7 +121,7 @@ namespace Calvalin.Mbm.Messaging
                         }
                         else
                         {
-                            Debug.Log(Debug.Severity.DEBUG, "Win7. Failed to add valid PDU. RefNo: {0}, SeqNo: {1}, SimID: {3}, Text: {2}", pduMessage.ReferenceNumber, pduMessage.SequenceNumber, pduMessage.Text, pduMessage.SimIndex);
+                            MbmFramework.Debug.Log(Debug.Severity.DEBUG, "Win7. Failed to add valid PDU. RefNo: {0}, SeqNo: {1}, SimID: {3}, Text: {2}", pduMessage.ReferenceNumber, pduMessage.SequenceNumber, pduMessage.Text, pduMessage.SimIndex);
                         }
 
                         // Returns before CheckValidTime's lock, but the caller still runs
@@ -130,7 +130,7 @@ namespace Calvalin.Mbm.Messaging
                     }
                 }
 
-                Debug.Log(Debug.Severity.DEBUG, "Win7. New Textmessage created. RefNo: {0}, SeqNo: {1}, SimID: {3}, Text: {2}, m_incomingMessages: {4}", pduMessage.ReferenceNumber, pduMessage.SequenceNumber, pduMessage.Text, pduMessage.SimIndex, Pending.Count);
+                MbmFramework.Debug.Log(Debug.Severity.DEBUG, "Win7. New Textmessage created. RefNo: {0}, SeqNo: {1}, SimID: {3}, Text: {2}, m_incomingMessages: {4}", pduMessage.ReferenceNumber, pduMessage.SequenceNumber, pduMessage.Text, pduMessage.SimIndex, Pending.Count);
 
                 //Update SimId lookup
                 //Add new key (SimId)
@@ -148,9 +148,9 @@ namespace Calvalin.Mbm.Messaging
                 }
 
                 //Failed to add PDU to any text message, create a new one and add this PDU
-                var message = new TextMessage(pduMessage);
+                var newMessage = new TextMessage(pduMessage);
 
-                Pending.Add(message);
+                Pending.Add(newMessage);
             }
         }
 
@@ -174,7 +174,7 @@ namespace Calvalin.Mbm.Messaging
         /// </summary>
         private void CheckValidTime()
         {
-            Debug.Log(Debug.Severity.DEBUG, "Checking for old messages that can be removed");
+            MbmFramework.Debug.Log(Debug.Severity.DEBUG, "Checking for old messages that can be removed");
 
             var messagesToRemove = new List<TextMessage>();
 
@@ -184,7 +184,7 @@ namespace Calvalin.Mbm.Messaging
                 var oldMessages = Pending.Where(
                     message =>
                     {
-                        Debug.Log(
+                        MbmFramework.Debug.Log(
                             Debug.Severity.DEBUG,
                             "SimIndex = {0}, Valid time = {1}, Active time = {2}",
                             message.SimIndex,
@@ -199,7 +199,7 @@ namespace Calvalin.Mbm.Messaging
 
                 foreach (var message in oldMessages)
                 {
-                    Debug.Log(Debug.Severity.DEBUG, "Removing old message with index {0}", message.SimIndex);
+                    MbmFramework.Debug.Log(Debug.Severity.DEBUG, "Removing old message with index {0}", message.SimIndex);
                     messagesToRemove.Add(message);
                 }
 
@@ -210,7 +210,7 @@ namespace Calvalin.Mbm.Messaging
             // holding up other adds.
             messagesToRemove.ForEach(message =>
             {
-                Debug.Log(Debug.Severity.DEBUG, "Completing message #{0} despite not having all pdus", message.SimIndex);
+                MbmFramework.Debug.Log(Debug.Severity.DEBUG, "Completing message #{0} despite not having all pdus", message.SimIndex);
                 OnTextMessage(message);
             });
         }

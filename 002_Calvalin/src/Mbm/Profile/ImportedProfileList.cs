@@ -42,7 +42,9 @@ namespace Calvalin.Mbm.Profile
             get 
             {
                 char[] delimiters = new char[] { Path.DirectorySeparatorChar };
-                string assemblyPath = Assembly.GetEntryAssembly().Location;
+                // Hosts without an entry assembly (a test runner, an unmanaged host) get the
+                // folder of this library.
+                string assemblyPath = (Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly()).Location;
                 string[] splitPath = assemblyPath.Split(delimiters);
                 // Replace removes every occurrence of the file name in the path, not only the last
                 // segment; the result keeps its trailing separator, so file names can be appended

@@ -1,4 +1,4 @@
-namespace Calvalin.MBM.Common.Helpers
+namespace Calvalin.Mbm.MbmFramework.Text
 {
     using System;
     using System.Reflection;
@@ -9,7 +9,7 @@ namespace Calvalin.MBM.Common.Helpers
     /// <summary>
     /// A container for longer static functions on strings.
     /// </summary>
-    internal class StringHelper
+    internal class String
     {
         #region Static Members
 
@@ -22,7 +22,7 @@ namespace Calvalin.MBM.Common.Helpers
 
         #endregion //Static Members
 
-        private StringHelper()
+        private String()
         {
         }
 
@@ -110,6 +110,33 @@ namespace Calvalin.MBM.Common.Helpers
             }
 
             return output;
+        }
+
+        /// <summary>
+        /// Transforms the public fields of a structure into a string, as PropertiesToString does
+        /// with properties.
+        /// </summary>
+        /// <param name="obj">The structure to display its fields.</param>
+        /// <returns>The string of the field values</returns>
+        public static string StructMembersToString(object obj)
+        {
+            try
+            {
+                StringBuilder result = new StringBuilder();
+                foreach (FieldInfo field in obj.GetType().GetFields())
+                {
+                    if (result.Length > 0)
+                    {
+                        result.Append(", ");
+                    }
+                    result.Append(field.Name).Append(": ").Append(field.GetValue(obj) ?? "[null]");
+                }
+                return result.ToString();
+            }
+            catch (Exception e)
+            {
+                return "Failed to describe fields as a string. " + e.Message;
+            }
         }
 
         /// <summary>

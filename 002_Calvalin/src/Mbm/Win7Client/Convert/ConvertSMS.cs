@@ -1,8 +1,7 @@
 using System;
-using Calvalin.MBM.Win7Client.Convert.PduParser;
 using MbnApi;
 
-namespace Calvalin.MBM.Win7Client.Convert
+namespace Calvalin.Mbm.Converter
 {
     /// <summary>
     /// Has no members.

@@ -1,7 +1,7 @@
 using System;
 using System.Xml.Linq;
 
-namespace Calvalin.MBM.Win7Client.Profiles {
+namespace Calvalin.Mbm.Profile {
 /// <summary>
 /// Represents MbnProfile class, maintain profile info in xml file
 /// </summary>

@@ -10,7 +10,7 @@ using Microsoft.Win32;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Calvalin.MBM.Win7Client.Profiles
+namespace Calvalin.Mbm.Profile
 {
     /// <summary>
     /// Class to handle DNS settings for a connection.

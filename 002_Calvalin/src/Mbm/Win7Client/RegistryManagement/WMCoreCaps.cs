@@ -1,6 +1,6 @@
 using Microsoft.Win32;
 
-namespace Calvalin.MBM.Win7Client.RegistryManagement
+namespace Calvalin.Mbm.MbmSystem
 {
     /// <summary>
     /// Undefined is zero, so an unset field reads as Undefined rather than as either core variant.
@@ -9,6 +9,8 @@ namespace Calvalin.MBM.Win7Client.RegistryManagement
     {
         Undefined,
         FullCore,
-        MiniCore
+        MiniCore,
+        Disable,
+        Uhip
     }
 }

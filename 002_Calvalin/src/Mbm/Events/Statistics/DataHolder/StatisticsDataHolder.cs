@@ -1,10 +1,11 @@
 using System;
 using System.Linq;
+using Calvalin.MBM;
 using Calvalin.MBM.Debug;
 using Microsoft.Win32;
 
 
-namespace Calvalin.MBM.Events.Statistics.DataHolder
+namespace Calvalin.Mbm.Connection
 {
     internal class StatisticsDataHolder
     {
