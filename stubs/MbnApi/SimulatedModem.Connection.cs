@@ -6,6 +6,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Xml;
 using System.Xml.Linq;
 
@@ -16,6 +17,8 @@ namespace MbnApi
         private static readonly XNamespace ProfileNs = "http://www.microsoft.com/networking/WWAN/profile/v1";
         // 3GPP session-management cause "missing or unknown APN"
         private const uint CauseUnknownApn = 27;
+        /// <summary>How long activating or deactivating the context takes on the network.</summary>
+        private const int ContextSetupMilliseconds = 100;
 
         #region Connection
 
@@ -50,6 +53,7 @@ namespace MbnApi
                 }
 
                 Notify(Apply(() => m_activationState = MBN_ACTIVATION_STATE.MBN_ACTIVATION_STATE_ACTIVATING));
+                Thread.Sleep(ContextSetupMilliseconds);
 
                 XElement context = xml.Element(ProfileNs + "Context");
                 XElement accessElement = context == null ? null : context.Element(ProfileNs + "AccessString");
@@ -91,6 +95,7 @@ namespace MbnApi
                     return;
                 }
                 Notify(Apply(() => m_activationState = MBN_ACTIVATION_STATE.MBN_ACTIVATION_STATE_DEACTIVATING));
+                Thread.Sleep(ContextSetupMilliseconds);
                 List<Action> n = Apply(() =>
                 {
                     m_activationState = MBN_ACTIVATION_STATE.MBN_ACTIVATION_STATE_DEACTIVATED;

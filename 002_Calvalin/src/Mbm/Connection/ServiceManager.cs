@@ -237,6 +237,11 @@ namespace Calvalin.Mbm.Connection
         return m_wmcore.DeregisterCallback(e, handler);
     }
 
+    public int DeregisterCallback(EventType e, SIMInsertedEventhandler handler)
+    {
+        return m_wmcore.DeregisterCallback(e, handler);
+    }
+
     public int DeregisterCallback(EventType e, AssistedGpsDataEventhandler handler)
     {
         return m_wmcore.DeregisterCallback(e, handler);

@@ -1273,7 +1273,7 @@ namespace Calvalin.Mbm.Device
             }
 
             SIMInsertedEvent -= handler;
-            return (int)Errors.NO_ERROR;
+            return m_serviceManager.DeregisterCallback(e, handler);
         }
 
         /// <summary>
@@ -1814,7 +1814,7 @@ namespace Calvalin.Mbm.Device
             }
 
             // The service manager's operator name is preferred; the broadband provider name is
-            // used only when that query fails, and the error then comes from the interface.
+            // used only when that query fails, and the error then comes from the registration.
             string operatorName = m_serviceManager.GetOperatorDisplayString(ref err);
 
             if (err != (int)Errors.NO_ERROR)
@@ -1825,7 +1825,7 @@ namespace Calvalin.Mbm.Device
                     "There were a problem getting the Operator display name from WMCore: {0}, Getting The Provider Name from the MbnApi insted: {1}",
                         (Errors)err,
                         operatorName);
-                err = ConvertError.FromMbnToMbm(m_interfaceManager.Interface.LastError);
+                err = ConvertError.FromMbnToMbm(m_interfaceManager.Interface.Registration.LastError);
             }
 
             return operatorName;
@@ -2670,7 +2670,7 @@ namespace Calvalin.Mbm.Device
             }
 
             NetworkStatus networkStatus = this.GetNetworkStatus();
-            err = ConvertError.FromMbnToMbm(m_interfaceManager.Interface.LastError);
+            err = ConvertError.FromMbnToMbm(m_interfaceManager.Interface.Registration.LastError);
 
             Debug.Log(Severity.INFORM, "{0}, error: {1}", MbmFramework.Text.String.StructMembersToString(networkStatus), err);
             return networkStatus;
@@ -2785,7 +2785,7 @@ namespace Calvalin.Mbm.Device
             // Manual and any other non-automatic register mode are both reported as 1.
             int plmnSelectionMode = (m_interfaceManager.Interface.Registration.RegisterMode ==
                                         MbnApi.MBN_REGISTER_MODE.MBN_REGISTER_MODE_AUTOMATIC) ? 0 : 1;
-            err = ConvertError.FromMbnToMbm(m_interfaceManager.Interface.LastError);
+            err = ConvertError.FromMbnToMbm(m_interfaceManager.Interface.Registration.LastError);
 
             Debug.Log(Severity.INFORM, "PLMN selection mode: {0}, error: {1}", plmnSelectionMode, err);
             return plmnSelectionMode;
@@ -4421,12 +4421,13 @@ namespace Calvalin.Mbm.Device
         /// </summary>
         private void ThrowPLMNsIdentifiedEvent()
         {
+            List<MbnApi.MBN_PROVIDER> visibleProviders = m_interfaceManager.Interface.VisibleProviders;
             OnCoreEvent(
                 this,
                 new CoreEventArgs(
                 EventType.PLMNsIdentifiedEvent,
                 new PLMNsIdentifiedEventArgs((int)m_interfaceManager.Interface.LastError,
-                                             Converter.ProviderListToPLMNList(m_interfaceManager.Interface.VisibleProviders))));
+                                             Converter.ProviderListToPLMNList(visibleProviders))));
         }
 
         private void ThrowSignalStrengthEvent()

@@ -1,0 +1,134 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using Calvalin.Mbm.Connection;
+using Calvalin.Mbm.Internal;
+using Xunit;
+
+namespace Calvalin.MBM.Tests.Wire
+{
+    /// <summary>
+    /// Tests that use the WMCore port of the registry run one at a time.
+    /// </summary>
+    [CollectionDefinition("WMCore port", DisableParallelization = true)]
+    public class WMCorePortCollection
+    {
+        /// <summary>
+        /// Points the library at a service listening on this machine.
+        /// </summary>
+        public static void SetPort(int port)
+        {
+            using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\WMCore"))
+            {
+                key.SetValue("Port", port, Microsoft.Win32.RegistryValueKind.DWord);
+            }
+        }
+    }
+
+    /// <summary>
+    /// WMCoreConnection and EventHandler against a loopback socket that plays the service.
+    /// </summary>
+    [Collection("WMCore port")]
+    public class WMCoreConnectionTests : IDisposable
+    {
+        private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+        private readonly WMCoreConnection connection = new WMCoreConnection();
+        private Socket service;
+
+        public WMCoreConnectionTests()
+        {
+            listener.Start();
+            WMCorePortCollection.SetPort(((IPEndPoint)listener.LocalEndpoint).Port);
+            Assert.True(connection.OpenWMCoreConnection());
+            service = listener.AcceptSocket();
+        }
+
+        public void Dispose()
+        {
+            connection.CloseWMCoreConnection();
+            service.Close();
+            listener.Stop();
+        }
+
+        private static byte[] Message(CmdType type, CommandId id, uint userData, uint wmError, byte[] payload)
+        {
+            List<byte> data = new List<byte>();
+            foreach (uint word in new uint[] { 0x216A6548, (uint)type, (uint)id, 0, userData, wmError, (uint)payload.Length })
+            {
+                data.AddRange(BitConverter.GetBytes(word));
+            }
+            data.AddRange(payload);
+            return data.ToArray();
+        }
+
+        private byte[] ReceiveRequest()
+        {
+            byte[] header = new byte[28];
+            int read = 0;
+            while (read < header.Length)
+            {
+                read += service.Receive(header, read, header.Length - read, SocketFlags.None);
+            }
+            byte[] payload = new byte[BitConverter.ToUInt32(header, 24)];
+            for (read = 0; read < payload.Length; )
+            {
+                read += service.Receive(payload, read, payload.Length - read, SocketFlags.None);
+            }
+            return header;
+        }
+
+        [Fact]
+        public void ReplyIsMatchedByUserDataAndHandsBackTheRawError()
+        {
+            int err = 0;
+            uint wmCoreError = 0;
+            byte[] reply = null;
+            Thread caller = new Thread(() => reply = connection.SendSyncRequest(ref err, CommandId.WM_CMD_CUSTOM_AT_COMMAND, new byte[] { 1, 2, 3 }, ref wmCoreError));
+            caller.Start();
+
+            byte[] request = ReceiveRequest();
+            uint userData = BitConverter.ToUInt32(request, 16);
+            Assert.Equal((uint)CommandId.WM_CMD_CUSTOM_AT_COMMAND, BitConverter.ToUInt32(request, 8));
+            // A reply to another request is not taken for this one.
+            service.Send(Message(CmdType.WM_CMDTYPE_CORE_RESPONSE, CommandId.WM_CMD_CUSTOM_AT_COMMAND, userData + 100, 0, new byte[] { 9, 9, 9, 9 }));
+            service.Send(Message(CmdType.WM_CMDTYPE_CORE_RESPONSE, CommandId.WM_CMD_CUSTOM_AT_COMMAND, userData,
+                (uint)WMCoreErrors.WM_CME16_INCORRECT_PASSWORD, new byte[] { 5, 6, 7, 8 }));
+
+            Assert.True(caller.Join(5000));
+            Assert.Equal(new byte[] { 5, 6, 7, 8 }, reply);
+            Assert.Equal((int)Errors.INCORRECT_PASSWORD, err);
+            Assert.Equal((uint)WMCoreErrors.WM_CME16_INCORRECT_PASSWORD, wmCoreError);
+        }
+
+        [Fact]
+        public void EventPacketBecomesItsPublicEvent()
+        {
+            CoreEventArgs received = null;
+            ManualResetEvent arrived = new ManualResetEvent(false);
+            connection.EventHandler.CoreEvent += (sender, e) => { received = e; arrived.Set(); };
+
+            service.Send(Message(CmdType.WM_CMDTYPE_CORE_EVENT, CommandId.WM_EVENT_PS_REGISTRATION_STATE, 0, 0,
+                BitConverter.GetBytes((uint)REG_STATE.REG_ROAMING)));
+
+            Assert.True(arrived.WaitOne(5000));
+            Assert.Equal(EventType.PSRegistrationTypeChangedEvent, received.EventType);
+            Assert.Equal(RegistrationType.Roaming, ((RegistrationTypeChangedEventArgs)received.EventArgs).RegistrationType);
+        }
+
+        [Fact]
+        public void LostServiceEndsAWaitingRequest()
+        {
+            int err = 0;
+            Thread caller = new Thread(() => connection.SendSyncRequest(ref err, CommandId.WM_CMD_GET_IMEI));
+            caller.Start();
+            ReceiveRequest();
+
+            service.Close();
+
+            Assert.True(caller.Join(5000));
+            Assert.NotEqual((int)Errors.NO_ERROR, err);
+        }
+    }
+}
