@@ -345,8 +345,10 @@ namespace MbnApi
                 }
                 else
                 {
-                    n.Add(() => Raise<IMbnConnectionManagerEvents>(s => s.OnConnectionRemoval(Connection)));
+                    // The interface goes first, so whoever reacts to the connection's removal
+                    // already finds no device.
                     n.Add(() => Raise<IMbnInterfaceManagerEvents>(s => s.OnInterfaceRemoval(this)));
+                    n.Add(() => Raise<IMbnConnectionManagerEvents>(s => s.OnConnectionRemoval(Connection)));
                     return n;
                 }
             }

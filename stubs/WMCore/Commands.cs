@@ -102,7 +102,7 @@ namespace WMCore
                 { CommandId.WM_CMD_GET_DISCONNECT_CAUSE, r => Ok(new PayloadWriter().Word(m.LastCause)) },
 
                 // SIM
-                { CommandId.WM_CMD_GET_SIMLOCK_STATE, r => Ok(new PayloadWriter().Word(m.SimState)) },
+                { CommandId.WM_CMD_GET_SIMLOCK_STATE, r => Ok(new PayloadWriter().Word(m.SimLockState)) },
                 { CommandId.WM_CMD_UNLOCK_SIM, UnlockSim },
                 { CommandId.WM_CMD_CHANGE_SIM_PASSWORD, ChangePin },
                 { CommandId.WM_CMD_QUERY_SIMLOCK_FACILITY, r => Ok(new PayloadWriter().Word(QueryFacility(r.Payload.Word()))) },
@@ -280,7 +280,7 @@ namespace WMCore
             m_service.Later(100, () =>
             {
                 if (m.ModuleAvailable)
-                    Event(CommandId.WM_EVENT_SIMLOCK_STATE, new PayloadWriter().Word(m.SimState));
+                    Event(CommandId.WM_EVENT_SIMLOCK_STATE, new PayloadWriter().Word(m.SimLockState));
             });
             m_service.Later(100, () =>
             {
@@ -330,7 +330,7 @@ namespace WMCore
 
         private void SimStateChanged()
         {
-            m_service.Later(50, () => Event(CommandId.WM_EVENT_SIMLOCK_STATE, new PayloadWriter().Word(m.SimState)));
+            m_service.Later(50, () => Event(CommandId.WM_EVENT_SIMLOCK_STATE, new PayloadWriter().Word(m.SimLockState)));
             NetworkChanged();
         }
         #endregion

@@ -107,7 +107,7 @@ namespace WMCore
         public bool PinEnabled = true;
         public int PinLeft = 3;
         public int PukLeft = 10;
-        /// <summary>SIMLOCK_STATE; set by PowerUp() from the fields above.</summary>
+        /// <summary>SIMLOCK_STATE of the inserted SIM; set by PowerUp() from the fields above.</summary>
         public uint SimState;
         #endregion
 
@@ -292,9 +292,7 @@ namespace WMCore
         /// </summary>
         public void PowerUp()
         {
-            if (!SimInserted)
-                SimState = (uint)SIMLOCK_STATE.SIM_NOT_INSERTED;
-            else if (PukLeft <= 0)
+            if (PukLeft <= 0)
                 SimState = (uint)SIMLOCK_STATE.SIM_BLOCKED;
             else if (PinLeft <= 0)
                 SimState = (uint)SIMLOCK_STATE.SIM_PUK_LOCKED;
@@ -327,6 +325,12 @@ namespace WMCore
         public bool SimReady
         {
             get { return SimInserted && SimState == (uint)SIMLOCK_STATE.SIM_READY; }
+        }
+
+        /// <summary>SIMLOCK_STATE as reported: not inserted while the SIM is out.</summary>
+        public uint SimLockState
+        {
+            get { return SimInserted ? SimState : (uint)SIMLOCK_STATE.SIM_NOT_INSERTED; }
         }
 
         /// <summary>MCC and MNC of the IMSI.</summary>

@@ -16,22 +16,20 @@ namespace Calvalin.MBM.Tests
     {
         private static readonly XNamespace Ns = "http://www.microsoft.com/networking/WWAN/profile/v1";
 
+        private static readonly string DataPath = Path.Combine(Path.GetTempPath(), "calvalin-profiles-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
+
         private readonly ProfileManager manager;
 
         public ProfileManagerTests()
         {
-            // One data folder for the whole test run; each test starts without a settings file.
-            if (!ProfileManager.UserDataPath.StartsWith(Path.GetTempPath()))
-            {
-                ProfileManager.UserDataPath = Path.Combine(Path.GetTempPath(), "calvalin-tests-" + System.Diagnostics.Process.GetCurrentProcess().Id) + Path.DirectorySeparatorChar;
-            }
-            File.Delete(ProfileManager.UserDataPath + "ProfileSettings.xml");
+            // The settings go to a folder of this test run; each test starts without them.
+            ProfileManager.UserDataPath = DataPath;
             manager = new ProfileManager();
         }
 
         public void Dispose()
         {
-            File.Delete(ProfileManager.UserDataPath + "ProfileSettings.xml");
+            Directory.Delete(DataPath, true);
         }
 
         private static Profile NewProfile(string name, string apn)

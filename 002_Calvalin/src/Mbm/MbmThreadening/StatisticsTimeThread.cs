@@ -38,8 +38,8 @@ namespace Calvalin.Mbm.MbmThreadening {
 		}
 
 		private void connectionTimeSync_SynchronizeConnectionTime(DataCount dc) {
-			// Only a DataCount with nonzero Milliseconds closes this gate. This class never clears
-			// syncData, so later requests are ignored.
+			// Only a DataCount with nonzero Milliseconds closes this gate. HandleEvent clears syncData
+			// once it is applied, so the next connection synchronizes again.
 			if (syncData.Milliseconds == 0) {
 				syncData = dc;
 				SyncTimeEvent.Set();
@@ -69,7 +69,9 @@ namespace Calvalin.Mbm.MbmThreadening {
 			try {
 				if (waitHandle == SyncTimeEvent) {
 					// The event is sent only when the holder accepted the synchronized values.
-					if (timeDataHolder.SynchronizeConnectionTime(syncData)) {
+					DataCount data = syncData;
+					syncData = new DataCount();
+					if (timeDataHolder.SynchronizeConnectionTime(data)) {
 						CalculateStatistics();
 					}
 				} else if (waitHandle == SyncAccTimeEvent) {

@@ -279,7 +279,7 @@ namespace Calvalin.Mbm.Messaging
             {
                 // Calculate length of SMSC data
                 var length = int.Parse(pdu.Pdu.Substring(0, 2), NumberStyles.HexNumber);
-                err = this.m_sms.SendPduAsync(pdu.Pdu, (byte)((pdu.Pdu.Length - 2 - length) / 2), handler);
+                err = this.m_sms.SendPduAsync(pdu.Pdu, (byte)((pdu.Pdu.Length - 2 - 2 * length) / 2), handler);
                 MbmFramework.Debug.Log(Debug.Severity.DEBUG, "PDU sent: {0}", pdu.Pdu);
                 if (err != 0)
                 {

@@ -88,7 +88,8 @@ namespace Calvalin.Mbm.Profile
         #region Events
 
         /// <summary>
-        /// Raised with the profile status whenever the current profile is selected.
+        /// Raised with the profile status whenever the current profile is selected, and with the
+        /// events of a derived manager.
         /// </summary>
         internal event CoreEventhandler CoreEvent;
 
@@ -118,7 +119,7 @@ namespace Calvalin.Mbm.Profile
 
         /// <summary>
         /// The per-user folder of the settings files, ending with a separator. It is created when
-        /// it does not exist.
+        /// it does not exist. Tests set a folder of their own.
         /// </summary>
         internal static string UserDataPath
         {
