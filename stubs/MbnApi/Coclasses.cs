@@ -16,7 +16,7 @@ namespace MbnApi
         const int CONNECT_E_NOCONNECTION = unchecked((int)0x80040200);
         const int CONNECT_E_CANNOTCONNECT = unchecked((int)0x80040202);
 
-        private static uint s_nextCookie;
+        private static int s_lastCookie;
         private readonly Dictionary<uint, object> m_sinks = new Dictionary<uint, object>();
 
         internal ConnectionPoint(Type eventInterface)
@@ -30,11 +30,8 @@ namespace MbnApi
         {
             if (pUnkSink == null || !EventInterface.IsInstanceOfType(pUnkSink))
                 throw new COMException("The sink does not implement " + EventInterface.Name, CONNECT_E_CANNOTCONNECT);
-            lock (m_sinks)
-            {
-                pdwCookie = ++s_nextCookie;
-                m_sinks.Add(pdwCookie, pUnkSink);
-            }
+            pdwCookie = (uint)System.Threading.Interlocked.Increment(ref s_lastCookie);
+            lock (m_sinks) m_sinks.Add(pdwCookie, pUnkSink);
         }
 
         public void Unadvise(uint dwCookie)

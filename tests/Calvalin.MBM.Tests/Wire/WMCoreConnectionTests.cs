@@ -129,6 +129,11 @@ namespace Calvalin.MBM.Tests.Wire
 
             Assert.True(caller.Join(5000));
             Assert.NotEqual((int)Errors.NO_ERROR, err);
+            // The read thread may still be closing its side after it released the waiter.
+            for (int i = 0; i < 20 && connection.IsOpen; i++)
+            {
+                Thread.Sleep(100);
+            }
         }
     }
 }

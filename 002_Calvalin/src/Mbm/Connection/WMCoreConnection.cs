@@ -61,6 +61,10 @@ namespace Calvalin.Mbm.Connection
 		{
 			lock (lockObj)
 			{
+				// The read thread and Close can both get here when the service goes away; the
+				// second one finds the socket already closed.
+				if (m_sock == null)
+					return;
 				if (m_sock.Connected)
 				{
 					m_sock.Shutdown(SocketShutdown.Both);
