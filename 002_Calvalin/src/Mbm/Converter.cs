@@ -786,7 +786,13 @@ namespace Calvalin.Mbm.Converter
         }
 
         //Converts a paylod to a ArrayList of Profiles
-        internal static ArrayList PayloadToProfileList(byte[] data, ref int err)
+        /// <summary>
+        /// Reads the reply to WM_CMD_PROFILE_GET_EXTENDED_LIST when isExtendedProfile is set, else
+        /// the WM_CMD_PROFILE_GET_LIST reply. An extended record is the basic record with two
+        /// fields appended after staticIP: apn2 as zero-terminated ASCII, like apn, and country as
+        /// zero-terminated UTF-16, like the names. Both records are padded to a 4-byte boundary.
+        /// </summary>
+        internal static ArrayList PayloadToProfileList(byte[] data, ref int err, bool isExtendedProfile)
         {
             //Empty payload
             if (data.Length < 1)
@@ -822,63 +828,14 @@ namespace Calvalin.Mbm.Converter
                 tempProfile.apn = ArrayToASCIIString(data, ref pointer);
                 tempProfile.authenticationProtocols = ArrayToASCIIString(data, ref pointer);
                 tempProfile.staticIP = ArrayToUnicodeString(data, ref pointer);
-
+                if (isExtendedProfile)
+                {
+                    tempProfile.apn2 = ArrayToASCIIString(data, ref pointer);
+                    tempProfile.country = ArrayToUnicodeString(data, ref pointer);
+                }
 
                 // Each profile record is padded to a 4-byte boundary so the next record's id is
                 // aligned. Example: a record ending at 37 makes the next one start at 40.
-                Padd(ref pointer);
-
-                profiles.Add(tempProfile);
-            }
-
-            return profiles;
-        }
-
-        /// <summary>
-        /// Reads the reply to WM_CMD_PROFILE_GET_EXTENDED_LIST when isExtendedProfile is set, else
-        /// the WM_CMD_PROFILE_GET_LIST reply that PayloadToProfileList(data, ref err) reads. An
-        /// extended record is the basic record with two fields appended after staticIP: apn2 as
-        /// zero-terminated ASCII, like apn, and country as zero-terminated UTF-16, like the names.
-        /// The record is then padded to a 4-byte boundary, as in the basic list.
-        /// </summary>
-        internal static ArrayList PayloadToProfileList(byte[] data, ref int err, bool isExtendedProfile)
-        {
-            if (!isExtendedProfile)
-                return PayloadToProfileList(data, ref err);
-
-            //Empty payload
-            if (data.Length < 1)
-            {
-                err = 1806;
-                return new ArrayList();
-            }
-
-            ArrayList profiles = new ArrayList();
-
-            uint pointer = 0;
-
-            int noOfProfiles = (int)ArrayToUint(data, pointer);
-            pointer += 4;
-
-            for (int i = 0; i < noOfProfiles && pointer < data.Length; i++)
-            {
-                Profile tempProfile = new Profile();
-
-                tempProfile.id = (int)ArrayToUint(data, pointer);
-                pointer += 4;
-                tempProfile.askForPwd = (ArrayToUint(data, pointer) == 0) ? false : true;
-                pointer += 4;
-                tempProfile.profileName = ArrayToUnicodeString(data, ref pointer);
-                tempProfile.name = ArrayToUnicodeString(data, ref pointer);
-                tempProfile.password = ArrayToUnicodeString(data, ref pointer);
-                tempProfile.dns1 = ArrayToUnicodeString(data, ref pointer);
-                tempProfile.dns2 = ArrayToUnicodeString(data, ref pointer);
-                tempProfile.apn = ArrayToASCIIString(data, ref pointer);
-                tempProfile.authenticationProtocols = ArrayToASCIIString(data, ref pointer);
-                tempProfile.staticIP = ArrayToUnicodeString(data, ref pointer);
-                tempProfile.apn2 = ArrayToASCIIString(data, ref pointer);
-                tempProfile.country = ArrayToUnicodeString(data, ref pointer);
-
                 Padd(ref pointer);
 
                 profiles.Add(tempProfile);
