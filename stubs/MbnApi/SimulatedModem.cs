@@ -9,7 +9,7 @@
 // detaches every sink advised so far (a fresh modem for the next client); the properties may be set
 // directly before a client is created, and later through Update(), which also sends the
 // notifications the change causes (radio, ready state, registration, signal, connection,
-// arrival/removal).
+// arrival/removal). Flush() waits until the notifications sent so far have been delivered.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -208,6 +208,20 @@ namespace MbnApi
             Post(() => Notify(notifications));
         }
 
+        /// <summary>
+        /// Waits until the modem has done the work queued so far and sent its notifications (for
+        /// a test that must not act before the client heard of an earlier change).
+        /// </summary>
+        public void Flush()
+        {
+            using (ManualResetEvent done = new ManualResetEvent(false))
+            {
+                Post(() => done.Set());
+                if (!done.WaitOne(10000))
+                    throw new TimeoutException("The simulated modem did not finish its work");
+            }
+        }
+
         #region Derived state
 
         private bool RadioOn { get { return HardwareRadioOn && SoftwareRadioOn; } }
@@ -295,7 +309,7 @@ namespace MbnApi
 
         private struct Snapshot
         {
-            internal bool Present, Radio;
+            internal bool Present, HardwareRadio, SoftwareRadio;
             internal MBN_READY_STATE Ready;
             internal MBN_REGISTER_STATE Register;
             internal SimulatedNetwork Network;
@@ -308,7 +322,8 @@ namespace MbnApi
             return new Snapshot
             {
                 Present = Present,
-                Radio = RadioOn,
+                HardwareRadio = HardwareRadioOn,
+                SoftwareRadio = SoftwareRadioOn,
                 Ready = ReadyState,
                 Register = m_registerState,
                 Network = m_registeredNetwork,
@@ -352,7 +367,8 @@ namespace MbnApi
                     return n;
                 }
             }
-            if (before.Radio != after.Radio)
+            // Either switch changing is a radio state change, even while the other keeps the radio off.
+            if (before.HardwareRadio != after.HardwareRadio || before.SoftwareRadio != after.SoftwareRadio)
                 n.Add(() => Raise<IMbnRadioEvents>(s => s.OnRadioStateChange(this)));
             if (before.Ready != after.Ready)
             {

@@ -230,9 +230,10 @@ namespace WMCore
         /// </summary>
         private void EndSession(WMCoreErrors cause)
         {
-            m.AccTxBytes += m.SessionTxBytes;
-            m.AccRxBytes += m.SessionRxBytes;
-            m.AccMilliseconds += m.SessionMilliseconds;
+            uint session = m.SessionMilliseconds;
+            m.AccTxBytes += ModemState.SessionBytes(session, m.TxBytesPerSecond);
+            m.AccRxBytes += ModemState.SessionBytes(session, m.RxBytesPerSecond);
+            m.AccMilliseconds += session;
             m.Connection = (uint)CONNECTION_STATE.NOT_CONNECTED;
             m.IpAddress = "";
             m.LastCause = (uint)cause;

@@ -1,7 +1,7 @@
 // Stand-in for the WMCore service (the Windows service the library's WMCore back end talks to
 // over loopback TCP). This file: the handler table of the SMS, phonebook, profile, GPS,
 // certificate and module upgrade commands, and the SMS and phonebook commands themselves
-// (with an SMS arriving from outside, which tests can trigger).
+// (with an SMS arriving from outside, as text or as a PDU, which tests can trigger).
 using System;
 using System.Collections.Generic;
 using Calvalin.MBM;
@@ -257,6 +257,24 @@ namespace WMCore
             PayloadWriter w = new PayloadWriter();
             WriteSms(w, sms);
             Event(CommandId.WM_EVENT_SMS_RECIVED_MSG, w);
+        }
+
+        /// <summary>
+        /// A message arrives as a PDU (hex, SMSC part first) into the receive storage (mem3), as
+        /// a modem in PDU mode keeps it: the PDU commands list it, unread until it is read.
+        /// </summary>
+        internal void ReceiveSmsPdu(string pdu)
+        {
+            int smscOctets = Convert.ToInt32(pdu.Substring(0, 2), 16) + 1;
+            StoredSms sms = new StoredSms { IsPdu = true, Pdu = pdu, PduSize = pdu.Length / 2 - smscOctets, Status = 0 };
+            if (!Store(sms, m.Mem3))
+            {
+                Event(CommandId.WM_EVENT_SMS_MEMORY_FULL, WriteStorageStatus());
+                return;
+            }
+            PayloadWriter w = new PayloadWriter();
+            WriteSms(w, sms);
+            Event(CommandId.WM_EVENT_SMS_RECIVED_PDU, w);
         }
 
         private PayloadWriter WriteSmsConfig()

@@ -93,8 +93,8 @@ namespace WMCore
                 { CommandId.WM_CMD_CONNECT_NDIS, Connect },
                 { CommandId.WM_CMD_DISCONNECT, Disconnect },
                 { CommandId.WM_CMD_GET_CONNECTION_STATE, r => Ok(new PayloadWriter().Word(m.Connection)) },
-                { CommandId.WM_CMD_GET_NETWORK_STATS, r => Ok(new PayloadWriter().Word(m.SessionTxBytes).Word(0).Word(m.SessionRxBytes).Word(0).Word(m.SessionMilliseconds).Word(0)) },
-                { CommandId.WM_CMD_GET_ACC_NETWORK_STATS, r => Ok(new PayloadWriter().Word(m.AccTxBytes + m.SessionTxBytes).Word(0).Word(m.AccRxBytes + m.SessionRxBytes).Word(0).Word(m.AccMilliseconds + m.SessionMilliseconds).Word(0)) },
+                { CommandId.WM_CMD_GET_NETWORK_STATS, r => Ok(WriteCounters(0, 0, 0)) },
+                { CommandId.WM_CMD_GET_ACC_NETWORK_STATS, r => Ok(WriteCounters(m.AccTxBytes, m.AccRxBytes, m.AccMilliseconds)) },
                 { CommandId.WM_CMD_RESET_ACC_NETWORK_STATS, r => { m.AccTxBytes = m.AccRxBytes = m.AccMilliseconds = 0; return Ok(); } },
                 { CommandId.WM_CMD_GET_IP_ADDRESS, r => Ok(new PayloadWriter().Ascii(m.IpAddress)) },
                 { CommandId.WM_CMD_GET_DNS_ADDRESS, r => Ok(new PayloadWriter().Ascii(m.Dns1).Ascii(m.Dns2)) },
@@ -252,6 +252,17 @@ namespace WMCore
                 case RADIO_STATE.RADIO_3G_ONLY: return "3G only";
                 default: return "Radio off";
             }
+        }
+
+        /// <summary>
+        /// Tx bytes, Rx bytes and milliseconds: the running session's, all from one sample, added
+        /// to the given totals.
+        /// </summary>
+        private PayloadWriter WriteCounters(uint tx, uint rx, uint ms)
+        {
+            uint session = m.SessionMilliseconds;
+            return new PayloadWriter().Word(tx + ModemState.SessionBytes(session, m.TxBytesPerSecond)).Word(0)
+                .Word(rx + ModemState.SessionBytes(session, m.RxBytesPerSecond)).Word(0).Word(ms + session).Word(0);
         }
 
         private PayloadWriter PinPukLeft()

@@ -409,14 +409,13 @@ namespace WMCore
             get { return Connection == (uint)CONNECTION_STATE.CONNECTED ? (uint)(DateTime.Now - ConnectedSince).TotalMilliseconds : 0; }
         }
 
-        public uint SessionRxBytes
+        /// <summary>
+        /// The bytes a session of the given length carried at the given rate. Take the length
+        /// once (SessionMilliseconds) for all counters of one answer, so they agree.
+        /// </summary>
+        public static uint SessionBytes(uint milliseconds, uint bytesPerSecond)
         {
-            get { return (uint)((ulong)SessionMilliseconds * RxBytesPerSecond / 1000); }
-        }
-
-        public uint SessionTxBytes
-        {
-            get { return (uint)((ulong)SessionMilliseconds * TxBytesPerSecond / 1000); }
+            return (uint)((ulong)milliseconds * bytesPerSecond / 1000);
         }
 
         public string Dns1

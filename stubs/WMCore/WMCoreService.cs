@@ -116,6 +116,17 @@ namespace WMCore
         }
 
         /// <summary>
+        /// A message arrives as a PDU (hex, SMSC part first), as a modem in PDU mode keeps it.
+        /// </summary>
+        public void ReceiveSmsPdu(string pdu)
+        {
+            lock (Modem)
+            {
+                m_commands.ReceiveSmsPdu(pdu);
+            }
+        }
+
+        /// <summary>
         /// The network asks to locate the device (SUPL network-initiated request). Returns the
         /// message id that VerifySuplNotification answers.
         /// </summary>

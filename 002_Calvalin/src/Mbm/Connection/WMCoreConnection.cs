@@ -102,7 +102,11 @@ namespace Calvalin.Mbm.Connection
 			{
 				// Requests are matched to responses by UserData, which holds the unique id given
 				// when the request was sent.
-				CoreResponse wait = m_waitList.Find(delegate(CoreResponse t) { return t.UniqueID == packet.UserData; });
+				CoreResponse wait;
+				lock (m_lockWaitList)
+				{
+					wait = m_waitList.Find(delegate(CoreResponse t) { return t.UniqueID == packet.UserData; });
+				}
 
 				if (wait != null)
 				{
@@ -164,12 +168,16 @@ namespace Calvalin.Mbm.Connection
 
 				Thread thread = new Thread(threadd);
 
-				m_eventThreads.Add(thread);
+				// Close walks this list from another thread.
+				lock (m_eventThreads)
+				{
+					m_eventThreads.Add(thread);
 
-				thread.Start();
+					thread.Start();
 
-				// delete threads that have finished their work
-				m_eventThreads.RemoveAll(p => !p.IsAlive);
+					// delete threads that have finished their work
+					m_eventThreads.RemoveAll(p => !p.IsAlive);
+				}
 
 				MbmDbg.Logg(Severity.Info, Block.API, "WMCoreConnection.HandlePacketFromCore", "EventHandling: New Thread Started, CmdId:" + packet.CmdId + ", ActiveThreads: {0}, Incoming ThreadId: {1}, Outgoing ThreadId: {2}", m_eventThreads.Count, Thread.CurrentThread.ManagedThreadId, thread.ManagedThreadId);
 			}
@@ -360,6 +368,11 @@ namespace Calvalin.Mbm.Connection
 				{
 					m_sock = null;
 				}
+				// The previous read thread reads m_sock: it must be gone before a new socket is set there.
+				if (m_readThread != null)
+				{
+					m_readThread.Join(5000);
+				}
 				//port to wm core, default 16709
 				int port = 16709;
 				//Open connection to wm core
@@ -424,18 +437,21 @@ namespace Calvalin.Mbm.Connection
 		//Close connection to wmCore
 		internal bool CloseWMCoreConnection()
 		{
-			// delete threads that have finished their work
-			m_eventThreads.RemoveAll(p => !p.IsAlive);
-
-			foreach (var t in m_eventThreads)
+			lock (m_eventThreads)
 			{
-				try
+				// delete threads that have finished their work
+				m_eventThreads.RemoveAll(p => !p.IsAlive);
+
+				foreach (var t in m_eventThreads)
 				{
-					t.Abort();
-				}
-				catch (Exception e)
-				{
-					MbmDbg.Logg(Severity.Error, Block.API, "CloseWMCoreConnection", "Thread could not be aborted: " + e.Message);
+					try
+					{
+						t.Abort();
+					}
+					catch (Exception e)
+					{
+						MbmDbg.Logg(Severity.Error, Block.API, "CloseWMCoreConnection", "Thread could not be aborted: " + e.Message);
+					}
 				}
 			}
 
@@ -503,7 +519,10 @@ namespace Calvalin.Mbm.Connection
 
 			Packet packet = new Packet();
 			// The id is taken before the socket check, so a failed send still uses up an id.
-			packet.UserData = m_uniqueId++;
+			lock (m_lockWaitList)
+			{
+				packet.UserData = m_uniqueId++;
+			}
 			packet.CmdType = CmdType.WM_CMDTYPE_API_REQUEST;
 			packet.CmdId = p_commandID;
 			packet.PayloadSize = (uint)p_param.Length;
@@ -587,7 +606,10 @@ namespace Calvalin.Mbm.Connection
 			}
 
 			Packet packet = new Packet();
-			packet.UserData = m_uniqueId++;
+			lock (m_lockWaitList)
+			{
+				packet.UserData = m_uniqueId++;
+			}
 			packet.CmdType = CmdType.WM_CMDTYPE_API_REQUEST;
 			packet.CmdId = p_commandID;
 			packet.PayloadSize = (uint)p_param.Length;

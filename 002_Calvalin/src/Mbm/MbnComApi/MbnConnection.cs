@@ -333,8 +333,7 @@ namespace Calvalin.Mbm.MbnComApi
                     MbmFramework.Debug.Log(Severity.Debug, "Connection Failed with Secondary APN");
                     mIsTryingToConnectWithSecondaryApn = false;
                     ProfileManagerFactory.ProfileManager.ToggleUseSecondaryApn();
-                    // LastConnectionError is not updated on this path, so it keeps the value from
-                    // an earlier completion.
+                    LastConnectionError = (MbnErrors)(uint)status;
                     OnMbnEvent(MbnEvents.OnConnectComplete);
                 }
             }
