@@ -52,17 +52,6 @@ namespace Calvalin.MBM.Tests.Wire
             listener.Stop();
         }
 
-        private static byte[] Message(CmdType type, CommandId id, uint userData, uint wmError, byte[] payload)
-        {
-            List<byte> data = new List<byte>();
-            foreach (uint word in new uint[] { 0x216A6548, (uint)type, (uint)id, 0, userData, wmError, (uint)payload.Length })
-            {
-                data.AddRange(BitConverter.GetBytes(word));
-            }
-            data.AddRange(payload);
-            return data.ToArray();
-        }
-
         private byte[] ReceiveRequest()
         {
             byte[] header = new byte[28];
@@ -92,8 +81,8 @@ namespace Calvalin.MBM.Tests.Wire
             uint userData = BitConverter.ToUInt32(request, 16);
             Assert.Equal((uint)CommandId.WM_CMD_CUSTOM_AT_COMMAND, BitConverter.ToUInt32(request, 8));
             // A reply to another request is not taken for this one.
-            service.Send(Message(CmdType.WM_CMDTYPE_CORE_RESPONSE, CommandId.WM_CMD_CUSTOM_AT_COMMAND, userData + 100, 0, new byte[] { 9, 9, 9, 9 }));
-            service.Send(Message(CmdType.WM_CMDTYPE_CORE_RESPONSE, CommandId.WM_CMD_CUSTOM_AT_COMMAND, userData,
+            service.Send(WireFormatTests.Reply(CmdType.WM_CMDTYPE_CORE_RESPONSE, CommandId.WM_CMD_CUSTOM_AT_COMMAND, userData + 100, 0, new byte[] { 9, 9, 9, 9 }));
+            service.Send(WireFormatTests.Reply(CmdType.WM_CMDTYPE_CORE_RESPONSE, CommandId.WM_CMD_CUSTOM_AT_COMMAND, userData,
                 (uint)WMCoreErrors.WM_CME16_INCORRECT_PASSWORD, new byte[] { 5, 6, 7, 8 }));
 
             Assert.True(caller.Join(5000));
@@ -109,7 +98,7 @@ namespace Calvalin.MBM.Tests.Wire
             ManualResetEvent arrived = new ManualResetEvent(false);
             connection.EventHandler.CoreEvent += (sender, e) => { received = e; arrived.Set(); };
 
-            service.Send(Message(CmdType.WM_CMDTYPE_CORE_EVENT, CommandId.WM_EVENT_PS_REGISTRATION_STATE, 0, 0,
+            service.Send(WireFormatTests.Reply(CmdType.WM_CMDTYPE_CORE_EVENT, CommandId.WM_EVENT_PS_REGISTRATION_STATE, 0, 0,
                 BitConverter.GetBytes((uint)REG_STATE.REG_ROAMING)));
 
             Assert.True(arrived.WaitOne(5000));

@@ -14,7 +14,10 @@ namespace Calvalin.MBM.Tests.Wire
     /// </summary>
     public class WireFormatTests
     {
-        private static byte[] Reply(CmdType type, CommandId id, uint userData, uint wmError, byte[] payload)
+        /// <summary>
+        /// A packet as the service writes it.
+        /// </summary>
+        internal static byte[] Reply(CmdType type, CommandId id, uint userData, uint wmError, byte[] payload)
         {
             List<byte> data = new List<byte>();
             foreach (uint word in new uint[] { 0x216A6548, (uint)type, (uint)id, 0, userData, wmError, (uint)payload.Length })
