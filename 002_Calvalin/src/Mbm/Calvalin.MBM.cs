@@ -202,15 +202,7 @@ namespace Calvalin.MBM
         /// <summary>
         /// Message is in Draft.
         /// </summary>
-        Draft,
-        /// <summary>
-        /// Received message that has been read.
-        /// </summary>
-        READ = 5,
-        /// <summary>
-        /// Received message that has not been read yet.
-        /// </summary>
-        UNREAD = 6
+        Draft
     }
 
     /// <summary>

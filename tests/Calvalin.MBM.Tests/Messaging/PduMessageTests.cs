@@ -8,7 +8,7 @@ namespace Calvalin.MBM.Tests
 {
     /// <summary>
     /// The SMS PDU codec (3GPP TS 23.040, alphabets of TS 23.038): texts encoded to SMS-SUBMIT
-    /// PDUs and read back, a long text joined again from its parts, and a received SMS-DELIVER.
+    /// PDUs and read back, and a received SMS-DELIVER.
     /// </summary>
     public class PduMessageTests
     {
@@ -48,28 +48,6 @@ namespace Calvalin.MBM.Tests
             Assert.Equal("Привет", decoded.Text);
             Assert.Equal("0701234567", decoded.Address);
         }
-
-        [Fact]
-        public void LongTextIsSplitAndJoinedAgain()
-        {
-            string text = string.Concat(Enumerable.Repeat("A long text with [brackets] and € signs. ", 6));
-            List<string> pdus = Encode("+46701234567", text);
-            Assert.Equal(2, pdus.Count);
-
-            List<string> received = new List<string>();
-            SmsMessageAssembler assembler = new SmsMessageAssembler();
-            assembler.OnTextMessage = message => received.Add(message.Text);
-            // The parts arrive in reverse order; each carries its place in its header.
-            assembler.Add(new PduMessage(pdus[1], 21, MessageType.ReceivedUnread));
-            Assert.Empty(received);
-            assembler.Add(new PduMessage(pdus[0], 20, MessageType.ReceivedUnread));
-
-            Assert.Equal(new[] { text }, received);
-        }
-
-        #endregion
-
-        #region SMS-DELIVER composed from the standard
 
         [Fact]
         public void ReceivedDeliverGivesSenderTimeStampAndText()

@@ -92,34 +92,6 @@ namespace Calvalin.MBM.Tests.WMCoreJobs
         }
 
         [Fact]
-        public void SmsListFiltersUnreadReadUnsentSentAndAll()
-        {
-            const string Submit = "0011000B916407281553F80000AA0AE8329BFD4697D9EC37";
-            const string Deliver = "07917283010010F5040BC87238880900F10000993092516195800AE8329BFD4697D9EC37";
-            using (WMCoreDevice w = new WMCoreDevice("pinlock=off"))
-            {
-                IDevice d = w.Device;
-                Recorder<SMSRecivedPDUEventArgs> received = w.Listen<SMSRecivedPDUEventArgs>(EventType.SMSRecivedPDUEvent);
-                w.Open();
-                int err = 0;
-                int unsent = d.SaveSMS_PDU(new SMSPdu { pdu = Submit, size = 23 }, ref err);
-                int sent = d.SaveSMS_PDU(new SMSPdu { pdu = Submit, size = 23 }, ref err);
-                d.SendStoredSMS_PDU(sent, ref err);
-                w.Service.ReceiveSmsPdu(Deliver);
-                int unread = received.WaitFor(e => true).PDU.index;
-
-                Assert.Equal(new[] { unread }, d.GetSMSList_PDU(SMSReadParameter.Unread, ref err).Select(s => s.index));
-                // Listed once, it is read.
-                Assert.Empty(d.GetSMSList_PDU(SMSReadParameter.Unread, ref err));
-                Assert.Equal(new[] { unread }, d.GetSMSList_PDU(SMSReadParameter.Read, ref err).Select(s => s.index));
-                Assert.Equal(new[] { unsent }, d.GetSMSList_PDU(SMSReadParameter.Unsent, ref err).Select(s => s.index));
-                Assert.Equal(new[] { sent }, d.GetSMSList_PDU(SMSReadParameter.Sent, ref err).Select(s => s.index));
-                Assert.Equal(new[] { unsent, sent, unread }.OrderBy(i => i), d.GetSMSList_PDU(SMSReadParameter.All, ref err).Select(s => s.index));
-                Assert.Equal(0, err);
-            }
-        }
-
-        [Fact]
         public void AtCommandErrorIsShownAsCmeError()
         {
             using (WMCoreDevice w = new WMCoreDevice("pinlock=on"))

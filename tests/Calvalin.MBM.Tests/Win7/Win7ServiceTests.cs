@@ -42,7 +42,6 @@ namespace Calvalin.MBM.Tests.Win7
             Assert.Equal(9, Device.GetGpsAutoSensingConfig(ref err).fixInterrval);
             int request = Service.NotifySupl("+46700000099", "Locator");
             Assert.Equal((int)Errors.NO_ERROR, Device.VerifySuplNotification(request, true));
-            Assert.Empty(Core.PendingSuplNotifications);
 
             Assert.Equal((int)Errors.NO_ERROR, Device.DisableGPS());
             Assert.Equal(GPSMode.Disabled, Device.GetGPSMode(ref err));

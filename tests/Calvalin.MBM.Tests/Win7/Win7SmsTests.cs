@@ -94,6 +94,7 @@ namespace Calvalin.MBM.Tests.Win7
 
             SMSContent listed = Device.GetSMSList(ref err).Single();
             Assert.Equal("Hej då", listed.text);
+            Assert.Equal(SMSStatus.Old, listed.smsStatus); // read once on arrival
             Assert.Equal("Hej då", Device.GetSMS((int)index, ref err).text);
             Assert.Equal((int)Errors.NO_ERROR, Device.DeleteSMS((int)index, ref err));
             Assert.Empty(Modem.SmsStore);

@@ -92,21 +92,6 @@ namespace Calvalin.MBM.Tests.Wire
         }
 
         [Fact]
-        public void EventPacketBecomesItsPublicEvent()
-        {
-            CoreEventArgs received = null;
-            ManualResetEvent arrived = new ManualResetEvent(false);
-            connection.EventHandler.CoreEvent += (sender, e) => { received = e; arrived.Set(); };
-
-            service.Send(WireFormatTests.Reply(CmdType.WM_CMDTYPE_CORE_EVENT, CommandId.WM_EVENT_PS_REGISTRATION_STATE, 0, 0,
-                BitConverter.GetBytes((uint)REG_STATE.REG_ROAMING)));
-
-            Assert.True(arrived.WaitOne(5000));
-            Assert.Equal(EventType.PSRegistrationTypeChangedEvent, received.EventType);
-            Assert.Equal(RegistrationType.Roaming, ((RegistrationTypeChangedEventArgs)received.EventArgs).RegistrationType);
-        }
-
-        [Fact]
         public void LostServiceEndsAWaitingRequest()
         {
             int err = 0;

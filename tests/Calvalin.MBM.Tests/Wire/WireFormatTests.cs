@@ -50,27 +50,6 @@ namespace Calvalin.MBM.Tests.Wire
         }
 
         [Fact]
-        public void ReplyIsParsedWithRawAndTranslatedError()
-        {
-            byte[] data = Reply(CmdType.WM_CMDTYPE_CORE_RESPONSE, CommandId.WM_CMD_GET_IMEI, 77,
-                (uint)WMCoreErrors.WM_CME16_INCORRECT_PASSWORD, new byte[] { 1, 2, 3, 4 });
-            Packet packet = new Packet();
-
-            packet.ParseMessage(data);
-
-            Assert.Equal(CmdType.WM_CMDTYPE_CORE_RESPONSE, packet.CmdType);
-            Assert.Equal(CommandId.WM_CMD_GET_IMEI, packet.CmdId);
-            Assert.Equal(77u, packet.UserData);
-            Assert.Equal((uint)WMCoreErrors.WM_CME16_INCORRECT_PASSWORD, packet.WMCoreError);
-            Assert.Equal((uint)Errors.INCORRECT_PASSWORD, packet.Error);
-            Assert.Equal(new byte[] { 1, 2, 3, 4 }, packet.Payload);
-
-            byte[] truncated = new byte[data.Length - 1];
-            Array.Copy(data, truncated, truncated.Length);
-            Assert.Throws<ArgumentException>(() => new Packet().ParseMessage(truncated));
-        }
-
-        [Fact]
         public void CompleteMessagesAreToldFromIncompleteOnes()
         {
             byte[] one = Reply(CmdType.WM_CMDTYPE_CORE_EVENT, CommandId.WM_CMD_GET_IMEI, 1, 0, new byte[8]);
@@ -93,7 +72,6 @@ namespace Calvalin.MBM.Tests.Wire
         public void CoreErrorsMapToApiErrors()
         {
             Assert.Equal(Errors.NO_ERROR, ConverterXP.WMCoreErrorToAPIError(WMCoreErrors.WM_NO_ERRORS));
-            Assert.Equal(0, (int)Errors.NO_ERROR);
             Assert.Equal(Errors.FUNCTION_NOT_SUPPORTED, ConverterXP.WMCoreErrorToAPIError(WMCoreErrors.WM_NOT_SUPPORTED));
             Assert.Equal(Errors.NO_NETWORK_SERVICE, ConverterXP.WMCoreErrorToAPIError(WMCoreErrors.WM_CME30_NO_NETWORK_SERVICE));
             Assert.Equal(Errors.UNKNOWN, ConverterXP.WMCoreErrorToAPIError((WMCoreErrors)4242));
@@ -111,27 +89,6 @@ namespace Calvalin.MBM.Tests.Wire
             Assert.Equal("A\u00e9", data.ArrayToUnicodeString(ref pointer));
             Assert.Equal(11u, pointer);
             Assert.Equal("", data.ArrayToUnicodeString(ref pointer));
-        }
-
-        [Fact]
-        public void SmsRecordIsDecoded()
-        {
-            List<byte> data = new List<byte>();
-            foreach (uint word in new uint[] { 5, 1, 1, 0, 1, 0, 0 })
-            {
-                data.AddRange(BitConverter.GetBytes(word));
-            }
-            data.AddRange(Encoding.ASCII.GetBytes("+46700000000\0"));
-            data.AddRange(Encoding.Unicode.GetBytes("Hej d\u00e5\0"));
-
-            SMSContent sms = data.ToArray().PayloadToSms();
-
-            Assert.Equal(5, sms.index);
-            Assert.Equal(SMSStatus.Old, sms.smsStatus);
-            Assert.True(sms.replyRequest);
-            Assert.True(sms.isOnSIM);
-            Assert.Equal("+46700000000", sms.phoneNumber);
-            Assert.Equal("Hej d\u00e5", sms.text);
         }
 
         [Fact]

@@ -224,7 +224,7 @@ namespace Calvalin.Mbm.Messaging
             {
                 smsc.Add(new MBM.SMSContent
                 {
-                    smsStatus = message.Type == MessageType.ReceivedRead ? MBM.SMSStatus.READ : MBM.SMSStatus.UNREAD,
+                    smsStatus = message.Type == MessageType.ReceivedRead ? MBM.SMSStatus.Old : MBM.SMSStatus.New,
                     isOnSIM = true,
                     index = message.SimIndex,
                     text = message.Text,
