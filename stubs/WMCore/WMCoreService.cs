@@ -70,12 +70,14 @@ namespace WMCore
             m_running = false;
             m_listener.Stop();
             m_commands.Stop();
+            ClientConnection[] connections;
             lock (m_connections)
             {
-                foreach (ClientConnection connection in m_connections.ToArray())
-                {
-                    connection.Close();
-                }
+                connections = m_connections.ToArray();
+            }
+            foreach (ClientConnection connection in connections)
+            {
+                connection.Close();
             }
             lock (m_later)
             {
@@ -311,17 +313,25 @@ namespace WMCore
             }
         }
 
+        /// <summary>
+        /// Says goodbye first and reads on until the client has closed its end too: closing over
+        /// a request not yet read would reset the connection instead.
+        /// </summary>
         internal void Close()
         {
             try
             {
-                m_socket.Shutdown(SocketShutdown.Both);
+                m_socket.Shutdown(SocketShutdown.Send);
             }
             catch (SocketException)
             {
             }
             catch (ObjectDisposedException)
             {
+            }
+            if (m_reader != null && m_reader != Thread.CurrentThread)
+            {
+                m_reader.Join(2000);
             }
             m_socket.Close();
         }

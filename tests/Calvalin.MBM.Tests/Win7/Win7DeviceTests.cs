@@ -30,6 +30,11 @@ namespace Calvalin.MBM.Tests.Win7
             Device.GetIMEI(ref err);
             Assert.Equal((int)Errors.NO_DEVICE_ACCESS, err);
             Assert.Equal(0, dropped.Count);
+            // The service's own status report may have raised one while the modem was still there.
+            while (communicating.Count > 0)
+            {
+                communicating.Next();
+            }
 
             Modem.Update(m => m.Present = true);
             communicating.Next(e => e.IsCommunicating);
