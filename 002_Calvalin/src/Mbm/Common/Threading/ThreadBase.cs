@@ -193,13 +193,21 @@ namespace Calvalin.MBM.Common.Threading
                     }
                     else
                     {
-                        this.HandleEvent(waitHandles[signaledEvent]);
+                        try
+                        {
+                            this.HandleEvent(waitHandles[signaledEvent]);
+                        }
+                        catch (Exception handlerEx)
+                        {
+                            MbmDbg.LogException(handlerEx, Block.API, "ThreadBase.Execute", "Thread: {0} . Exception in Thread Main Loop.", thread.Name);
+                            this.OnExecuteLoopExceptionHandling();
+                        }
                     }
                 }
                 catch (Exception ex)
                 {
                     MbmDbg.LogException(ex, Block.API, "ThreadBase.Execute", "Thread: {0} . Exception in Thread Main Loop.", thread.Name);
-                    // Any exception, including one from HandleEvent, ends the loop for good
+                    // An exception from the wait itself ends the loop for good
                     // without setting threadStopped.
                     break;
                 }
