@@ -281,14 +281,8 @@ namespace Calvalin.Mbm.Converter
 
             // Returns 0 when data is null or fewer than 8 bytes remain after start. The caller
             // cannot tell this apart from a stored zero.
-            return (uint)((data[start + 0] << 0) +
-                   (data[start + 1] << 8) +
-                   (data[start + 2] << 16) +
-                   (data[start + 3] << 24) +
-                   (data[start + 4] << 0) +
-                   (data[start + 5] << 8) +
-                   (data[start + 6] << 16) +
-                   (data[start + 7] << 24));
+            return (long)(((ulong)ArrayToUint(data, start)) |
+                   ((ulong)ArrayToUint(data, start + 4) << 32));
         }
 
         //Convert from a byte array to a uint
