@@ -313,7 +313,7 @@ namespace Calvalin.MBM.Debug
             }
 
             // use the method
-            cashedMethodPointer(severity, block, funcName, format);
+            cashedMethodPointer(severity, block, funcName, format != null ? format.Replace("%", "%%") : null);
         }
         #endregion
     }
