@@ -129,9 +129,15 @@ namespace Calvalin.MBM
 
             AppDomain domain = AppDomain.CurrentDomain;
             // The event's backing delegate is read through a non-public instance field named
-            // AssemblyResolve. If that field does not exist, fieldInfo is null and GetValue
-            // throws.
-            FieldInfo fieldInfo = domain.GetType().GetField("AssemblyResolve", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            // AssemblyResolve or _AssemblyResolve. If neither field exists, the handler is simply
+            // appended to the event.
+            FieldInfo fieldInfo = domain.GetType().GetField("AssemblyResolve", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                ?? domain.GetType().GetField("_AssemblyResolve", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            if (fieldInfo == null)
+            {
+                domain.AssemblyResolve += resolveEventHandler;
+                return;
+            }
 
             Delegate eventDelegate = (Delegate)fieldInfo.GetValue(domain);
             // With no handlers registered, the field is null, and an empty list keeps the two
