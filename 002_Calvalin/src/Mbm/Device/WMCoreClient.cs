@@ -3018,9 +3018,10 @@ namespace Calvalin.Mbm.Device
 
             UnlockResult unlockStruct = Converter.ConverterXP.PayloadToUnlockResult(buffer);
             // The error is taken from the command result word and mapped to the API error code. It
-            // replaces any error value the payload decoder produced. err from the transport is not
-            // used.
+            // replaces any error value the payload decoder produced. A nonzero err from the
+            // transport takes precedence over the result word.
             unlockStruct.error = (int)Converter.ConverterXP.WMCoreErrorToAPIError((Internal.WMCoreErrors)(int)result1);
+            if (err != 0) { unlockStruct.error = err; }
             MbmFramework.Debug.Log(Debug.Severity.Info, "{0}", MbmFramework.Text.String.StructMembersToString(unlockStruct));
             return unlockStruct;
         }
