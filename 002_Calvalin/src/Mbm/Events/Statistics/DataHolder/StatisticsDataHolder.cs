@@ -271,10 +271,9 @@ namespace Calvalin.Mbm.Connection
         public bool SynchronizeConnectionTime(DataCount dc)
         {
             bool isSynchronized = false;
-            // dc.Milliseconds is the only input to this offset, so the 30-second test passes
-            // whenever the device reports more than 30000 ms of connection time; the current local
-            // time plays no part.
-            TimeSpan ts = DateTime.Now - DateTime.Now.AddMilliseconds(dc.Milliseconds);
+            // The offset is the local elapsed time since timeStamp minus the device's connection
+            // time, so the 30-second test passes only when the two have drifted apart.
+            TimeSpan ts = DateTime.Now - this.timeStamp.AddMilliseconds(dc.Milliseconds);
 
             //Synchronize only if difference is larger then 30 seconds
             if (Math.Abs(ts.TotalSeconds) > 30)
