@@ -258,6 +258,7 @@ namespace Calvalin.MBM.Events.Statistics
                     else if (result == ERROR_INSUFFICIENT_BUFFER)
                     {
                         MbmDbg.Logg(Severity.Error, Block.API, "StatisticsBytesThread.CalculateStatistics", "GetInterfaceInfo() error ERROR_INSUFFICIENT_BUFFER. Buffersize: {0}", structSizeInterfaceInfo);
+                        structSizeInterfaceInfo = Marshal.SizeOf(typeof(IP_INTERFACE_INFO));
                     }
 					else // Error
 					{
@@ -490,6 +491,7 @@ namespace Calvalin.MBM.Events.Statistics
 				else
 				{
 					MbmDbg.Logg(Severity.Error, Block.API, "StatisticsBytesThread.UpdateIPAdress", "GetIpAddrTable() error: {0}.", result);
+					structSizeIPAddrTable = Marshal.SizeOf(typeof(MIB_IPADDRTABLE));
 				}
 				
 				// Get DNS adresses
@@ -503,8 +505,17 @@ namespace Calvalin.MBM.Events.Statistics
 							IPInterfaceProperties ADAPTER_IP_PROPERTIES = N.GetIPProperties();
 							IPAddressCollection DNSAddresses = ADAPTER_IP_PROPERTIES.DnsAddresses;
 							MbmDbg.Logg(Severity.Info, Block.API, "StatisticsBytesThread.CalculateStatistics", "DNS: ", DNSAddresses.ToString());
-							// Exact description match: DNS is only logged and no event is raised.
-							// The loop exits for this interface.
+							// Exact description match: the DNS addresses are reported when the first
+							// one changes. The loop exits for this interface.
+							if (DNSAddresses.Count > 0 && DNSAddresses[0].ToString() != lastDNSAdress1)
+							{
+								lastDNSAdress1 = DNSAddresses[0].ToString();
+								string[] addresses = new string[2] { lastDNSAdress1, DNSAddresses.Count > 1 ? DNSAddresses[1].ToString() : string.Empty };
+								if (CoreEvent != null)
+								{
+									CoreEvent(this, new CoreEventArgs(EventType.GenericUpdaterEvent, new GenericUpdaterEventArgs(GenericUpdaterEventType.DNSAddressChanged, addresses)));
+								}
+							}
 							break;
 						}
                         else
