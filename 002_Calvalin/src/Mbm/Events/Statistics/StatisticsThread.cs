@@ -48,6 +48,7 @@ namespace Calvalin.MBM.Events.Statistics
         protected AutoResetEvent calculateStatisticsEvent = new AutoResetEvent(false);
         private StatisticsDataHolder statDataHolder;
         private System.Timers.Timer calcStatisticsTimer;
+        private bool pollingActive;
 
         /// <summary>
         /// Holds only the latest pending API request, so a new request replaces an unhandled one.
@@ -139,14 +140,17 @@ namespace Calvalin.MBM.Events.Statistics
             switch (eventType)
             {
                    case CalculateStatEventEnum.StartCalculating:
+                    pollingActive = true;
                     calcStatisticsTimer.Start();
                     break;
                 case CalculateStatEventEnum.StopCalculating:
+                    pollingActive = false;
                     calcStatisticsTimer.Stop();
                     break;
                 case CalculateStatEventEnum.StartShowGuiApplication:
                     // Poll once right away so the GUI gets figures without waiting a full
                     // interval, then resume the timer.
+                    pollingActive = true;
                     CalculateStatistics();
                     calcStatisticsTimer.Start();
                     break;
@@ -179,6 +183,8 @@ namespace Calvalin.MBM.Events.Statistics
                     // A pending API request takes priority. The timer is not restarted here, and
                     // ApiEvent is re-signalled so the request is handled next; if it is a stop,
                     // polling stays stopped.
+                    if (!pollingActive)
+                        return;
                     if (apiStatEvent.ApiEventType == CalculateStatEventEnum.NoEvent)
                     {
                         CalculateStatistics();
@@ -193,6 +199,7 @@ namespace Calvalin.MBM.Events.Statistics
                 {
                     // On suspend the timer only stops. The base class does nothing on resume, so
                     // polling restarts only after a later API start or GUI event.
+                    pollingActive = false;
                     calcStatisticsTimer.Stop();
                     MbmDbg.Logg(Severity.Info, Block.API, "StatisticsThread", "{0} received sleep event.", Name);
                 }
