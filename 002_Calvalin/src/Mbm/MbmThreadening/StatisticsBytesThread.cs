@@ -443,6 +443,17 @@ namespace Calvalin.Mbm.MbmThreadening {
                             var ipProperties = networkInterface.GetIPProperties();
                             var dnsAdresses = ipProperties.DnsAddresses;
                             MbmFramework.Debug.Log(Severity.Informational, "DNS: ",  dnsAdresses.ToString());
+                            var dnsList = dnsAdresses.Where(p => p.AddressFamily == AddressFamily.InterNetwork).Select(p => p.ToString()).Take(2).ToList();
+                            if (dnsList.Count > 0 && !dnsList.Contains(lastDNSAdress1))
+                            {
+                                MbmFramework.Debug.Log(Severity.Informational, "NewDNS1 = {0}, LastDNS1 = {1}", dnsList[0], lastDNSAdress1);
+                                lastDNSAdress1 = dnsList[0];
+                                if (CoreEvent != null)
+                                {
+                                    // event to invoke changePublicApi(Dns1, Dns2)
+                                    CoreEvent(this, new CoreEventArgs(EventType.GenericUpdaterEvent, new GenericUpdaterEventArgs(GenericUpdaterEventType.DNSAddressChanged, dnsList.Concat(new[] { string.Empty, string.Empty }).Take(2).ToArray())));
+                                }
+                            }
                             break;
                         }
                         
