@@ -283,25 +283,33 @@ namespace Calvalin.Mbm.MbnComApi
                 ProfileUpdateMutex.WaitOne();            
             }catch(Exception){}
 
-            // A temporary wrapper is built only to read the profile name, which is then used to
-            // find the entry in the list.
-            MbnConnectionProfile profileToParse = new MbnConnectionProfile();
-            profileToParse.UpdateInterface(newProfile);
-            Debug.Log(Severity.Verbose, "A Profile has been updated: {0}", profileToParse.ProfileXmlData);
-
-            MbnConnectionProfile profile = Profiles.Find(p => profileToParse.Name.Equals(p.Name));
-            profile.UpdateInterface(newProfile);
-
-            // Subscribers are called while the mutex is still held, so a handler that waits on the
-            // same mutex from another thread will block.
-            if (ProfileUpdate != null)
-                ProfileUpdate(profile);
             try
             {
-                // If the mutex is not held by this thread, ReleaseMutex throws, and that exception
-                // is swallowed here.
-                ProfileUpdateMutex.ReleaseMutex();
-            }catch(Exception){}
+                // A temporary wrapper is built only to read the profile name, which is then used to
+                // find the entry in the list.
+                MbnConnectionProfile profileToParse = new MbnConnectionProfile();
+                profileToParse.UpdateInterface(newProfile);
+                Debug.Log(Severity.Verbose, "A Profile has been updated: {0}", profileToParse.ProfileXmlData);
+
+                MbnConnectionProfile profile = Profiles.Find(p => profileToParse.Name.Equals(p.Name));
+                if (profile == null)
+                    return;
+                profile.UpdateInterface(newProfile);
+
+                // Subscribers are called while the mutex is still held, so a handler that waits on the
+                // same mutex from another thread will block.
+                if (ProfileUpdate != null)
+                    ProfileUpdate(profile);
+            }
+            finally
+            {
+                try
+                {
+                    // If the mutex is not held by this thread, ReleaseMutex throws, and that exception
+                    // is swallowed here.
+                    ProfileUpdateMutex.ReleaseMutex();
+                }catch(Exception){}
+            }
         }
         /// <summary>
         /// Identifies if there has been any changes done to the sdk profiles.
