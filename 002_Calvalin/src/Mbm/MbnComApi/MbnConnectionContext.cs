@@ -90,6 +90,7 @@ namespace Calvalin.Mbm.MbnComApi
             {
                 // Both the request ID and the later completion are written to shared fields, so
                 // concurrent calls would overwrite each other's ID and status.
+                m_waitForSetProvisionedContext.Reset();
                 m_connectionContext.SetProvisionedContext(context, "", out m_setProvisionedContextRequestID);
             }
             catch (COMException ex)
