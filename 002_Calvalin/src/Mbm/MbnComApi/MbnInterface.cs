@@ -686,8 +686,11 @@ namespace Calvalin.Mbm.MbnComApi
         /// for all other values, see the MbnErrors Enum.</returns>
         public int SetPreferedProviders(List<MbnApi.MBN_PROVIDER> providers)
         {
-            // m_interface is used here without a null check, unlike the property getters. When it
-            // is null, the call fails before any COM call is made.
+            // Like the property getters, int.MaxValue is returned when there is no interface.
+            if (m_interface == null)
+            {
+                return int.MaxValue;
+            }
             uint requesID = 0;
             try
             {
@@ -719,6 +722,10 @@ namespace Calvalin.Mbm.MbnComApi
         /// for all other values, see the MbnErrors Enum.</returns>
         public int ScanNetwork()
         {
+            if (m_interface == null)
+            {
+                return int.MaxValue;
+            }
             try
             {
                 MbmFramework.Debug.Log(Severity.CALLSTACK, "Send ScanNetwork");
