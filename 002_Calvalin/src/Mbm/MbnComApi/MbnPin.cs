@@ -151,6 +151,7 @@ namespace Calvalin.Mbm.MbnComApi
             {
                 MbmFramework.Debug.Log(Calvalin.Mbm.Debug.Severity.API, "Send, pin: {0}", new object[] { "****" });
 
+                m_waitForPinEnable.Reset();
                 // With no interface stored for the current type, this line throws
                 // NullReferenceException, which this catch does not handle.
                 m_pinLookUp[m_currentType].Enable(pin, out m_enableRequestIDResponse);
@@ -189,6 +190,7 @@ namespace Calvalin.Mbm.MbnComApi
 
                 MbmFramework.Debug.Log(Calvalin.Mbm.Debug.Severity.API, "Send, pin: {0}", new object[] { "****" });
 
+                m_waitForPinDisable.Reset();
                 m_pinLookUp[m_currentType].Disable(pin, out m_disableRequestIDResponse);
 
                 MbmFramework.Debug.Log(Calvalin.Mbm.Debug.Severity.API, "Sent, ReqId: {0}", m_disableRequestIDResponse);
@@ -221,6 +223,7 @@ namespace Calvalin.Mbm.MbnComApi
 
             MbmFramework.Debug.Log(Calvalin.Mbm.Debug.Severity.API, "Send, oldPin: {0}, newPin: {1}", new object[] { "****", "****" });
 
+            m_waitForPinChange.Reset();
             m_pinLookUp[m_currentType].Change(oldPin, newPin, out m_changeRequestIDResponse);
 
             MbmFramework.Debug.Log(Calvalin.Mbm.Debug.Severity.API, "Sent, ReqId: {0}", m_changeRequestIDResponse);
@@ -294,8 +297,8 @@ namespace Calvalin.Mbm.MbnComApi
             {
 	            // Clearing the event first discards a Set left over from a reply that arrived
 	            // after an earlier Enter timed out. Otherwise WaitOne would return at once with a
-	            // stale LastError. Only Enter does this; the other four requests do not reset
-	            // their events.
+	            // stale LastError. The other four requests reset their events in the same
+	            // way.
 	            resetOK = m_waitForPinEnter.Reset();
 
                 MbmFramework.Debug.Log(Calvalin.Mbm.Debug.Severity.API, "Send, pin: {0}. Reset: {1}",  new object[]{"****", resetOK});
@@ -337,6 +340,7 @@ namespace Calvalin.Mbm.MbnComApi
             {
             MbmFramework.Debug.Log(Calvalin.Mbm.Debug.Severity.API, "Send, puk: {0}, newPin: {1}", new object[] { "****", "****" });
 
+            m_waitForPinUnblock.Reset();
             m_pinLookUp[m_currentType].Unblock(puk, newPin, out m_unblockRequestIDResponse);
             
             MbmFramework.Debug.Log(Calvalin.Mbm.Debug.Severity.API, "Sent, ReqId: {0}", m_unblockRequestIDResponse);
