@@ -146,6 +146,7 @@ namespace Calvalin.Mbm.MbnComApi
             try
             {
                 MbmFramework.Debug.Log(Debug.Severity.TRACE, "Send, State: {0}", state);
+                m_waitForSetRadio.Reset();
                 // A null m_radio raises NullReferenceException here, which is not caught by the
                 // COMException handler.
                 m_radio.SetSoftwareRadioState(state, out m_setRadioStateRequestID);
