@@ -332,7 +332,9 @@ namespace Calvalin.Mbm.MbnComApi {
 			lock (ReadCallbacks) {
 				if (ReadCallbacks.ContainsKey(requestID)) {
 					OnSmsRead callback = ReadCallbacks[requestID];
-					ReadCallbacks.Remove(requestID);
+					if (!moreMsgs) {
+						ReadCallbacks.Remove(requestID);
+					}
 					// Runs on a new thread so the client callback cannot block the COM event
 					// thread.
 					MbmFramework.Thread.ExecuteOnNewThread("SmsReadCallback", () => {callback(res); });
