@@ -20,6 +20,8 @@ namespace Calvalin.Mbm.MbnComApi {
 		/// </summary>
 		private AutoResetEvent m_waitForSetVendorSpecificComplete;
 		private uint m_setRequestID;
+		private readonly object m_setLock = new object();
+		private readonly object m_requestIdLock = new object();
 		
 		public Array Data { get; set; }
 
@@ -50,32 +52,36 @@ namespace Calvalin.Mbm.MbnComApi {
 				return Int32.MaxValue;
 			}
 
-			try {
-				MbmFramework.Debug.Log(Severity.Info, "Send, data length: {0}", data.Length);
-				m_vendorSpecific.SetVendorSpecific(data, out m_setRequestID);
-				MbmFramework.Debug.Log(Severity.Info, "Sent, ReqId: {0}", m_setRequestID);
+			lock (m_setLock) {
+				try {
+					MbmFramework.Debug.Log(Severity.Info, "Send, data length: {0}", data.Length);
+					lock (m_requestIdLock) {
+						m_vendorSpecific.SetVendorSpecific(data, out m_setRequestID);
+					}
+					MbmFramework.Debug.Log(Severity.Info, "Sent, ReqId: {0}", m_setRequestID);
 
-			} catch (COMException e) {
-				MbmFramework.Debug.Log(Severity.Error, "COMException: " + e.Message);
-				MbmFramework.Debug.Log(Severity.Info, "Complete, Error: {0}", (MbnErrors)(uint)e.ErrorCode);
-				return e.ErrorCode;
-			}
-			catch (FileNotFoundException e) {
-				MbmFramework.Debug.Log(Severity.Error, "FileNotFoundException: " + e.Message);
-				// 1005 is the code returned when the interop assembly cannot be loaded.
-				return 1005;
-			}
+				} catch (COMException e) {
+					MbmFramework.Debug.Log(Severity.Error, "COMException: " + e.Message);
+					MbmFramework.Debug.Log(Severity.Info, "Complete, Error: {0}", (MbnErrors)(uint)e.ErrorCode);
+					return e.ErrorCode;
+				}
+				catch (FileNotFoundException e) {
+					MbmFramework.Debug.Log(Severity.Error, "FileNotFoundException: " + e.Message);
+					// 1005 is the code returned when the interop assembly cannot be loaded.
+					return 1005;
+				}
 
-			// A 10 s wait; the completion data is in Data, and the return value does not carry any
-			// device status.
-			bool result = m_waitForSetVendorSpecificComplete.WaitOne(10000);
-			if (!result) {
-				MbmFramework.Debug.Log(Severity.Error, "Timeout ");
-				MbmFramework.Debug.Log(Severity.Info, "Complete, Error: {0}", MbnErrors.TIMEOUT_INTERFACE);
-				return Int32.MaxValue - 1;
+				// A 10 s wait; the completion data is in Data, and the return value does not carry any
+				// device status.
+				bool result = m_waitForSetVendorSpecificComplete.WaitOne(10000);
+				if (!result) {
+					MbmFramework.Debug.Log(Severity.Error, "Timeout ");
+					MbmFramework.Debug.Log(Severity.Info, "Complete, Error: {0}", MbnErrors.TIMEOUT_INTERFACE);
+					return Int32.MaxValue - 1;
+				}
+				MbmFramework.Debug.Log(Severity.Info, "Complete");
+				return 0;
 			}
-			MbmFramework.Debug.Log(Severity.Info, "Complete");
-			return 0;
 		}
 
 		#region IDisposable Support
@@ -99,7 +105,11 @@ namespace Calvalin.Mbm.MbnComApi {
 			MbmFramework.Debug.Log(Severity.Info, "Data length. {0}", vendorSpecificData == null ? 0 : vendorSpecificData.Length);
 			// Only the request issued last wakes Set; other completions just refresh the
 			// interface.
-			if (m_setRequestID == requestID) {
+			bool isCurrentRequest;
+			lock (m_requestIdLock) {
+				isCurrentRequest = m_setRequestID == requestID;
+			}
+			if (isCurrentRequest) {
 				Data = vendorSpecificData;
 				// The waiter is released before client handlers run, so Data is assigned first and
 				// is read by both.
