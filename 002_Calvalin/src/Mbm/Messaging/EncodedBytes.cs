@@ -220,13 +220,6 @@ namespace Calvalin.Mbm.Messaging
                 // Remaining space is measured after the same header as a full part, so in the
                 // example 160 - (47 + 7) gives 106.
                 remainingCharsInLastBlock = FULL_7BIT_BLOCK_SPACE - (remaining + concat);
-
-                if (totalBlocks == 2)
-                {
-                    // With exactly two blocks the last part is reduced again by the header space
-                    // that the first part's NLI share did not use.
-                    remaining -= concat - nli;
-                }
             }
             else
             {
