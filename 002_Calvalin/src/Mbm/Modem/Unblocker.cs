@@ -20,9 +20,14 @@ namespace Calvalin.Mbm.Modem
     abstract class Unblocker
     {
         /// <summary>
-        /// 0x80004005 is the HRESULT this code treats as the user declining the elevation prompt.
+        /// 0x80004005 is the generic failure HRESULT reported in ErrorCode for any start failure.
         /// </summary>
         const int HRESULT_OPERATION_CANCELED_BY_USER = unchecked((int)0x80004005);
+
+        /// <summary>
+        /// ERROR_CANCELLED, the native Win32 error when the user declines the elevation prompt.
+        /// </summary>
+        const int ERROR_CANCELLED = 1223;
 
         /// <summary>
         /// Unpacks the exit code: bits 0..15 error, 16..23 PUK attempts, 24..31 PIN attempts.
@@ -107,9 +112,9 @@ namespace Calvalin.Mbm.Modem
             Process adminProc = null;
             ProcessStartInfo adminStartInfo = new ProcessStartInfo();
 
-            // Code base is a file URI, which GetDirectoryName keeps as the base of the helper
+            // Location is a plain file path, whose directory is the base of the helper
             // path.
-            adminStartInfo.FileName = Path.GetDirectoryName(Assembly.GetExecutingAssembly().CodeBase) + "\\WirelessManager.exe";
+            adminStartInfo.FileName = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\WirelessManager.exe";
             // "runas" requests elevation, which may raise a UAC prompt.
             adminStartInfo.Verb = "runas";
             adminStartInfo.Arguments = "unblock " + QuoteArgument(PIN) + " " + QuoteArgument(PUK);
@@ -128,7 +133,7 @@ namespace Calvalin.Mbm.Modem
             }
             catch (Win32Exception winException)
             {
-                if (winException.ErrorCode == HRESULT_OPERATION_CANCELED_BY_USER)
+                if (winException.NativeErrorCode == ERROR_CANCELLED)
                 {
                     MbmFramework.Debug.Log(Severity.Debug3, "UAC admin access was denied by the user");
                     result.error = 1211; //MBM_ERR_ADM_ACCESS_DENIED
