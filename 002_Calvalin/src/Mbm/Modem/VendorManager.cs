@@ -440,16 +440,22 @@ namespace Calvalin.Mbm.Modem
             // NOTE: Response on some modems does NOT contain an assumed ".", followed by an immediate space
 
             // Locate the product number line in the response
-            p = response.IndexOf(tagProductNumber) + tagProductNumber.Length;
+            p = response.IndexOf(tagProductNumber);
+            if (p < 0) { return ""; }
+            p += tagProductNumber.Length;
             m = response.IndexOf("\r\n", p);
+            if (m < 0) { return ""; }
 
             // Remove empty space, and return product number
             mainToken = response.Substring(p, m - p).TrimStart('.', ' ');
             string productNumber = mainToken;
 
             // Locate the revision line in the response
-            p = response.IndexOf(tagRevision) + tagRevision.Length;
+            p = response.IndexOf(tagRevision);
+            if (p < 0) { return ""; }
+            p += tagRevision.Length;
             m = response.IndexOf("\r\n", p);
+            if (m < 0) { return ""; }
 
             // Remove empty space, and return revision
             mainToken = response.Substring(p, m - p).TrimStart('.', ' ');
