@@ -45,13 +45,14 @@ namespace Calvalin.Mbm.Profile
             }
 
             // The profile held by the operating system takes precedence over the settings file;
-            // the file is consulted only when no profile with this name exists.
+            // the file is consulted when no profile with this name exists or the registry
+            // disables auto-connect.
             MbnConnectionProfile wmProfile = this.m_interfaceManager.ConnectionProfiles.Profiles.Find(delegate(MbnConnectionProfile p)
             {
                 return p.Name.Equals(PROFILE_NAME_WM_INTERNAL);
             });
 
-            if (wmProfile != null)
+            if (wmProfile != null && !Calvalin.Mbm.MbmFramework.Registry.DisableAutoConnect)
             {
                 Debug.Log(Calvalin.Mbm.Debug.Severity.Information, "Retrieved ConnectionMode from MbnProfile.", new object[0]);
                 // Assigning through the property also writes the mode to the settings file, so the
