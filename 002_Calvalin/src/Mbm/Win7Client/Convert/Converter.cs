@@ -94,7 +94,7 @@ namespace Calvalin.MBM.Win7Client.Convert
             Array vals = Enum.GetValues(typeof(MBN_DATA_CLASS));
             int i = 0;
             i = 0;
-            while (x >= (int)vals.GetValue(i))
+            while (i < vals.Length && x >= (uint)(int)vals.GetValue(i))
             {
                 i++;
             }
