@@ -311,10 +311,18 @@ namespace Calvalin.MBM.Win7Client.MbnApiWrapper
                     ProfileManager.Instance.ToggleUseSecondaryApn();
                     // Subscribers get no OnConnectComplete for the first failure. They hear only
                     // the outcome of the retry.
-                    Connect(MBN_CONNECTION_MODE.MBN_CONNECTION_MODE_TMP_PROFILE, ProfileManager.Instance.GetCurrentMbnProfile());
-                    // The flag is set after Connect returns. A completion that arrives
-                    // synchronously inside Connect would still see false.
-                    mIsTryingToConnectWithSecondaryApn = true;
+                    if (Connect(MBN_CONNECTION_MODE.MBN_CONNECTION_MODE_TMP_PROFILE, ProfileManager.Instance.GetCurrentMbnProfile()) != 0)
+                    {
+                        MbmDbg.Logg(Severity.Info, Block.API, "MbnConnection.OnConnectComplete", "Connect request with Secondary APN failed");
+                        ProfileManager.Instance.ToggleUseSecondaryApn();
+                        OnMbnEvent(MbnEvents.OnConnectComplete);
+                    }
+                    else
+                    {
+                        // The flag is set after Connect returns. A completion that arrives
+                        // synchronously inside Connect would still see false.
+                        mIsTryingToConnectWithSecondaryApn = true;
+                    }
                 }
                 else
                 {
