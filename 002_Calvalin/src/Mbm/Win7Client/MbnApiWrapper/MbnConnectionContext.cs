@@ -100,6 +100,8 @@ namespace Calvalin.MBM.Win7Client.MbnApiWrapper
         /// </summary>
         public int SetProvisionedContext(MBN_CONTEXT context)
         {
+            m_waitForSetProvisionedContext.Reset();
+
             try
             {
                 // The request ID is written before the wait, so a completion with any other ID
@@ -111,8 +113,8 @@ namespace Calvalin.MBM.Win7Client.MbnApiWrapper
                 return cEx.ErrorCode;
             }
 
-            // If a completion arrives after a timeout, the event stays signalled and the next call
-            // may return at once with that stale status.
+            // A completion that arrived after an earlier timeout was cleared by the reset above
+            // before this request was made.
             bool rslt = m_waitForSetProvisionedContext.WaitOne(2000);
 
             if (!rslt)
