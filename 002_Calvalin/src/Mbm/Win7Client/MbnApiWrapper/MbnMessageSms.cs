@@ -150,6 +150,7 @@ namespace Calvalin.MBM.Win7Client.MbnApiWrapper
             // settings go back to the device unchanged.
             if (m_sms == null) return Int32.MaxValue; // E_FAIL
 
+            m_waitForSetConfig.Reset();
             try
             {
                 IMbnSmsConfiguration config = m_sms.GetSmsConfiguration();
@@ -160,9 +161,8 @@ namespace Calvalin.MBM.Win7Client.MbnApiWrapper
             {
                 return e.ErrorCode;
             }
-            // A reply that comes after the 2 second timeout still sets the event. Because an
-            // AutoResetEvent stays signalled, the next SetConfiguration wait can return at once
-            // with the old status.
+            // A reply that comes after the 2 second timeout still sets the event, so the event
+            // is cleared before each request is sent.
             bool wait = m_waitForSetConfig.WaitOne(2000);
             if (!wait)
             {
