@@ -84,6 +84,7 @@ namespace Calvalin.MBM.Win7Client.MbnApiWrapper
             try
             {
                 MbmDbg.Logg(Severity.Info, Block.API, "MbnRadio.SetSoftwareRadioState", "Send, State: " + state);
+                m_waitForSetRadio.Reset();
                 // A null m_radio here throws NullReferenceException, which is not caught in this
                 // method. The property getters check for null and report NO_INTERFACE instead.
                 m_radio.SetSoftwareRadioState(state, out m_setRadioStateRequestID);
