@@ -328,6 +328,7 @@ namespace Calvalin.MBM.Win7Client.MbnApiWrapper
                 // Cleared before sending so a completion that arrives for an earlier request
                 // cannot match while the new ID is still being assigned.
                 m_setRegisterModeRequestID = 0; // clear
+                m_waitForSetRegisterMode.Reset();
                 MbmDbg.Logg(Severity.Info, Block.API, "MbnRegistration:SetRegisterMode", "Send, mode: {0}, provider: {1}, dataclass: {2}",
                     mode, providerID, dataClass);
                 // The out parameter writes the request ID straight into the field that
