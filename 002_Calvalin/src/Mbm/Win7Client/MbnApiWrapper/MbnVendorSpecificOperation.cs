@@ -46,6 +46,8 @@ namespace Calvalin.MBM.Win7Client.MbnApiWrapper
             // in MbnSms.
             if (m_vendorSpecific == null) return Int32.MaxValue;
 
+            m_waitForSetVendorSpecificComplete.Reset();
+
             try
             {
                 MbmDbg.Logg(Severity.Info, Block.API, "MbnVendorSpecificOperation.Set", string.Format("Send, data length: {0}", data.Length));
@@ -67,8 +69,8 @@ namespace Calvalin.MBM.Win7Client.MbnApiWrapper
                 // an exception.
                 return (int)MbnErrors.FILE_NOT_FOUND;
             }
-            // After a timeout, a late matching completion still sets the event, so the next Set
-            // may return at once with stale Data.
+            // After a timeout, a late matching completion still sets the event; it is cleared
+            // when the next Set starts.
             bool wait = m_waitForSetVendorSpecificComplete.WaitOne(10000);
             if (!wait)
             {
