@@ -184,7 +184,7 @@ namespace Calvalin.MBM.Win7Client.Messages
             SMSContent sms = new SMSContent();
 
             MbnApi.MBN_SMS_FILTER f = new MbnApi.MBN_SMS_FILTER();
-            f.flag = MbnApi.MBN_SMS_FLAG.MBN_SMS_FLAG_INDEX;
+            f.flag = MbnApi.MBN_SMS_FLAG.MBN_SMS_FLAG_ALL;
             f.messageIndex = (uint)index;
 
             List<MbnSmsPdu> pduOut = new List<MbnSmsPdu>();
@@ -197,6 +197,7 @@ namespace Calvalin.MBM.Win7Client.Messages
             }
 
             List<SMSContent> lSms = ConvertToSMSContent(pduOut);
+            lSms = lSms.FindAll(s => s.index == index);
             // A read by one index must yield exactly one assembled message. Anything else is
             // reported as corrupt data.
             if (lSms.Count != 1)
@@ -293,7 +294,7 @@ namespace Calvalin.MBM.Win7Client.Messages
                 //hex-string so we must divide by two to get the length of the text in Octets.
                 pduLength = int.Parse(pm.Pdu.Substring(0, 2), System.Globalization.NumberStyles.HexNumber);
 
-                err = m_sms.SendPdu(pm.Pdu, (byte)((pm.Pdu.Length - 2 - pduLength) / 2), ref requestID);
+                err = m_sms.SendPdu(pm.Pdu, (byte)((pm.Pdu.Length - 2 - pduLength * 2) / 2), ref requestID);
 
                 // The request id is recorded before the error check, but on failure the dictionary
                 // is never added to m_outgoingSMS, so no sent event is matched for this message.
