@@ -26,15 +26,15 @@ namespace Calvalin.Mbm.Profile
         private static extern Int32 GetIfEntry(
             ref MIB_IFROW pIfRow);
 
-        [DllImport("dhcpcsvc.dll")]
+        [DllImport("dhcpcsvc.dll", CharSet = CharSet.Unicode)]
         public static extern bool DhcpNotifyConfigChange(
             string lpwszServerName,
             string lpwszAdapterName,
             bool   bNewIpAddress,
-            Int64  dwIpIndex,
-            Int64  dwIpAddress,
-            Int64  dwSubNetMask,
-            Int64  nDhcpAction
+            UInt32 dwIpIndex,
+            UInt32 dwIpAddress,
+            UInt32 dwSubNetMask,
+            UInt32 nDhcpAction
             );
 
         [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
@@ -377,9 +377,9 @@ namespace Calvalin.Mbm.Profile
                         else if (comparisonStr.Contains('#') && searchStr.Contains('#'))
                         {
                             comparisonStr = comparisonStr.Substring(0, comparisonStr.IndexOf('#')).Trim();
-                            searchStr = searchStr.Substring(0, searchStr.IndexOf('#')).Trim();
+                            string truncatedSearchStr = searchStr.Substring(0, searchStr.IndexOf('#')).Trim();
 
-                            if (searchStr.StartsWith(comparisonStr))
+                            if (truncatedSearchStr.StartsWith(comparisonStr))
                             {
                                 strLength = comparisonStr.Length;
                             }
