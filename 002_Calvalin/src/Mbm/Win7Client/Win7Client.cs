@@ -2325,9 +2325,9 @@ namespace Calvalin.MBM.Win7Client
                      catch (Exception exp)
                      {
                          MbmDbg.LogException(exp, Block.API, "Win7Client.ConvertToMBMEvent", "an exception occured while handling an event");
-                         // The exception is logged before it is rethrown, so the log keeps the
-                         // event name even though the worker thread ends with the exception.
-                         throw exp;
+                         // The exception is logged and the worker thread then ends, so the log
+                         // keeps the event name and the process keeps running.
+                         return;
                      }
 
 
