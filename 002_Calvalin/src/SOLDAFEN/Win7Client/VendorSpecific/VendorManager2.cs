@@ -108,15 +108,17 @@ namespace Calvalin.SOLDAFEN.Win7Client.VendorSpecific
             *EVERS: 13.00.005,34.602,"27.01.02","1451"
             */
             string tag = "Product Number";
-            // If a tag is missing, IndexOf returns -1, so start becomes tag.Length - 1 and the
-            // wrong text is parsed; if no CR LF follows, end is -1 and Substring throws.
+            // If a tag or the CR LF after it is missing, an empty string is returned.
+            if (result.IndexOf(tag) < 0 || result.IndexOf("Revision") < 0) return "";
             int start = result.IndexOf(tag) + tag.Length;
             int end = result.IndexOf("\r\n", start);
+            if (end < 0) return "";
             string part1 = result.Substring(start, end - start).TrimStart('.', ' ');
 
             tag = "Revision";
             start = result.IndexOf(tag) + tag.Length;
             end = result.IndexOf("\r\n", start);
+            if (end < 0) return "";
             string part2 = result.Substring(start, end - start).TrimStart('.', ' ');
 
             return part1 + " " + part2;
@@ -145,7 +147,8 @@ namespace Calvalin.SOLDAFEN.Win7Client.VendorSpecific
 
             string[] parts = result.Split(new char[] { ',', '\r' });
             // Assumes the name is the fourth comma/CR-separated part; a reply with fewer parts
-            // throws IndexOutOfRange.
+            // gives an empty string.
+            if (parts.Length < 5) return "";
             string copsStr = parts[4].Trim('\"');
 
             // Reads 17 bytes of SIM file 28486 (READ BINARY, command 176); parts[8] is taken as
@@ -180,16 +183,16 @@ namespace Calvalin.SOLDAFEN.Win7Client.VendorSpecific
         }
 
         /// <summary>
-        /// The first byte is a length count; the characters that follow are taken one byte each.
-        /// Example: "03414243" gives "ABC". A length larger than the data throws IndexOutOfRange.
+        /// The first byte is a display-condition flag; the characters that follow are taken one
+        /// byte each up to the first 0xFF padding byte. Example: "03414243" gives "ABC".
         /// </summary>
         private string DecodeCRSM(string str)
         {
             byte[] bytes = PduParser.Utilities.StringToHexBytes(str);
             StringBuilder retval = new StringBuilder();
 
-            // skip the length at start, 
-            for (int i=1; i<=bytes[0]; i++) {
+            // skip the flag byte at start, 
+            for (int i=1; i<bytes.Length && bytes[i] != 0xFF; i++) {
                 retval.Append((char)bytes[i]);
             }
 
