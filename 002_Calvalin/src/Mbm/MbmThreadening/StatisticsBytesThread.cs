@@ -331,6 +331,7 @@ namespace Calvalin.Mbm.MbmThreadening {
 						}
 					} else if (rc == ERROR_INSUFFICIENT_BUFFER) {
 						MbmFramework.Debug.Log(Severity.Error, "GetInterfaceInfo() error ERROR_INSUFFICIENT_BUFFER. Buffersize: {0}", structSizeInterfaceInfo);
+						structSizeInterfaceInfo = Marshal.SizeOf(typeof(IP_INTERFACE_INFO));
 					} else {
 						MbmFramework.Debug.Log(Severity.Error, "GetInterfaceInfo() error: {0}.", rc);
 						IFDetected = false;
@@ -429,6 +430,7 @@ namespace Calvalin.Mbm.MbmThreadening {
 					}
 				} else {
 					MbmFramework.Debug.Log(Severity.Error, "GetIpAddrTable() error: {0}.", rc);
+					structSizeIPAddrTable = Marshal.SizeOf(typeof(MIB_IPADDRTABLE));
 				}				
                 
                 // The DNS lookup runs even when GetIpAddrTable failed.
