@@ -31,6 +31,12 @@ namespace Calvalin.Mbm.MbmThreadening
         private System.Timers.Timer calcStatisticsTimer;
 
         /// <summary>
+        /// True from an API start until a stop or suspend; a timer signal left over from before
+        /// a stop polls nothing.
+        /// </summary>
+        private bool pollingActive;
+
+        /// <summary>
         /// A reference to a data structure that holds all statistics data.
         /// </summary>
         private StatisticsDataHolder statDataHolder;
@@ -185,11 +191,13 @@ namespace Calvalin.Mbm.MbmThreadening
             {
                 case CalculateStatEventEnum.StartCalculating:
                     {
+                        this.pollingActive = true;
                         this.calcStatisticsTimer.Start();
                         break;
                     }
                 case CalculateStatEventEnum.StopCalculating:
                     {
+                        this.pollingActive = false;
                         this.calcStatisticsTimer.Stop();
                         break;
                     }
@@ -197,6 +205,7 @@ namespace Calvalin.Mbm.MbmThreadening
                     {
                         // Calculates immediately so the display gets data before the first
                         // interval elapses.
+                        this.pollingActive = true;
                         this.CalculateStatistics();
                         this.calcStatisticsTimer.Start();
                         break;
@@ -235,6 +244,11 @@ namespace Calvalin.Mbm.MbmThreadening
                 }
                 else if (waitHandle == this.calculateStatisticsEvent)
                 {
+                    if (!this.pollingActive)
+                    {
+                        return;
+                    }
+
                     // A pending API request takes priority over the tick: the timer is not
                     // restarted here and ApiEvent is re-signalled to process the request.
                     if (this.apiStatEvent.ApiEventType == CalculateStatEventEnum.NoEvent)
@@ -250,6 +264,7 @@ namespace Calvalin.Mbm.MbmThreadening
 
                 else if (waitHandle == this.EnterSleepState)
                 {
+                    this.pollingActive = false;
                     this.calcStatisticsTimer.Stop();
                     MbmFramework.Debug.Log(Severity.Information, "{0} received sleep event.", Name);
                 }
