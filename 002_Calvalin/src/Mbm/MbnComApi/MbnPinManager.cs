@@ -132,6 +132,7 @@ namespace Calvalin.Mbm.MbnComApi
                 try
                 {
                     MbmFramework.Debug.Log(Debug.Severity.TRACE, "Send GetPinState");
+                    m_waitForGetPinState.Reset();
                     // The request ID is stored before waiting so the completion callback can match
                     // it; a reply for another ID still updates the pin info but does not release
                     // the wait.

@@ -350,6 +350,7 @@ namespace Calvalin.Mbm.MbnComApi
                 // Clears the request ID before sending, so a late completion from an older request
                 // cannot match it unless it has ID 0.
                 m_setRegisterModeRequestID = 0;
+                m_waitForSetRegisterMode.Reset();
                 MbmFramework.Debug.Log(Debug.Severity.TRACE, "Send, mode: {0}, provider: {1}, dataclass: {2}", mode, providerID, dataClass);
                 m_registration.SetRegisterMode(mode, providerID, dataClass, out m_setRegisterModeRequestID);
                 MbmFramework.Debug.Log(Debug.Severity.TRACE, "Sent, reqID: {0}", m_setRegisterModeRequestID);

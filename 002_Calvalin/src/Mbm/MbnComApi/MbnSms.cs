@@ -142,13 +142,14 @@ namespace Calvalin.Mbm.MbnComApi {
 			try {
 				IMbnSmsConfiguration configuration = m_sms.GetSmsConfiguration();
 				configuration.ServiceCenterAddress = serviceCenter;
+				m_waitForSetConfig.Reset();
 				m_sms.SetSmsConfiguration(configuration, out m_setConfigRequestID);
 			} catch (COMException e) {
 				return e.ErrorCode;
 			}
 
 			// A 2000 ms wait; a completion arriving later still sets the event, which the next
-			// SetConfiguration call would then consume at once.
+			// SetConfiguration call clears before it sends.
 			bool result = m_waitForSetConfig.WaitOne(2000);
 			if (!result) {
 				MbmFramework.Debug.Log(Severity.Alert, "Timeout waiting for response");
@@ -168,6 +169,7 @@ namespace Calvalin.Mbm.MbnComApi {
 				}
 
 				try {
+					m_waitForDelete.Reset();
 					m_sms.SmsDelete(ref filter, out m_deleteRequestID);
 				} catch (COMException e) {
 					return e.ErrorCode;
@@ -217,6 +219,7 @@ namespace Calvalin.Mbm.MbnComApi {
 					return Int32.MaxValue;
 				}
 				try {
+					m_waitForRead.Reset();
 					m_sms.SmsRead(ref filter, MBN_SMS_FORMAT.MBN_SMS_FORMAT_PDU, out m_readRequestID);
 				} catch (COMException e) {
 					return e.ErrorCode;

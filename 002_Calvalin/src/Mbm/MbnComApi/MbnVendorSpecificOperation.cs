@@ -55,6 +55,7 @@ namespace Calvalin.Mbm.MbnComApi {
 			lock (m_setLock) {
 				try {
 					MbmFramework.Debug.Log(Severity.Info, "Send, data length: {0}", data.Length);
+					m_waitForSetVendorSpecificComplete.Reset();
 					lock (m_requestIdLock) {
 						m_vendorSpecific.SetVendorSpecific(data, out m_setRequestID);
 					}
