@@ -129,6 +129,7 @@ namespace Calvalin.MBM.Win7Client.MbnApiWrapper
             try
             {
                 MbmDbg.Logg(Severity.Info, Block.API, "MbnPin.Enable", "Send");
+                m_waitForPinEnable.Reset();
                 m_pinLookUp[m_currentType].Enable(pin, out m_enableRequestIDResponse);
                 MbmDbg.Logg(Severity.Info, Block.API, "MbnPin.Enable", "Sent, ReqId: {0}", m_enableRequestIDResponse);
             }
@@ -159,6 +160,7 @@ namespace Calvalin.MBM.Win7Client.MbnApiWrapper
             try
             {
                 MbmDbg.Logg(Severity.Info, Block.API, "MbnPin.Disable", "Send");
+                m_waitForPinDisable.Reset();
                 m_pinLookUp[m_currentType].Disable(pin, out m_disableRequestIDResponse);
                 MbmDbg.Logg(Severity.Info, Block.API, "MbnPin.Disable", "Sent, ReqId: {0}", m_disableRequestIDResponse);
             }
@@ -191,6 +193,7 @@ namespace Calvalin.MBM.Win7Client.MbnApiWrapper
             try
             {
                 MbmDbg.Logg(Severity.Info, Block.API, "MbnPin.Change", "Send");
+                m_waitForPinChange.Reset();
                 m_pinLookUp[m_currentType].Change(oldPin, newPin, out m_changeRequestIDResponse);
                 MbmDbg.Logg(Severity.Info, Block.API, "MbnPin.Change", "Sent, ReqId: {0}", m_changeRequestIDResponse);
             }
@@ -255,6 +258,7 @@ namespace Calvalin.MBM.Win7Client.MbnApiWrapper
             try
             {
                 MbmDbg.Logg(Severity.Info, Block.API, "MbnPin.Enter", "Send");
+                m_waitForPinEnter.Reset();
                 m_pinLookUp[m_currentType].Enter(pin, out m_enterRequestIDResponse);
                 MbmDbg.Logg(Severity.Info, Block.API, "MbnPin.Enter", "Sent, ReqId: {0}", m_enterRequestIDResponse);
             }
@@ -289,6 +293,7 @@ namespace Calvalin.MBM.Win7Client.MbnApiWrapper
             try
             {
                 MbmDbg.Logg(Severity.Info, Block.API, "MbnPin.Unblock", "Send");
+                m_waitForPinUnblock.Reset();
                 m_pinLookUp[m_currentType].Unblock(puk, newPin, out m_unblockRequestIDResponse);
                 MbmDbg.Logg(Severity.Info, Block.API, "MbnPin.Unblock", "Sent, ReqId: {0}", m_unblockRequestIDResponse);
             }

@@ -191,6 +191,7 @@ namespace Calvalin.MBM.Win7Client.MbnApiWrapper
 
                 try
                 {
+                    m_waitForDelete.Reset();
                     m_sms.SmsDelete(ref filter, out m_deleteRequestID);
                 }
                 catch (COMException e)
@@ -240,6 +241,7 @@ namespace Calvalin.MBM.Win7Client.MbnApiWrapper
 
                 try
                 {
+                    m_waitForRead.Reset();
                     m_sms.SmsRead(ref filter, MBN_SMS_FORMAT.MBN_SMS_FORMAT_PDU, out m_readRequestID);
                 }
                 catch (COMException e)

@@ -145,6 +145,7 @@ namespace Calvalin.MBM.Win7Client.MbnApiWrapper
                 try
                 {
                     MbmDbg.Logg(Severity.Info, Block.API, "MbnPinManager.UpdatePinState", "Send GetPinState");
+                    m_waitForGetPinState.Reset();
                     // The request ID is written here before the wait begins. A completion callback
                     // compares against this field, so it must be set before WaitOne or a fast
                     // reply would not be matched.
