@@ -322,11 +322,19 @@ namespace Calvalin.Mbm.MbnComApi
                 {
                     MbmFramework.Debug.Log(Severity.Debug, "Connection Failed triyng with Secondary APN");
                     ProfileManagerFactory.ProfileManager.ToggleUseSecondaryApn();
-                    // Connect's return value is ignored here; if sending fails, no second
-                    // completion arrives, and mIsTryingToConnectWithSecondaryApn still remains
-                    // true.
-                    Connect(MBN_CONNECTION_MODE.MBN_CONNECTION_MODE_TMP_PROFILE, ProfileManagerFactory.ProfileManager.GetCurrentMbnProfile());
-                    mIsTryingToConnectWithSecondaryApn = true;
+                    // If the request cannot be sent, no second completion arrives, so the first
+                    // failure is reported now.
+                    if (Connect(MBN_CONNECTION_MODE.MBN_CONNECTION_MODE_TMP_PROFILE, ProfileManagerFactory.ProfileManager.GetCurrentMbnProfile()) != 0)
+                    {
+                        MbmFramework.Debug.Log(Severity.Debug, "Connect request with Secondary APN failed");
+                        ProfileManagerFactory.ProfileManager.ToggleUseSecondaryApn();
+                        LastConnectionError = (MbnErrors)(uint)status;
+                        OnMbnEvent(MbnEvents.OnConnectComplete);
+                    }
+                    else
+                    {
+                        mIsTryingToConnectWithSecondaryApn = true;
+                    }
                 }
                 else
                 {
