@@ -97,8 +97,8 @@ namespace Calvalin.Mbm.Converter
             var allValues = Enum.GetValues(typeof (MBN_DATA_CLASS));
             var index = 0;
 
-            // If x is at least every enum value the index runs past the end and GetValue throws.
-            for (; x >= (int) allValues.GetValue(index); index++)
+            // Compared unsigned, so the custom class bit counts as the highest value.
+            for (; index < allValues.Length && x >= (uint)(int) allValues.GetValue(index); index++)
             {
             }
 
