@@ -9,7 +9,8 @@ namespace Calvalin.Mbm.MbmFramework
     internal static class Thread
     {
         /// <summary>
-        /// Runs the work on a new named background thread; an exception is logged and rethrown.
+        /// Runs the work on a new named background thread; an exception is logged and ends the
+        /// thread, not the process.
         /// </summary>
         public static void ExecuteOnNewThread(string name, ThreadStart start)
         {
@@ -22,7 +23,6 @@ namespace Calvalin.Mbm.MbmFramework
                 catch (Exception e)
                 {
                     Debug.LogException(e, "Exception on thread {0}", name);
-                    throw;
                 }
             });
             thread.Name = name;
