@@ -118,6 +118,7 @@ namespace Calvalin.MBM.Tests.Win7
             uint first = Modem.DeliverSms(Deliver("First half, ", 7, 2, 1));
             Assert.Equal("First half, second half", received.Next().SMS.text);
             Assert.Equal(new[] { "First half, second half" }, Device.GetSMSList(ref err).Select(m => m.text));
+            Assert.Equal("First half, second half", Device.GetSMS((int)second, ref err).text);
 
             Assert.Equal((int)Errors.NO_ERROR, Device.DeleteSMS((int)second, ref err));
             Assert.Empty(Modem.SmsStore);

@@ -169,14 +169,14 @@ namespace Calvalin.Mbm.Messaging
             MbmFramework.Debug.Log(Debug.Severity.DEBUG, "Index: " + index);
             var filter = new MBN_SMS_FILTER
             {
-                flag = MBN_SMS_FLAG.MBN_SMS_FLAG_INDEX,
+                flag = MBN_SMS_FLAG.MBN_SMS_FLAG_ALL,
                 messageIndex = (uint)index
             };
 
-            // The filter asks for one SIM index. Anything other than exactly one assembled message
-            // is reported as SIM_DATA_ERROR; this includes a part of a multi-part message that
-            // cannot be assembled on its own.
-            var messages = GetSMSWithFilter(filter, ref err);
+            // All messages are read, so a multi-part message is assembled from all its parts and
+            // keeps all its SIM indices for DeleteSMS; the one listed under this index is taken.
+            // Anything other than exactly one is reported as SIM_DATA_ERROR.
+            var messages = GetSMSWithFilter(filter, ref err).FindAll(message => message.index == index);
             if (messages.Count != 1)
             {
                 err = (int)Calvalin.MBM.ErrorCode.SIM_DATA_ERROR;
