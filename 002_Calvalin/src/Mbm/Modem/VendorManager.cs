@@ -490,7 +490,8 @@ namespace Calvalin.Mbm.Modem
             string plmn, timeStamp;
             string[] parts = response.Split(new char[]{',','\r'});
             // Field 4 assumes the response splits as echo/prefix, mode, format, then the quoted
-            // operator name; another layout throws or returns the wrong field.
+            // operator name; a reply without the name, when not registered, gives an empty string.
+            if (parts.Length < 5) return "";
             plmn = parts[4].Trim(new char[]{'"'});
 
             //Get the Enhanced Network Name from the SIM
@@ -529,9 +530,9 @@ namespace Calvalin.Mbm.Modem
             byte[] data = Utilities.StringToHexBytes(str);
             System.Text.StringBuilder builder = new System.Text.StringBuilder();
 
-            // The first byte gives the text length, and the next bytes are copied as single-byte
-            // characters; a length above the data size throws.
-            for (int i = 1; i <= data[0]; i++)
+            // The first byte is the display condition; the next bytes are copied as single-byte
+            // characters up to the first 0xFF padding byte.
+            for (int i = 1; i < data.Length && data[i] != 0xFF; i++)
             {
                 builder.Append((char)data[i]);
             }
