@@ -577,12 +577,15 @@ namespace Calvalin.SOLDAFEN.Win7Client.MbnApiWrapper
         }
 
         /// <summary>
-        /// Requires a device, because m_interface is not checked for null here. Returns 0 once the
-        /// request is sent, or the COM error code. The final result arrives later through
-        /// OnSetPreferredProvidersComplete.
+        /// Returns int.MaxValue without a device, 0 once the request is sent, or the COM error
+        /// code. The final result arrives later through OnSetPreferredProvidersComplete.
         /// </summary>
         public int SetPreferedProviders(List<MBN_PROVIDER> providers)
         {
+            if (m_interface == null)
+            {
+                return int.MaxValue;
+            }
             uint reqID = 0;
 
             try
@@ -608,6 +611,10 @@ namespace Calvalin.SOLDAFEN.Win7Client.MbnApiWrapper
         /// </summary>
         public int ScanNetwork()
         {
+            if (m_interface == null)
+            {
+                return int.MaxValue;
+            }
             try
             {
                 SoldafenDbg.Logg(Severity.Info, Block.API, "MbnInterface.ScanNetwork", "Send ScanNetwork");
