@@ -304,10 +304,8 @@ namespace Calvalin.MBM.Events.Statistics
                     else if (name1.Contains('#') && name2.Contains('#'))
                     {
                         name1 = name1.Substring(0, name1.IndexOf('#')).Trim();
-                        // name2 is overwritten here, so later list entries are compared against
-                        // this cut name.
-                        name2 = name2.Substring(0, name2.IndexOf('#')).Trim();
-                        if (name2.StartsWith(name1))
+                        string truncatedName2 = name2.Substring(0, name2.IndexOf('#')).Trim();
+                        if (truncatedName2.StartsWith(name1))
                         {
                             length = name1.Length;
                         }
