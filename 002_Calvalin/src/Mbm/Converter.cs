@@ -756,8 +756,8 @@ namespace Calvalin.Mbm.Converter
             //Empty payload
             if (data.Length == 0)
             {
-                // An empty payload sets err to 1806 and returns a default profile.
-                err = 1806;
+                // An empty payload sets err to INTERNAL_ERROR and returns a default profile.
+                err = (int)Errors.INTERNAL_ERROR;
                 return new CurrentProfile();
             }
 
@@ -791,7 +791,7 @@ namespace Calvalin.Mbm.Converter
             //Empty payload
             if (data.Length < 1)
             {
-                err = 1806;
+                err = (int)Errors.INTERNAL_ERROR;
                 return new ArrayList();
             }
 
@@ -924,10 +924,10 @@ namespace Calvalin.Mbm.Converter
         {
             GpsState state = new GpsState();
 
-            // Exactly five 4-byte words are expected; any other length sets err to 1806.
+            // Exactly five 4-byte words are expected; any other length sets err to INTERNAL_ERROR.
             if (data.Length != 20)
             {
-                err = 1806;
+                err = (int)Errors.INTERNAL_ERROR;
                 return state;
             }
 
@@ -1228,7 +1228,7 @@ namespace Calvalin.Mbm.Converter
         {
             if (data.Length != 4)
             {
-                err = 1806;
+                err = (int)Errors.INTERNAL_ERROR;
                 return LockType.Unknown;
             }
 
@@ -1449,7 +1449,7 @@ namespace Calvalin.Mbm.Converter
             // lower 4 bytes are read.
             if (data.Length != 24 && data.Length != 40)
             {
-                err = 1806;
+                err = (int)Errors.INTERNAL_ERROR;
                 return new DataCount();
             }
             else
@@ -1464,11 +1464,11 @@ namespace Calvalin.Mbm.Converter
 
         internal static AccumulativeStatistics PayloadToAccumulativeStatistics(byte[] data, ref int err)
         {
-            // Only a 24-byte payload is accepted; otherwise err is 1806 and a default object is
-            // returned.
+            // Only a 24-byte payload is accepted; otherwise err is INTERNAL_ERROR and a default
+            // object is returned.
             if (data.Length != 24)
             {
-                err = 1806;
+                err = (int)Errors.INTERNAL_ERROR;
                 return new AccumulativeStatistics();
             }
             else
@@ -1514,7 +1514,7 @@ namespace Calvalin.Mbm.Converter
         {
             if (data.Length != 4)
             {
-                err = 1806;
+                err = (int)Errors.INTERNAL_ERROR;
                 return RadioMode.ThreeGPreferred;
             }
 
@@ -1555,9 +1555,9 @@ namespace Calvalin.Mbm.Converter
                 }
                 catch
                 {
-                    // A network code that cannot be parsed sets err to 1806 and returns the
-                    // payload with only the first word filled.
-                    err = 1806;
+                    // A network code that cannot be parsed sets err to INTERNAL_ERROR and returns
+                    // the payload with only the first word filled.
+                    err = (int)Errors.INTERNAL_ERROR;
                     return payload;
                 }
                 ConverterXP.UintToArray(ref payload, 8, (uint)(data.rat == 1 ? 2 : 0));

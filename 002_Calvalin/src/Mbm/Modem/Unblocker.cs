@@ -136,22 +136,22 @@ namespace Calvalin.Mbm.Modem
                 if (winException.NativeErrorCode == ERROR_CANCELLED)
                 {
                     MbmFramework.Debug.Log(Severity.Debug3, "UAC admin access was denied by the user");
-                    result.error = 1211; //MBM_ERR_ADM_ACCESS_DENIED
+                    result.error = (int)Errors.ADMIN_ACCESS_DENIED_BY_USER;
                 }
                 else
                 {
                     MbmFramework.Debug.Log(Severity.Error, "Exception raised when trying to start process: {0}", new object[] { winException.ToString() });
-                    result.error = 1806; //MBM_ERR_WMAPI_ERROR
+                    result.error = (int)Errors.INTERNAL_ERROR;
                 }
             }
             catch (Exception e)
             {
                 MbmFramework.Debug.Log(Severity.Error, "Exception raised when trying to start process: {0}", new object[] { e.ToString() });
-                result.error = 1806; //MBM_ERR_WMAPI_ERROR
+                result.error = (int)Errors.INTERNAL_ERROR;
             }
 
-            // 1210 comes back from the helper when it ran without admin rights.
-            if (result.error == 1210) // Access denied = MBM_ERR_ADM_PRIVILEGE_MISSING
+            // The helper gives this when it ran without admin rights.
+            if (result.error == (int)Errors.ADMIN_PRIVILEGES_REQUIRED)
             {
                 MbmFramework.Debug.Log(Severity.Warning, "Process was not granted administrative privileges. Please check UAC settings!");
             }
@@ -178,7 +178,7 @@ namespace Calvalin.Mbm.Modem
             if (MbmFramework.Process.AdminMode == false)
             {
                 MbmFramework.Debug.Log(Severity.Debug3, "Not running as an Administrator, exiting");
-                return 1210; //MBM_ERR_ADM_PRIVILEGE_MISSING;
+                return (int)Errors.ADMIN_PRIVILEGES_REQUIRED;
             }
 
             Win7Client device;
@@ -191,13 +191,13 @@ namespace Calvalin.Mbm.Modem
                 if (err != 0)
                 {
                     MbmFramework.Debug.Log(Severity.Debug3, "Could not open Device API, error code {0}", new object[] { err });
-                    return 1003; //MBM_ERR_NO_DEVICE_ERROR;
+                    return (int)Errors.API_NOT_OPEN;
                 }
             }
             catch (Exception e)
             {
                 MbmFramework.Debug.Log(Severity.Warning, "Exception raised when opening Device API: {0}", new object[] { e.ToString() });
-                return 1806; //MBM_ERR_WMAPI_ERROR;
+                return (int)Errors.INTERNAL_ERROR;
             }
 
             // Finally, we attempt the unblock operation.
@@ -212,7 +212,7 @@ namespace Calvalin.Mbm.Modem
                 if (device != null)
                     device.Close();
                 MbmFramework.Debug.Log(Severity.Warning, "Exception raised when performing unblock operation: {0}", new object[] { e.ToString() });
-                return 1806; //MBM_ERR_WMAPI_ERROR;
+                return (int)Errors.INTERNAL_ERROR;
             }
 
             if (device != null)
