@@ -272,7 +272,7 @@ namespace Calvalin.Mbm.Messaging
                     if (myBytes.Length + n7BitNli > FULL_7BIT_BLOCK_SPACE)
                     {
                         // if larger, split into 160 - ConcatenatedHeaderLength
-                        fragmentedArraySize = 160 - CONCAT_HEADER_SPACE - (bytesSplitPartNli7Bit);
+                        fragmentedArraySize = FULL_7BIT_BLOCK_SPACE - CONCAT_HEADER_SPACE - bytesSplitPartNli7Bit;
                     }
                     else
                     {
