@@ -6,7 +6,7 @@ using Xunit;
 namespace Calvalin.MBM.Tests.WMCoreJobs
 {
     /// <summary>
-    /// One test per job (PLAN §6) on the WMCore back end, through Device.GetDeviceInterface()
+    /// One test per job of IDevice on the WMCore back end, through Device.GetDeviceInterface()
     /// against the stand-in service.
     /// </summary>
     [Collection("WMCore port")]
@@ -16,7 +16,7 @@ namespace Calvalin.MBM.Tests.WMCoreJobs
         private const string Deliver = "07917283010010F5040BC87238880900F10000993092516195800AE8329BFD4697D9EC37";
 
         [Fact]
-        public void Job01_OpenResetStatusReportAndDeviceEvents()
+        public void OpenResetStatusReportAndDeviceEvents()
         {
             using (WMCoreDevice w = new WMCoreDevice("radio=2g"))
             {
@@ -56,7 +56,7 @@ namespace Calvalin.MBM.Tests.WMCoreJobs
         }
 
         [Fact]
-        public void Job02_DeviceAndSimIdentity()
+        public void DeviceAndSimIdentity()
         {
             using (WMCoreDevice w = new WMCoreDevice("imei=490154203237518", "imsi=240071234567890", "mnclength=2",
                 "iccid=8946071234567890123", "msisdn=+46701112233", "manufacturer=Acme", "devicetype=Acme X1", "hardware=HW7",
@@ -95,7 +95,7 @@ namespace Calvalin.MBM.Tests.WMCoreJobs
         }
 
         [Fact]
-        public void Job03_AtCommandAnswersFromTheModem()
+        public void AtCommandAnswersFromTheModem()
         {
             using (WMCoreDevice w = new WMCoreDevice("imei=490154203237518", "manufacturer=Acme", "pinlock=off"))
             {
@@ -108,7 +108,7 @@ namespace Calvalin.MBM.Tests.WMCoreJobs
         }
 
         [Fact]
-        public void Job04_RadioBandsAndWirelessDisable()
+        public void RadioBandsAndWirelessDisable()
         {
             using (WMCoreDevice w = new WMCoreDevice("pinlock=off"))
             {
@@ -156,7 +156,7 @@ namespace Calvalin.MBM.Tests.WMCoreJobs
         }
 
         [Fact]
-        public void Job05_ConnectDisconnectAndAutoConnect()
+        public void ConnectDisconnectAndAutoConnect()
         {
             using (WMCoreDevice w = new WMCoreDevice("pinlock=off", "apn=internet.test"))
             {
@@ -183,7 +183,7 @@ namespace Calvalin.MBM.Tests.WMCoreJobs
         }
 
         [Fact]
-        public void Job06_DataCountersAccumulatedStatisticsAndTheirEvents()
+        public void DataCountersAccumulatedStatisticsAndTheirEvents()
         {
             using (WMCoreDevice w = new WMCoreDevice("pinlock=off", "apn=internet.test"))
             {
@@ -222,7 +222,7 @@ namespace Calvalin.MBM.Tests.WMCoreJobs
         }
 
         [Fact]
-        public void Job07_IpAndDnsOfTheConnection()
+        public void IpAndDnsOfTheConnection()
         {
             using (WMCoreDevice w = new WMCoreDevice("pinlock=off"))
             {
@@ -247,7 +247,7 @@ namespace Calvalin.MBM.Tests.WMCoreJobs
         }
 
         [Fact]
-        public void Job08_RegistrationAndSignal()
+        public void RegistrationAndSignal()
         {
             using (WMCoreDevice w = new WMCoreDevice("imsi=240071234567890", "operator=Nordic Test", "rssi=3", "pinlock=off"))
             {
@@ -281,7 +281,7 @@ namespace Calvalin.MBM.Tests.WMCoreJobs
         }
 
         [Fact]
-        public void Job09_NetworkScanAndManualSelection()
+        public void NetworkScanAndManualSelection()
         {
             using (WMCoreDevice w = new WMCoreDevice("imsi=240071234567890", "operator=Nordic Test", "networks=24099:Roam Net", "pinlock=off"))
             {
@@ -312,7 +312,7 @@ namespace Calvalin.MBM.Tests.WMCoreJobs
         }
 
         [Fact]
-        public void Job10_PinVerifyLockAndChange()
+        public void PinVerifyLockAndChange()
         {
             using (WMCoreDevice w = new WMCoreDevice("pin=2468", "pinlock=on"))
             {
@@ -338,7 +338,7 @@ namespace Calvalin.MBM.Tests.WMCoreJobs
         }
 
         [Fact]
-        public void Job11_ProfilesAddModifyCurrentImportDelete()
+        public void ProfilesAddModifyCurrentImportDelete()
         {
             using (WMCoreDevice w = new WMCoreDevice("pinlock=off"))
             {
@@ -378,7 +378,7 @@ namespace Calvalin.MBM.Tests.WMCoreJobs
         }
 
         [Fact]
-        public void Job12_GpsFixPositionSuplAndAssistedData()
+        public void GpsFixPositionSuplAndAssistedData()
         {
             using (WMCoreDevice w = new WMCoreDevice("latitude=-33.8688", "longitude=151.2093", "pinlock=off"))
             {
@@ -429,7 +429,7 @@ namespace Calvalin.MBM.Tests.WMCoreJobs
         }
 
         [Fact]
-        public void Job13_SmsTextSendReceiveStoreAndConfigure()
+        public void SmsTextSendReceiveStoreAndConfigure()
         {
             using (WMCoreDevice w = new WMCoreDevice("msisdn=+46701234567", "smsc=+46708000000", "pinlock=off"))
             {
@@ -476,7 +476,7 @@ namespace Calvalin.MBM.Tests.WMCoreJobs
         }
 
         [Fact]
-        public void Job14_SmsPduSaveSendReceiveDelete()
+        public void SmsPduSaveSendReceiveDelete()
         {
             using (WMCoreDevice w = new WMCoreDevice("pinlock=off"))
             {
@@ -508,7 +508,7 @@ namespace Calvalin.MBM.Tests.WMCoreJobs
         }
 
         [Fact]
-        public void Job15_PhonebookSaveReadDelete()
+        public void PhonebookSaveReadDelete()
         {
             using (WMCoreDevice w = new WMCoreDevice("pinlock=off"))
             {
@@ -525,7 +525,7 @@ namespace Calvalin.MBM.Tests.WMCoreJobs
         }
 
         [Fact]
-        public void Job16_ModuleUpgradeOfferedDownloadedActivated()
+        public void ModuleUpgradeOfferedDownloadedActivated()
         {
             using (WMCoreDevice w = new WMCoreDevice("firmware=R1A001", "devicetype=Acme X1", "imsi=240071234567890", "pinlock=off"))
             {

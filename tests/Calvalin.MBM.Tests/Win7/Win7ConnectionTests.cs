@@ -7,7 +7,7 @@ using Xunit;
 namespace Calvalin.MBM.Tests.Win7
 {
     /// <summary>
-    /// Jobs 5-7 on the Windows 7 client: the data connection with the current profile,
+    /// The Windows 7 client: the data connection with the current profile,
     /// auto-connect, statistics, IP and DNS; and what happens when the network refuses the APN.
     /// </summary>
     [Collection("WMCore port")]

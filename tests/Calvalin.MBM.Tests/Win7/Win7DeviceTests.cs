@@ -3,7 +3,7 @@ using Xunit;
 namespace Calvalin.MBM.Tests.Win7
 {
     /// <summary>
-    /// Jobs 1-3 on the Windows 7 client: opening and the device events, identity, AT commands.
+    /// The Windows 7 client: opening and the device events, identity, AT commands.
     /// </summary>
     [Collection("WMCore port")]
     public class Win7DeviceTests : Win7Device

@@ -6,7 +6,7 @@ using Xunit;
 namespace Calvalin.MBM.Tests.Win7
 {
     /// <summary>
-    /// Job 11 on the Windows 7 client: profiles added, modified, deleted, listed, made current
+    /// The Windows 7 client: profiles added, modified, deleted, listed, made current
     /// and imported from a list.
     /// </summary>
     [Collection("WMCore port")]

@@ -5,7 +5,7 @@ using Xunit;
 namespace Calvalin.MBM.Tests.Win7
 {
     /// <summary>
-    /// Jobs 4, 8 and 9 on the Windows 7 client: radio, registration, network selection.
+    /// The Windows 7 client: radio, registration, network selection.
     /// Changing the radio mode or the network selection takes several seconds (the library
     /// paces register-mode requests), so each test makes one such change.
     /// </summary>

@@ -4,7 +4,7 @@ using Xunit;
 namespace Calvalin.MBM.Tests.Win7
 {
     /// <summary>
-    /// Jobs 12, 15 and 16, which the Windows 7 client hands to the WMCore service: GPS, the
+    /// What the Windows 7 client hands to the WMCore service: GPS, the
     /// phonebook and the module upgrade.
     /// </summary>
     [Collection("WMCore port")]

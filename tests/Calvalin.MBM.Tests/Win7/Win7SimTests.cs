@@ -5,7 +5,7 @@ using Xunit;
 namespace Calvalin.MBM.Tests.Win7
 {
     /// <summary>
-    /// Job 10 on the Windows 7 client: the SIM PIN, its lock and its attempts; a wrong PIN
+    /// The Windows 7 client: the SIM PIN, its lock and its attempts; a wrong PIN
     /// down to the PUK and the unblock; a network lock opened with its long code over AT.
     /// </summary>
     [Collection("WMCore port")]

@@ -7,7 +7,7 @@ using Xunit;
 namespace Calvalin.MBM.Tests.Win7
 {
     /// <summary>
-    /// Job 13 on the Windows 7 client: text messages sent, received, listed, read and deleted,
+    /// The Windows 7 client: text messages sent, received, listed, read and deleted,
     /// with the SMS settings; a message that travels in several PDUs, both ways. The messages
     /// here are UCS-2, so the test reads the PDUs octet by octet.
     /// </summary>
