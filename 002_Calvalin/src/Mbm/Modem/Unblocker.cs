@@ -20,11 +20,6 @@ namespace Calvalin.Mbm.Modem
     abstract class Unblocker
     {
         /// <summary>
-        /// 0x80004005 is the generic failure HRESULT reported in ErrorCode for any start failure.
-        /// </summary>
-        const int HRESULT_OPERATION_CANCELED_BY_USER = unchecked((int)0x80004005);
-
-        /// <summary>
         /// ERROR_CANCELLED, the native Win32 error when the user declines the elevation prompt.
         /// </summary>
         const int ERROR_CANCELLED = 1223;
