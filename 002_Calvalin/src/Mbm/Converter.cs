@@ -281,7 +281,7 @@ namespace Calvalin.Mbm.Converter
 
             // Returns 0 when data is null or fewer than 8 bytes remain after start. The caller
             // cannot tell this apart from a stored zero.
-            return (long)(((ulong)ArrayToUint(data, start)) |
+            return (long)((ulong)ArrayToUint(data, start) |
                    ((ulong)ArrayToUint(data, start + 4) << 32));
         }
 
