@@ -439,31 +439,11 @@ namespace Calvalin.Mbm.MbmThreadening {
                 {
                     foreach (string s in networkAdapterName)
                     {
-                        // Perfect match
-                        if (networkInterface.Description.Equals(s))
-                        {
-                            var ipProperties = networkInterface.GetIPProperties();
-                            var dnsAdresses = ipProperties.DnsAddresses;
-                            MbmFramework.Debug.Log(Severity.Informational, "DNS: ",  dnsAdresses.ToString());
-                            var dnsList = dnsAdresses.Where(p => p.AddressFamily == AddressFamily.InterNetwork).Select(p => p.ToString()).Take(2).ToList();
-                            if (dnsList.Count > 0 && !dnsList.Contains(lastDNSAdress1))
-                            {
-                                MbmFramework.Debug.Log(Severity.Informational, "NewDNS1 = {0}, LastDNS1 = {1}", dnsList[0], lastDNSAdress1);
-                                lastDNSAdress1 = dnsList[0];
-                                if (CoreEvent != null)
-                                {
-                                    // event to invoke changePublicApi(Dns1, Dns2)
-                                    CoreEvent(this, new CoreEventArgs(EventType.GenericUpdaterEvent, new GenericUpdaterEventArgs(GenericUpdaterEventType.DNSAddressChanged, dnsList.Concat(new[] { string.Empty, string.Empty }).Take(2).ToArray())));
-                                }
-                            }
-                            break;
-                        }
-                        
-                        // Match with "*" and "#"
+                        // An exact match, or a match with "*" and "#"
                         string matchString = "";
-                        // Here a description must equal the text before '*' or '#'; when both
-                        // occur, the part before '#' wins. Example: "Abc Net #2*" must equal "Abc
-                        // Net".
+                        // Here a description must equal the entry, or the text before '*' or '#';
+                        // when both occur, the part before '#' wins. Example: "Abc Net #2*" must
+                        // equal "Abc Net".
                         if(  s.Contains('*')) {
                             matchString = s.Substring(0, s.IndexOf('*')).Trim();
                         }
@@ -471,7 +451,7 @@ namespace Calvalin.Mbm.MbmThreadening {
                             matchString = s.Substring(0, s.IndexOf('#')).Trim();
                         }
 
-                        if (networkInterface.Description.Equals(matchString))
+                        if (networkInterface.Description.Equals(s) || networkInterface.Description.Equals(matchString))
                         {
                             var ipProperties = networkInterface.GetIPProperties();
 
