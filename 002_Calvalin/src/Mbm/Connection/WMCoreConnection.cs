@@ -158,7 +158,6 @@ namespace Calvalin.Mbm.Connection
 					catch (Exception e)
 					{
 						MbmDbg.LogException(e, Block.API, "WMCoreConnection.HandlePacketFromCore", "EventHandling: an exception occured while handling an event, CmdId: {0},ThreadId:{1} Runtime {2}", packet.CmdId, Thread.CurrentThread.ManagedThreadId, System.DateTime.Now - now);
-						throw e;
 					}
 					finally
 					{
