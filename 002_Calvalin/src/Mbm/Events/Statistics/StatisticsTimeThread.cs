@@ -51,8 +51,8 @@ namespace Calvalin.MBM.Events.Statistics
         }
 
         /// <summary>
-        /// Only the first sync value is kept: once syncData holds a nonzero Milliseconds, later
-        /// sync requests are ignored and the event is not set again.
+        /// Only the first sync value is kept until it is applied: while syncData holds a nonzero
+        /// Milliseconds, later sync requests are ignored. HandleEvent clears it once applied.
         /// </summary>
         void connectionTimeSync_SynchronizeConnectionTime(DataCount dc)
         {
@@ -84,7 +84,9 @@ namespace Calvalin.MBM.Events.Statistics
                 if (waitHandle == SyncTimeEvent)
                 {
                     // A report is sent only when the data holder accepts the synchronized time.
-                    if (timeDataHolder.SynchronizeConnectionTime(syncData))
+                    DataCount data = syncData;
+                    syncData = new DataCount();
+                    if (timeDataHolder.SynchronizeConnectionTime(data))
                     {
                         CalculateStatistics();
                     }
