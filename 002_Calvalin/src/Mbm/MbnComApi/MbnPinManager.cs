@@ -145,6 +145,7 @@ namespace Calvalin.Mbm.MbnComApi
                     MbmFramework.Debug.Log(Debug.Severity.ERROR, "COMException: " + e.Message);
                     MbmFramework.Debug.Log(Debug.Severity.TRACE, "Complete GetPinState, Error: {0}", (MbnErrors)(uint)e.ErrorCode);
                     LastError = e.ErrorCode;
+                    return;
                 }
                 catch (NullReferenceException e)
                 {
